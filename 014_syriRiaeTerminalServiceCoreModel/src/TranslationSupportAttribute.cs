@@ -16,9 +16,9 @@ namespace syriRia.eTerminalService.Core.Model
         /// CallerMemberName fills in the member where the attribute is placed, so the property name
         /// is captured without being written out.
         /// </summary>
-        public TranslationSupportAttribute([CallerMemberName] string propertyName = null)
+        public TranslationSupportAttribute([CallerMemberName] string displayPropertyName = null)
         {
-            mPropertyName = propertyName;
+            mPropertyName = displayPropertyName;
         }
 
         public string PropertyName { get => mPropertyName; }

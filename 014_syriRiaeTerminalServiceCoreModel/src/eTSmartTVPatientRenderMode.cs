@@ -6,6 +6,7 @@ namespace syriRia.eTerminalService.Core.Model
         /// Titel + 1 Buchstabe + gesamter Nachname
         /// </summary>
         ModeA_PreName_1_Name_Full = 0,
+        ModeA_PreName_1_Name_1 = ModeA_PreName_1_Name_Full,
 
         /// <summary>
         /// Titel + 3 Buchstaben + 3 Buchstaben

@@ -1,4 +1,3 @@
-using syriRia.Core.Model.Utils;
 using System;
 
 namespace syriRia.eTerminalService.Core.Model.LiveMonitor

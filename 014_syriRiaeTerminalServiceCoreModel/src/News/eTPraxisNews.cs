@@ -1,4 +1,3 @@
-using syriRia.eTerminalService.Core.Model.Location;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 

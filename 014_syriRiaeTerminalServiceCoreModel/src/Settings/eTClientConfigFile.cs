@@ -1,4 +1,3 @@
-using syriRia.eTerminalService.Core.Model.Enums;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,4 +1,3 @@
-using syriRia.eTerminalService.Core.Model.Enums;
 using System;
 using System.Collections.Generic;
 

@@ -9,7 +9,7 @@ namespace syriRia.eTerminalService.Core.Model.Utils
         /// False when either date is missing; the year must also match, so January of two different
         /// years is not the same quarter.
         /// </summary>
-        public static bool IsSameQuartal(DateTime? d1, DateTime? d2)
+        public static bool IsSameQuartal(this DateTime? d1, DateTime? d2)
         {
             if (!d1.HasValue || !d2.HasValue)
             {

@@ -228,7 +228,7 @@ namespace syriRia.eTerminalService.Plugin.mdTerminServiceWebApi
         public IEnumerable<ICheckinRoom> GetCheckinState(DateTime date, DateTime patientBirth, string patientInitials, string departmentID)
         {
             RetrySendOptionsIf();
-            var result = _Client.GetCheckinStateAsync(date, patientBirth, patientInitials, departmentID).Result;
+            IEnumerable<ICheckinRoom> result = _Client.GetCheckinStateAsync(date, patientBirth, patientInitials, departmentID).Result;
             if (result == null)
             {
                 //bei anderen Aufruf-Funktion wird anscheinend ein leere List erwartet

@@ -8,6 +8,11 @@ namespace syriRia.eTerminalService.Core.Model.Device.DataTypes
         Tiny,
         Normal,
         Middle,
-        Large
+        Large,
+
+        // Other names of the values above, used by the check-in slip.
+        ExtraSmall = Tiny,
+        Small = Normal,
+        Medium = Middle
     }
 }

@@ -200,8 +200,10 @@ static class ImageUtility
 
         var fontStyle = contentString.Bold ? FontStyle.Bold : FontStyle.Regular;
 
-        // Needs an installed "Arial" system font; CreateFont throws if none is found.
-        var font = SystemFonts.CreateFont("Arial", fontSize, fontStyle);
+        // Where "Arial" is not installed, as on most Linux machines, the family that the system's font
+        // matching puts in its place.
+        var family = SystemFonts.TryGet("Arial", out var arial) ? arial : SystemFonts.Get(SkiaSharp.SKTypeface.FromFamilyName("Arial").FamilyName);
+        var font = family.CreateFont(fontSize, fontStyle);
 
         var option = new RichTextOptions(font)
         {

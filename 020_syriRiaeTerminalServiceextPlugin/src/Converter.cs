@@ -36,7 +36,7 @@ namespace syriRia.eTerminalService.extPlugin.dalraVel
 
             return new Appointment
             {
-                AppointmentID = dBAppointment.Id.ToString(),
+                AppointmentID = dBAppointment.AppointmentID,
                 AppointmentNote = dBAppointment.AppointmentNote,
                 Examination = dBAppointment.ExternalExamination,
                 ExaminationID = dBAppointment.ExternalExaminationID,

@@ -5,6 +5,11 @@ namespace syriRia.eTerminalService.Core.Model
         None = 0,
         ShowOnHomeScreen,
         ShowOnNextAppointmentScreen,
-        ShowOnHomeScreenANDShowOnNextAppointmentScreen
+        ShowOnHomeScreenANDShowOnNextAppointmentScreen,
+
+        // Other names of the values above.
+        OnlyHomeScreen = ShowOnHomeScreen,
+        OnlyNextAppointmentScreen = ShowOnNextAppointmentScreen,
+        Both = ShowOnHomeScreenANDShowOnNextAppointmentScreen
     }
 }

@@ -4,6 +4,11 @@ namespace syriRia.eTerminalService.Core.Model
     {
         NotSet,
         Pdf,
-        Thieme
+        Thieme,
+
+        // Template kinds by file extension: .pdf, anything else, .xml.
+        PrettyPDF,
+        SimpleText,
+        Xml
     }
 }

@@ -4,6 +4,11 @@ namespace syriRia.eTerminalService.Core.Model
     {
         None = 0,
         SingleTextBox,
-        MultiTextBox
+        MultiTextBox,
+
+        // Other names of the values above, and the birth-date-only login.
+        SingleValueAsOne = SingleTextBox,
+        MultiValueBoxes = MultiTextBox,
+        BirthOnly
     }
 }

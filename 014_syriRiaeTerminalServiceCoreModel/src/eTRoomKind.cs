@@ -5,6 +5,10 @@ namespace syriRia.eTerminalService.Core.Model
         Undefined = 0,
         SurgeryRoom,
         WaitingRoom,
-        AdhocRoom
+        AdhocRoom,
+
+        // Other names of the values above.
+        surgery = SurgeryRoom,
+        TreatmentRoom = SurgeryRoom
     }
 }

@@ -4,6 +4,9 @@ namespace syriRia.eTerminalService.Core.Model
     {
         None = 0,
         Recommended = 1,
-        Mandatory = 2
+        Mandatory = 2,
+
+        NoUpdate = None,
+        Optional = Recommended
     }
 }

@@ -14,7 +14,7 @@ using syriRia.eTerminalService.Options;
 using syriRia.eTerminalService.Services.AppInsight;
 using syriRia.eTerminalService.Services.FhirService;
 using syriRia.eTerminalService.Services.MailService;
-using NETCore.MailKit.Extensions;
+using Devity.NETCore.MailKit.Extensions;
 using SignalRSwaggerGen;
 using Swashbuckle.AspNetCore.SwaggerGen;
 using System.IO;

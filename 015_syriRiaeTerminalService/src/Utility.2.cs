@@ -3,7 +3,7 @@ using syriRia.eTerminalService.ExternalAPI.Term;
 
 namespace syriRia.eTerminalService
 {
-    public static class Utility
+    public static partial class Utility
     {
         public static IAppointment FindClosestStartEntryToNow(IEnumerable<IAppointment> appointments)
         {

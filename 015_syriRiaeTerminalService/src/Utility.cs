@@ -19,7 +19,6 @@ using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
 using Microsoft.Extensions.Hosting;
-using syriRia.eTerminalService.Core.Model.Interface.Logging;
 using Microsoft.Extensions.DependencyInjection;
 
 namespace syriRia.eTerminalService
@@ -28,7 +27,7 @@ namespace syriRia.eTerminalService
     /// Static helpers shared across the service. Most path helpers resolve against the service root
     /// and change the process working directory as a side effect.
     /// </summary>
-    public static class Utility
+    public static partial class Utility
     {
         public static bool IsWindows => RuntimeInformation.IsOSPlatform(OSPlatform.Windows);
         public static bool IsLinux => RuntimeInformation.IsOSPlatform(OSPlatform.Linux);
@@ -249,7 +248,7 @@ namespace syriRia.eTerminalService
             return retVal;
         }
 
-        public static void TryCreateDirectory(string directoryPath, ILogger logger = null)
+        public static void TryCreateDirectory(this string directoryPath, ILogger logger = null)
         {
             try
             {

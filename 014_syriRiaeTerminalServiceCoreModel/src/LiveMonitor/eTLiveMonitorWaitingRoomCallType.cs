@@ -5,5 +5,8 @@ namespace syriRia.eTerminalService.Core.Model.LiveMonitor
         ServerDefault = 0,
         SMS = 1,
         SmartTV = 2,
+
+        // A call that comes in through the public API.
+        WaitingRooomExtern = 3
     }
 }

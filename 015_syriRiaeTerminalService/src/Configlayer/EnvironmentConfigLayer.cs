@@ -1,7 +1,6 @@
 using syriRia.eTerminalService.Configlayer.FileSystemConfigs;
 using syriRia.eTerminalService.Configlayer.FileSystemConfigs.Files;
 using syriRia.eTerminalService.Configlayer.FileSystemConfigs.Model;
-using syriRia.eTerminalService.Core.Misc;
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.News;
 using syriRia.eTerminalService.Core.Model.Settings;

@@ -1,4 +1,5 @@
 using syriRia.eTerminalService.Configlayer;
+using syriRia.eTerminalService.Core.Model.Device;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;

@@ -1,4 +1,4 @@
-using NETCore.MailKit.Infrastructure.Internal;
+using Devity.NETCore.MailKit.Infrastructure.Internal;
 
 namespace syriRia.eTerminalService.Options
 {

@@ -4,18 +4,15 @@ using syriRia.eTerminalService.Configlayer;
 
 using syriRia.eTerminalService.Core.Model;
 using System.Collections;
-using syriRia.eTerminalService.Core.Client.V_3_3;
 using System.Xml.Serialization;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Formats.Png;
 using SixLabors.ImageSharp.Formats.Jpeg;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
-using mdDeviceCommon.Infostructures;
 using syriRia.eTerminalService.Services.AppInsight;
 
 using MimeDetective;
-using MimeDetective.Storage;
 using MimeDetective.Definitions.Licensing;
 using MimeDetective.Definitions;
 using MimeDetective.Engine;

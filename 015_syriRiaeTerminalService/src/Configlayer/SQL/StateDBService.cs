@@ -39,7 +39,7 @@ namespace syriRia.eTerminalService.Configlayer.SQL
         private const string RoomTypePrefix_Surgery = "sur";
         private const string RoomTypePrefix_Waiting = "wai";
         private DataLayerExt _DataLayerExt;
-        private Timer mTranslationUpdateWatchTimer;
+        private System.Timers.Timer mTranslationUpdateWatchTimer;
 
         /// <summary>
         /// Reset Adhoc DB
@@ -1312,7 +1312,7 @@ namespace syriRia.eTerminalService.Configlayer.SQL
             {
                 if (mTranslationUpdateWatchTimer == null)
                 {
-                    mTranslationUpdateWatchTimer = new Timer(TimeSpan.FromSeconds(10).TotalMilliseconds);
+                    mTranslationUpdateWatchTimer = new System.Timers.Timer(TimeSpan.FromSeconds(10).TotalMilliseconds);
                     mTranslationUpdateWatchTimer.Elapsed += On_TranslationUpdateWatchTimer_Elapsed;
                     mTranslationUpdateWatchTimer.AutoReset = true;
                     mTranslationUpdateWatchTimer.Enabled = true;

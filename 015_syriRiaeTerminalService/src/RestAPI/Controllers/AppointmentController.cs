@@ -1,7 +1,6 @@
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Exceptions;
 using syriRia.eTerminalService.Datalayer;
-using syriRia.eTerminalService.Datalayer.Converter.FastAppointments;
 using syriRia.eTerminalService.RestAPI.Model;
 using Microsoft.ApplicationInsights;
 using Microsoft.AspNetCore.Http;

@@ -17,6 +17,7 @@ using Microsoft.ApplicationInsights;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
+using Converter = syriRia.eTerminalService.RestAPI.Model.Converter;
 
 namespace syriRia.eTerminalService.RestAPI.Controllers
 {

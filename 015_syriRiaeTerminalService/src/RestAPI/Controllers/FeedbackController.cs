@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Text.Json;
+using Converter = syriRia.eTerminalService.RestAPI.Model.Converter;
 
 namespace syriRia.eTerminalService.RestAPI.Controllers
 {

@@ -1,7 +1,5 @@
-using mdDeviceCommon.Utilities;
 using syriRia.eTerminalService.Configlayer;
 using syriRia.eTerminalService.Core.Model;
-using syriRia.eTerminalService.Core.Utilities;
 using syriRia.eTerminalService.Datalayer;
 using syriRia.eTerminalService.RestAPI.Model;
 using syriRia.eTerminalService.RestAPI.Model.Fhir;
@@ -14,7 +12,9 @@ using Microsoft.Extensions.Logging;
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using static mdDeviceCommon.Utility;
+using static syriRia.eTerminalService.RestAPI.Controllers.Utility;
+using RestFormTemplateTypeEnum = syriRia.eTerminalService.Core.Model.eTFormTemplateTypeEnum;
+using Converter = syriRia.eTerminalService.RestAPI.Model.Converter;
 
 namespace syriRia.eTerminalService.RestAPI.Controllers
 {     
@@ -42,7 +42,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             eTAuthToken eTAuthToken = Converter.ToDTO(deviceAuthToken);
             _DLService.ValidateSessionThrowExIfNot(eTAuthToken, eTSessionType.ProcessProposal, logAccess: true);
             RestEFormsOrderPP eFormsOrderPP = _FhirService.GetOrder(eTAuthToken);
-            LogFunctionCall(_Logger, _TelemetryLogger, null, null, 0, null,Request.Path.Value, CreateFuncParams(CreateFuncParams("deviceAuthToken", deviceAuthToken), "RESPONSE_KEY", eFormsOrderPP));
+            LogFunctionCall(_Logger, _TelemetryLogger, null, null, 0, null,Request.Path.Value, CreateFuncParams("deviceAuthToken", deviceAuthToken).CreateFuncParams("RESPONSE_KEY", eFormsOrderPP));
             return eFormsOrderPP;
         }
 

@@ -39,6 +39,26 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             }
         }
 
+        public static void LogFunctionCall(ILogger logger, TelemetryClient telLogger, string requestPath = null, ParamsData paramsData = null, [CallerFilePath] string srcFilePath = null, [CallerLineNumber] int srcLineNumber = 0, [CallerMemberName] string srcMethod = null)
+        {
+            LogFunctionCall(logger, telLogger, null, srcFilePath, srcLineNumber, srcMethod, requestPath, paramsData);
+        }
+
+        public static void LogFunctionCall(ILogger logger, TelemetryClient telLogger, ParamsData inputParams, ParamsData responseParams, string requestPath, [CallerFilePath] string srcFilePath = null, [CallerLineNumber] int srcLineNumber = 0, [CallerMemberName] string srcMethod = null)
+        {
+            ParamsData funcParams = new ParamsData();
+            foreach (var item in (inputParams?.GetValues() ?? new Dictionary<string, object>()).Concat(responseParams?.GetValues() ?? new Dictionary<string, object>()))
+            {
+                funcParams.TryAdd(item.Key, item.Value);
+            }
+            LogFunctionCall(logger, telLogger, null, srcFilePath, srcLineNumber, srcMethod, requestPath, funcParams);
+        }
+
+        public static void LogFunctionCall(this ILogger logger, TelemetryClient telLogger, string msg = null, string requestPath = null, ParamsData funcParams = null, [CallerFilePath] string srcFilePath = null, [CallerLineNumber] int srcLineNumber = 0, [CallerMemberName] string srcMethod = null)
+        {
+            LogFunctionCall(logger, telLogger, msg, srcFilePath, srcLineNumber, srcMethod, requestPath, funcParams);
+        }
+
         public static void LogFunctionCall(this TelemetryClient logger, string msg = null, [CallerFilePath] string srcFilePath = null, [CallerLineNumber] int srcLineNumber = 0, [CallerMemberName] string srcMethod = null, string route = null, ParamsData funcParams = null)
         {
             try
@@ -81,6 +101,16 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         {
             ParamsData result = new ParamsData();
             return result.CreateFuncParams(key, value);
+        }
+
+        public static ParamsData CreateFuncParams(params (string key, object value)[] values)
+        {
+            ParamsData result = new ParamsData();
+            foreach (var (key, value) in values)
+            {
+                result.CreateFuncParams(key, value);
+            }
+            return result;
         }
 
         public static ParamsData CreateFuncParams(this ParamsData data, string key, object value)

@@ -4,7 +4,7 @@ using System.Linq;
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.News;
 using syriRia.eTerminalService.Core.Model.Settings;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using syriRia.eTerminalService.ExternalAPI.Core;
 using syriRia.eTerminalService.RestAPI.Controllers;
 using syriRia.eTerminalService.RestAPI.Model.AdminToolModels;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using RestSuggestedAction = syriRia.eTerminalService.Core.Model.eTSuggestedAction;
 
 namespace syriRia.eTerminalService.RestAPI.Model
 {

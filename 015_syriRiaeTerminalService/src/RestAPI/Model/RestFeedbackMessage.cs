@@ -1,3 +1,5 @@
+using RestFeedbackOption = syriRia.eTerminalService.Core.Model.eTFeedbackMessageOption;
+
 namespace syriRia.eTerminalService.RestAPI.Model
 {
     /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using RestInitialsControlType = syriRia.eTerminalService.Core.Model.eTInitialsControlType;
 
 namespace syriRia.eTerminalService.RestAPI.Model
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using RestExternalAppointmentiFrameShowOptions = syriRia.eTerminalService.Core.Model.eTExternalAppointmentiFrameShowOptions;
 
 namespace syriRia.eTerminalService.RestAPI.Model
 {

@@ -1,5 +1,4 @@
 using syriRia.eTerminalService.Configlayer;
-using syriRia.eTerminalService.Core.AutoUpdate;
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Device;
 using syriRia.eTerminalService.Datalayer;
@@ -22,7 +21,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection.Metadata;
 using System.Threading.Tasks;
-using LogServicev2 = syriRia.eTerminalService.Datalayer.LogServicev2;
 using DataTypes = syriRia.eTerminalService.Core.Model.Device.DataTypes;
 
 namespace syriRia.eTerminalService.Services.DeviceService
@@ -415,7 +413,7 @@ namespace syriRia.eTerminalService.Services.DeviceService
                     , LineOffset = temp.LineOffset
                     , Text = temp.Text
                     , Y_Offset = temp.Y_Offset
-                    , Size =  temp.Size
+                    , Size =  (mdFontSize)temp.Size
                 };
             }
             else if (element.GetType() == typeof(DataTypes.eTDeviceExportDataQRCode))

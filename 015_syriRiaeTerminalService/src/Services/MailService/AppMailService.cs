@@ -7,9 +7,9 @@ using MailKit;
 using MailKit.Net.Smtp;
 using MailKit.Security;
 using MimeKit;
-using NETCore.MailKit;
-using NETCore.MailKit.Core;
-using NETCore.MailKit.Infrastructure.Internal;
+using Devity.NETCore.MailKit;
+using Devity.NETCore.MailKit.Core;
+using Devity.NETCore.MailKit.Infrastructure.Internal;
 
 namespace syriRia.eTerminalService.Services.MailService
 {

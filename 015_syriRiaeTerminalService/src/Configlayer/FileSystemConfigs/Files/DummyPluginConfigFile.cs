@@ -1,5 +1,4 @@
 using syriRia.eTerminalService.Configlayer.FileSystemConfigs.Model;
-using eTerminalServiceModel.CustomHelper;
 using Newtonsoft.Json.Linq;
 using SixLabors.ImageSharp;
 using SixLabors.ImageSharp.Processing;

@@ -228,7 +228,7 @@ public class DummyPatientNotificationOptions
     /// <summary>
     /// Enum read through JsonCommentConverter with the enum type passed as argument.
     /// </summary>
-    [JsonConverter(typeof(eTerminalService.Converter.JsonCommentConverter), typeof(DummyPatientNotificationSendTarget))]
+    [JsonConverter(typeof(JsonCommentConverter), typeof(DummyPatientNotificationSendTarget))]
     public DummyPatientNotificationSendTarget DefaultSendTarget { get; set; }
 
     public TimeSpan DefaultSendNotificationsWhenStartingInNext { get; set; }
@@ -244,7 +244,7 @@ public class DummyPatientNotificationOptions
 /// </summary>
 public class DummyNotificationMappings
 {
-    [JsonConverter(typeof(eTerminalService.Converter.JsonCommentConverter), typeof(DummyPatientNotificationSendTarget))]
+    [JsonConverter(typeof(JsonCommentConverter), typeof(DummyPatientNotificationSendTarget))]
     public DummyPatientNotificationSendTarget DefaultSendTarget { get; set; }
 
     public TimeSpan DefaultSendNotificationsWhenStartingInNext { get; set; }
@@ -262,7 +262,7 @@ public class DummyNotificationMapping
     /// Per-examination override of the default send target, read through the same converter as the
     /// defaults.
     /// </summary>
-    [JsonConverter(typeof(eTerminalService.Converter.JsonCommentConverter), typeof(DummyPatientNotificationSendTarget))]
+    [JsonConverter(typeof(JsonCommentConverter), typeof(DummyPatientNotificationSendTarget))]
     public DummyPatientNotificationSendTarget SendTarget { get; set; }
 
     public TimeSpan SendNotificationsWhenStartingInNext { get; set; }
@@ -519,7 +519,7 @@ internal class DummyUIWaitingRoomOptions
     /// <summary>
     /// Enum read through JsonCommentConverter, the same way as the notification send targets.
     /// </summary>
-    [JsonConverter(typeof(eTerminalService.Converter.JsonCommentConverter), typeof(DummyWaitingRoomPatientRenderMode))]
+    [JsonConverter(typeof(JsonCommentConverter), typeof(DummyWaitingRoomPatientRenderMode))]
     public DummyWaitingRoomPatientRenderMode PatientRenderMode { get; set; }
 
     public string CustomerPatientCallAudioFilePath { get; set; }

@@ -26,9 +26,12 @@ namespace syriRia.eTerminalService.Configlayer.FileSystemConfigs.SettingsVersion
 
             // This field is always reset to the default value, whatever the file held before.
             migratedSettingsFile.UIWaitingRoomOptions.MaxMediaDisplayEntryBeforeAutoReset = defaultConfig.UIWaitingRoomOptions.MaxMediaDisplayEntryBeforeAutoReset;
-            // The cast throws if FontSizeModifier is missing from the raw file.
-            migratedSettingsFile.UIWaitingRoomOptions.LeftPanel_FontSizeModifier = (double)FontSizeFactor;
-            migratedSettingsFile.UIWaitingRoomOptions.RightPanel_FontSizeModifier = (double)FontSizeFactor;
+            // A file older than the waiting-room options has no factor and keeps the defaults.
+            if (FontSizeFactor != null)
+            {
+                migratedSettingsFile.UIWaitingRoomOptions.LeftPanel_FontSizeModifier = (double)FontSizeFactor;
+                migratedSettingsFile.UIWaitingRoomOptions.RightPanel_FontSizeModifier = (double)FontSizeFactor;
+            }
 
             migratedSettingsFile.SettingsVersionCode = MirgrationTarget.ToString();
             return migratedSettingsFile;

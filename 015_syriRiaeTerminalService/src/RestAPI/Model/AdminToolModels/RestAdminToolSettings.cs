@@ -1,7 +1,7 @@
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Exceptions;
 using syriRia.eTerminalService.Core.Model.Settings;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using syriRia.eTerminalService.RestAPI.Model.AdminToolModels.AdminToolConfig;
 using syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages;
 using System;

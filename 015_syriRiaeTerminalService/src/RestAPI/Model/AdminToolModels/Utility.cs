@@ -164,20 +164,21 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels
         /// Yields one drop-down entry per enum value for which getSupported is true, in enum order.
         /// Every enum value needs a label in the table below, or the lookup throws.
         /// </summary>
-        public static IEnumerable<RestSettingsDropDownEntry> CreateTimespanKindEntrys(Func<mdTimeSpanKind, bool> getSelected, Func<mdTimeSpanKind, bool> getSupported)
+        public static IEnumerable<RestSettingsDropDownEntry> CreateTimespanKindEntrys(Func<mdTimeSpanKind, bool> checkSelected, Func<mdTimeSpanKind, bool> filter)
         {
             Dictionary<mdTimeSpanKind, string> translation = new Dictionary<mdTimeSpanKind, string>()
             {
                 { mdTimeSpanKind.undefinend, "devEntry Remove this" },
                 { mdTimeSpanKind.Second, "Sekunde/n" },
                 { mdTimeSpanKind.Minute, "Minute/n"},
-                { mdTimeSpanKind.Hour, "Stunde/n" }
+                { mdTimeSpanKind.Hour, "Stunde/n" },
+                { mdTimeSpanKind.FixedDate, "Datum" }
             };
 
             foreach (var val in Enum.GetValues<mdTimeSpanKind>())
             {
-                if (getSupported(val))
-                    yield return new RestSettingsDropDownEntry() { Key = val.ToString(), ServerMappingHelperValue = val.ToString(), Selected = getSelected(val), Value = translation[val] };
+                if (filter(val))
+                    yield return new RestSettingsDropDownEntry() { Key = val.ToString(), ServerMappingHelperValue = val.ToString(), Selected = checkSelected(val), Value = translation[val] };
             }
         }
 
@@ -211,7 +212,7 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels
         /// Returns only the largest non-zero component and drops the rest, and it ignores days. For
         /// example, 1h30m gives (1, Hour), and 90s gives (1, Minute). Zero gives (0, Second).
         /// </summary>
-        public static (int, mdTimeSpanKind) GetTimespanKindValue(TimeSpan timeSpan)
+        public static (int timeValue, mdTimeSpanKind timeKind) GetTimespanKindValue(TimeSpan timeSpan)
         {
             var hours = timeSpan.Hours;
             var minutes = timeSpan.Minutes;

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Http;
+using RestFormTemplateTypeEnum = syriRia.eTerminalService.Core.Model.eTFormTemplateTypeEnum;
 
 namespace syriRia.eTerminalService.RestAPI.Model.Fhir
 {

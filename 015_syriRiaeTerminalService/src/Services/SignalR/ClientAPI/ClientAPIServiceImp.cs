@@ -9,6 +9,7 @@ using Microsoft.ApplicationInsights;
 using Microsoft.AspNetCore.SignalR;
 using SignalRSwaggerGen.Attributes;
 using SReGKSimpleNotification = syriRia.eTerminalService.Services.SignalR.ClientAPI.Model.SReGKSimpleNotification;
+using Converter = syriRia.eTerminalService.RestAPI.Model.Converter;
 
 namespace syriRia.eTerminalService.Services.SignalR.ClientAPI
 {

@@ -4,7 +4,6 @@ using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.LiveMonitor;
 using syriRia.eTerminalService.Datalayer;
 using syriRia.eTerminalService.Services.AzureWebPushService;
-using syriRia.eTerminalService.Services.LoggingEvents;
 using syriRia.eTerminalService.Services.SignalR.SmartTV;
 using Microsoft.ApplicationInsights;
 using Microsoft.AspNetCore.SignalR;

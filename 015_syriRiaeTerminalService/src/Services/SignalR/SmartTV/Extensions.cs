@@ -1,6 +1,4 @@
-using syriRia.eTerminalService.Infrastructure;
 
-using syriRia.eTerminalService.Services.SignalR.Monitoring;
 
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Routing;

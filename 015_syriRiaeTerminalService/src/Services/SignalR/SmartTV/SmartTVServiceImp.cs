@@ -1319,7 +1319,7 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
                 eTAppointmentResult res = _DLService.GetAppointments(DateTime.Now, foundData.Patient, publicAPIAuthToken);
                 if (res.WasSuccessfull)
                 {
-                    eTAppointment? el = Datalayer.Utility.FindClosestStartEntryToNow(res.Appointments);
+                    eTAppointment? el = Utility.FindClosestStartEntryToNow(res.Appointments);
                     System.Type type = foundData.GetType();
                     if (el != null)
                     {

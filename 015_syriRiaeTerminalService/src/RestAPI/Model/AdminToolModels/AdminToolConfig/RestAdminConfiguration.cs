@@ -2,14 +2,11 @@
 
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Settings;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using syriRia.eTerminalService.RestAPI.Controllers;
 using syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages;
-using syriRia.mdDeviceCommon.ControlModelSendingLib;
-using syriRia.mdDeviceCommon.Exceptions;
 using System;
 using System.Collections.Generic;
-using static syriRia.eTerminalService.Core.Constants.Enums;
 
 namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.AdminToolConfig
 {

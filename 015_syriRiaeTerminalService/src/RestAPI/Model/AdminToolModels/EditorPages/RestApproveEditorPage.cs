@@ -1,6 +1,6 @@
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Settings;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using syriRia.eTerminalService.ExternalAPI;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;

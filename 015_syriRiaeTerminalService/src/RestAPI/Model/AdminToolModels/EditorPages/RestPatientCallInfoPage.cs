@@ -1,6 +1,6 @@
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Settings;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.SignalR;
 using Newtonsoft.Json;

@@ -1,15 +1,10 @@
-using eTerminalServiceModel;
 using Microsoft.Extensions.DependencyInjection;
-using syriRia.eTerminalService.CommonHelper;
 using syriRia.eTerminalService.Configlayer;
-using syriRia.eTerminalService.Core.Interface;
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Settings;
 using syriRia.eTerminalService.Datalayer;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
-using syriRia.eTerminalService.RestAPI.Configlayer.AdminTool.eTStorage;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using syriRia.eTerminalService.RestAPI.Controllers;
-using syriRia.eTerminalService.Storage;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 

@@ -1,8 +1,6 @@
-using eTerminalServiceModel;
 using syriRia.eTerminalService.Core.Model;
-using syriRia.eTerminalService.Core.Model.Enums;
 using syriRia.eTerminalService.Core.Model.Settings;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using syriRia.eTerminalService.RestAPI.Controllers;
 using Newtonsoft.Json;
 

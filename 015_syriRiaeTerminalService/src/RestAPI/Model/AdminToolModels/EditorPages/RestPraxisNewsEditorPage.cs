@@ -1,7 +1,7 @@
 using syriRia.eTerminalService.Configlayer;
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Settings;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ using syriRia.eTerminalService.Configlayer.SQL;
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Settings;
 using syriRia.eTerminalService.Datalayer;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using System.Text.Json.Serialization;

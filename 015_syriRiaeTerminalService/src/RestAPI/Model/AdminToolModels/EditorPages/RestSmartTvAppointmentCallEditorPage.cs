@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Settings;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using Newtonsoft.Json;
 using System.Text.Json.Serialization;
 

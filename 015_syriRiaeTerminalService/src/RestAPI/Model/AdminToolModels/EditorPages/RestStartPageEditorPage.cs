@@ -1,18 +1,14 @@
 #define NOTSUPPORTEDBYREG24
 
 using syriRia.eTerminalService.Configlayer.SQL;
-using syriRia.eTerminalService.Core.Helper;
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Settings;
 using syriRia.eTerminalService.Datalayer;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
-using syriRia.mdDeviceCommon.ControlModelSendingLib;
-using syriRia.mdDeviceCommon.Exceptions;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using Microsoft.AspNetCore.Mvc.RazorPages;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Collections.Generic;
-using static syriRia.eTerminalService.Core.Constants.Enums;
 using SQL = syriRia.eTerminalService.Configlayer.SQL;
 
 namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages

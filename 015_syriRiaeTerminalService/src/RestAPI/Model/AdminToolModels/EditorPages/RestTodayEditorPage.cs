@@ -1,12 +1,10 @@
 #define NOTSUPPORTEDBYREG24
 
-using syriRia.eTerminalService.Core.Helper;
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.Core.Model.Settings;
-using syriRia.eTerminalService.Datalayer.DataLayerManagerService;
+using static syriRia.eTerminalService.Datalayer.DataLayerManagerService;
 using System;
 using System.Collections.Generic;
-using static syriRia.eTerminalService.Core.Constants.Enums;
 
 namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
 {

@@ -13,5 +13,12 @@ namespace syriRia.eTerminalService.Plugin.Stats
         CancelledByUser,
         PatientDataConflict,
         NoPatientDataFound,
+        UserSaidNo,
+        UserSessionTimeout,
+        UserMovedAway,
+        /// <summary>
+        /// Written for a finished session, which has no interruption; -1 is already None.
+        /// </summary>
+        Unknown = -2,
     }
 }

@@ -26,7 +26,14 @@ namespace syriRia.eTerminalService.Plugin.Stats
         /// <summary>
         /// Set when the feedback page was switched off for the session.
         /// </summary>
-        UserFeedbackDisabled
+        UserFeedbackDisabled,
+        Satisfied,
+        Neutral,
+        Dissatisfied,
+        /// <summary>
+        /// Written for an interrupted session, which carries no feedback.
+        /// </summary>
+        Unknown = -1,
 
     }
 }

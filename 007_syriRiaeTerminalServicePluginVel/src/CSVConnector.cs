@@ -6,7 +6,7 @@ using CsvHelper.Configuration;
 using CsvHelper;
 using syriRia.eTerminalService.ExternalAPI;
 
-namespace syriRia.eTerminalService.Plugin.VelteLio
+namespace syriRia.eTerminalService.Plugin.Stats.VelteLio
 {
     /// <summary>
     /// Writes each patient session as one semicolon-separated row, either to a single stats.csv or

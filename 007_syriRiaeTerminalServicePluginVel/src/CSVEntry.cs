@@ -2,7 +2,7 @@ using CsvHelper.Configuration.Attributes;
 using System;
 using syriRia.eTerminalService.ExternalAPI;
 
-namespace syriRia.eTerminalService.Plugin.VelteLio
+namespace syriRia.eTerminalService.Plugin.Stats.VelteLio
 {
     /// <summary>
     /// One CSV row; the Index attributes fix column order and the Name attributes give the header

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 
-namespace syriRia.eTerminalService.Plugin.VelteLio
+namespace syriRia.eTerminalService.Plugin.Stats.VelteLio
 {
     /// <summary>
     /// Creates its settings file when absent and writes statistics into a StatLogs folder next to

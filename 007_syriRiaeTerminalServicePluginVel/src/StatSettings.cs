@@ -1,7 +1,7 @@
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.ExternalAPI;
 
-namespace syriRia.eTerminalService.Plugin.VelteLio
+namespace syriRia.eTerminalService.Plugin.Stats.VelteLio
 {
     /// <summary>
     /// Serialized as the plugin's settings file; only SplitCSV is stored per installation.

@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 using System.IO.Compression;
 using System.Text;
 
-namespace syriRia.eTerminalService.Plugin.ValreRen
+namespace syriRia.eTerminalService.Plugin.Stats.ValreRen
 {
     /// <summary>
     /// Sends session records to the partner portal, authenticating each post with an app-only

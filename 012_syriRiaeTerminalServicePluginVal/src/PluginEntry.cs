@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using System.IO.Compression;
 
-namespace syriRia.eTerminalService.Plugin.ValreRen
+namespace syriRia.eTerminalService.Plugin.Stats.ValreRen
 {
     public class PluginEntry : PluginStatsBaseEntry<StatSettings>
     {

@@ -1,4 +1,4 @@
-namespace syriRia.eTerminalService.Plugin.ValreRen
+namespace syriRia.eTerminalService.Plugin.Stats.ValreRen
 {
     /// <summary>
     /// Settings file contents; null members are filled from plugin defaults when read.

@@ -1,0 +1,81 @@
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using syriRia.eTerminalService.Core.Model;
+using syriRia.eTerminalService.ExternalAPI;
+using syriRia.eTerminalService.ExternalAPI.Services;
+using syriRia.eTerminalService.ExternalAPI.Services.Model;
+using Xunit;
+
+namespace Plugins.Tests
+{
+    /// <summary>019 as the service's PVS layer, and 002 as an internal module.</summary>
+    public class PluginTests : IDisposable
+    {
+        readonly string _Root = Directory.CreateTempSubdirectory("plugins-").FullName;
+
+        public void Dispose() => Directory.Delete(_Root, true);
+
+        /// <summary>The service's push channel to the terminals, which 019 takes from the service provider.</summary>
+        sealed class Terminals : IClientAPINotificationService
+        {
+            public readonly List<(string Client, ClientNotificationData Data)> Fired = new();
+            public IEnumerable<ClientInfo> GetConnectedClientInfos() => new[] { new ClientInfo { eTerminalClientID = "T1" } };
+            public void FireClientAPIState(string clientTerminalID, ClientNotificationData data) { lock (Fired) Fired.Add((clientTerminalID, data)); }
+        }
+
+        /// <summary>Init the way the service's DataLayerExt does it: plugin logger, settings folder named after the plugin, service provider.</summary>
+        DummyPluginTest.PluginEntry LoadDummy(Terminals terminals)
+        {
+            var plugin = new DummyPluginTest.PluginEntry();
+            var provider = new ServiceCollection().AddSingleton<IClientAPINotificationService>(terminals).BuildServiceProvider();
+            plugin.Init(PluginFactory.Create(NullLogger.Instance, null, null, plugin.PluginName), Path.Combine(_Root, plugin.PluginName), provider);
+            return plugin;
+        }
+
+        [Fact]
+        public void Dummy_ReturnsScenarioAppointmentsAndChecksOneIn()
+        {
+            var plugin = LoadDummy(new Terminals());
+            var birth = new DateTime(1980, 5, 17);
+
+            var appointment = Assert.Single(plugin.GetAppointments(DateTime.Today, birth, "SM", null));
+            Assert.Equal("Single", appointment.PatientFirstName);
+            Assert.Empty(plugin.GetCheckinState(DateTime.Today, birth, "SM", null));
+            Assert.Equal(5, plugin.GetAppointments(DateTime.Today, birth, "XY", null).Count());
+            Assert.Empty(plugin.GetAppointments(DateTime.Today, birth, "NX", null));
+
+            appointment = Assert.Single(plugin.GetAppointments(DateTime.Today, birth, "SM", null));
+            Assert.Equal(appointment.AppointmentID, plugin.CheckinToWaitingRoom(appointment.AppointmentID, true, null).AppointmentID);
+            Assert.Equal(5, plugin.GetCheckinState(DateTime.Today, birth, "SM", null).Count());
+        }
+
+        [Fact]
+        public async Task Dummy_CardReaderFolder_NotifiesTheConnectedTerminals()
+        {
+            var terminals = new Terminals();
+            var plugin = LoadDummy(terminals);
+
+            File.WriteAllText(Path.Combine(_Root, plugin.PluginName, "CARD_Reader", "P1.card"), "");
+            for (var i = 0; i < 50 && terminals.Fired.Count == 0; i++) await Task.Delay(100);
+
+            var (client, data) = Assert.Single(terminals.Fired);
+            Assert.Equal("T1", client);
+            Assert.Equal(ClientNotificationStatus.Inserted, data.Status);
+            // The terminal then asks for the appointments by the code it was sent.
+            Assert.Equal("SS", plugin.GetAppointmentsByCode(DateTime.Today, data.CodeLoginData, null).First().PatientID);
+        }
+
+        [Fact]
+        public void Notification_WritesALinePerCheckIn()
+        {
+            var layer = StatsPluginTests.Load(new syriRia.eTerminalService.Plugin.Notification.PluginEntry(), _Root);
+            var session = new eTSessionReference { Ident = "S1", DeviceIdent = "terminal-1", MetaData = new() };
+
+            Assert.True(layer.CheckinToWaitingRoom(session, new eTCheckinMessage { Appointment = new eTAppointment { AppointmentID = "3512" } }, new eTCheckinResult()));
+            // Calls it does not support are skipped by the wrapper, not thrown.
+            Assert.True(layer.GetAppointments(session, DateTime.Today, new eTPatient(), new eTAppointmentResult()));
+
+            Assert.Equal("ID: 3512" + Environment.NewLine, File.ReadAllText(Path.Combine(_Root, "zenroRen", "nofification.txt")));
+        }
+    }
+}

@@ -49,6 +49,7 @@ namespace syriRia.eTerminalService
                 foreach (var service in _ServiceProvider.GetServices<IeTerminalBackgroundService>())
                 {
                     await service.InitAsync();
+                    _Logger.LogInformation($"Background service initialised: {service.GetType().Name}");
                 }
                 _Logger.LogInformation("eTerminalService started");
             }

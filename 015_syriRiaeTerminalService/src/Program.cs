@@ -9,6 +9,7 @@ using syriRia.eTerminalService.Services.PatientNotificationService;
 using syriRia.eTerminalService.Services.SignalR.ClientAPI;
 using syriRia.eTerminalService.Services.SignalR.LiveMonitor;
 using syriRia.eTerminalService.Services.SignalR.SmartTV;
+using syriRia.eTerminalService.Services.UpdateSrv;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -41,6 +42,7 @@ namespace syriRia.eTerminalService
                         services.AddLiveMonitorModule();
                         services.AddPublicAPI_PatientNotificationModule();
                         services.AddWebPushModule();
+                        services.AddSelfUpdateModule();
                         services.AddSingleton<AppContextService>();
                     });
                     web.UseStartup<Startup>();

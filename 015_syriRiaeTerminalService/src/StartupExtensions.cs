@@ -207,6 +207,18 @@ namespace syriRia.eTerminalService
 			// service provider.
 			IConfiguration config = options.ApplicationServices.GetService<IConfiguration>();
 			AppOptions appOptions = config.GetAppOptions();
+			// "localhost" keeps the service on the loopback interface; any other name listens on every IP.
+			void Listen(Action<ListenOptions> configure)
+			{
+				if (string.Equals(appOptions.ListenDNS, "localhost", StringComparison.OrdinalIgnoreCase))
+				{
+					options.Listen(System.Net.IPAddress.Loopback, appOptions.ListenPort, configure);
+				}
+				else
+				{
+					options.ListenAnyIP(appOptions.ListenPort, configure);
+				}
+			}
 
 			if (appOptions.UseHttps)
 			{
@@ -214,7 +226,7 @@ namespace syriRia.eTerminalService
 				// development certificate.
 				if (appOptions.LoadCertFromStore)
 				{
-					options.ListenAnyIP(appOptions.ListenPort, lOptions =>
+					Listen(lOptions =>
 					{
 						lOptions.UseHttps(appOptions.Store_StoreName, appOptions.Store_CertSubjectName, appOptions.Store_AllowSelfSignedCerts, appOptions.Store_StoreLocation);
 					});
@@ -225,14 +237,14 @@ namespace syriRia.eTerminalService
 					// password protected.
 					if (!string.IsNullOrEmpty(appOptions.SSLCertPassword))
 					{
-						options.ListenAnyIP(appOptions.ListenPort, lOptions =>
+						Listen(lOptions =>
 						{
 							lOptions.UseHttps(appOptions.SSLCertPath, appOptions.SSLCertPassword);
 						});
 					}
 					else
 					{
-						options.ListenAnyIP(appOptions.ListenPort, lOptions =>
+						Listen(lOptions =>
 						{
 							lOptions.UseHttps(appOptions.SSLCertPath);
 						});
@@ -240,7 +252,7 @@ namespace syriRia.eTerminalService
 				}
 				else
 				{
-					options.ListenAnyIP(appOptions.ListenPort, lOptions =>
+					Listen(lOptions =>
 					{
 						lOptions.UseHttps();
 					});
@@ -248,7 +260,7 @@ namespace syriRia.eTerminalService
 			}
 			else
 			{
-				options.ListenAnyIP(appOptions.ListenPort);
+				Listen(lOptions => { });
 			}
 			return options;
 		}

@@ -474,7 +474,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             var bgColor = SixLabors.ImageSharp.Color.ParseHex("#339966");
             var avatarString = string.Format("{0}{1}", firstName?.ElementAtOrDefault(0), lastName?.ElementAtOrDefault(0)).ToUpper();
 
-            var font = SystemFonts.CreateFont("Arial", 72, FontStyle.Bold);
+            var font = (SystemFonts.TryGet("Arial", out var arial) ? arial : SystemFonts.Get(SkiaSharp.SKTypeface.FromFamilyName("Arial").FamilyName)).CreateFont(72, FontStyle.Bold);
 
             var textOptions = new RichTextOptions(font)
             {

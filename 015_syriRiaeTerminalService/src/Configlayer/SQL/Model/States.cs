@@ -1,3 +1,5 @@
+#nullable disable
+
 using syriRia.eTerminalService.Core.Model.LiveMonitor;
 
 namespace syriRia.eTerminalService.Configlayer.SQL.Model

@@ -23,7 +23,7 @@ namespace syriRia.eTerminalService.Services.SignalR.ClientAPI
         {
             builder.AddSingleton<IClientAPIService, ClientAPIServiceImp>();
             builder.AddSingleton<IClientAPIServiceInternalUseOnly, ClientAPIServiceImp>(x =>
-                x.GetRequiredService<ClientAPIServiceImp>());
+                (ClientAPIServiceImp)x.GetRequiredService<IClientAPIService>());
             builder.AddSingleton<IClientAPINotificationService>(x =>
                 (IClientAPINotificationService)x.GetRequiredService<IClientAPIService>());
 

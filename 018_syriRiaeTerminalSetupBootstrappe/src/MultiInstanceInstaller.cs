@@ -8,6 +8,7 @@ using System.IO;
 using Microsoft.Win32;
 using syriRia.eTerminal.Setup.Common;
 using System.Windows.Threading;
+using LogHandler = syriRia.eTerminal.SetupBootstrapperApplication.MultiInstance.LogHandler;
 
 namespace syriRia.eTerminal.SetupBootstrapperApplication
 {

@@ -19,6 +19,7 @@ namespace syriRia.eTerminalService.Core.Model
         Success = Created,
         Failed_ListFull = NotCreatedByListFull,
         Failed_Error = NotCreatedByError,
-        Failed = NotCreatedByError
+        // The service's refusal when today's ad-hoc list is full (MaxAdhocAppointmentsPerDay reached).
+        Failed = NotCreatedByListFull
     }
 }

@@ -442,7 +442,7 @@ namespace syriRia.eTerminalService.Configlayer
                 {
                     TemplateDocumentId = config.Templates.IndexOf(x) + 1,
                     Description = x.Description,
-                    FileName = System.IO.Path.GetFileNameWithoutExtension(x.TemplateFilePath),
+                    FileName = System.IO.Path.GetFileNameWithoutExtension(Utility.ConvertToAbsolutePathIf(x.TemplateFilePath)),
                     TemplateFilePath = Utility.ConvertToAbsolutePathIf(x.TemplateFilePath),
                     FormTemplateType = getTemplateType(x.TemplateFilePath)
                 }).ToList(),

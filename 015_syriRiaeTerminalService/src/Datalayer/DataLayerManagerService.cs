@@ -195,13 +195,15 @@ namespace syriRia.eTerminalService.Datalayer
         /// <summary>
         /// Tears down the current external layer before building the new one. If anything fails
         /// part-way, the service is left not ready, with null datalayers on config and
-        /// translations, rather than keeping the old layer.
+        /// translations, rather than keeping the old layer. A reload that selects the same plugin
+        /// types again keeps their layer, which is initialised again.
         /// </summary>
         private void TryApplyModule(Core.Model.eTExtModule module)
         {
             try
             {
                 this.IsReady = false;
+                var lastDataLayerExternal = _DataLayerExternal;
                 _DataLayerExternal = null;
                 _StateDBTranslations.SetDatalayer(null);
                 _Config.SetDatalayer(null);
@@ -235,7 +237,12 @@ namespace syriRia.eTerminalService.Datalayer
                         }
                             
                         string globLoggerPath = Utility.GetSettingsRootDir();
-                        var datalayerExternal = External.DataLayerExt.Create(_Logger, _telemetryClient, globLoggerPath, _telemetryExtender.RegisterStaticTelemetryValue, pvsLayer, termLayer);
+                        // The same plugins again (a settings reload, e.g. when a plugin writes its settings file) keep
+                        // their instances: a second Init of a ready plugin does nothing, and a new instance would start
+                        // beside the old one (its listener port still taken).
+                        var datalayerExternal = lastDataLayerExternal != null && lastDataLayerExternal.PVSPluginImpType == tPVSLayer && lastDataLayerExternal.TermPluginImpType == tTermLayer
+                            ? lastDataLayerExternal
+                            : External.DataLayerExt.Create(_Logger, _telemetryClient, globLoggerPath, _telemetryExtender.RegisterStaticTelemetryValue, pvsLayer, termLayer);
                         // Even when TryInit leaves the layer not ready, it is dropped, IsReady
                         // stays false, and no error is logged here.
                         datalayerExternal.TryInit(_SettingsRootDir);

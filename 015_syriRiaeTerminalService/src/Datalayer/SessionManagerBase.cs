@@ -191,7 +191,7 @@ namespace syriRia.eTerminalService.Datalayer
 
             if (session == null)
             {
-                var isUnEvmironmentRestClient = !string.IsNullOrEmpty(token?.AuthToken) ? AllowedRestClients.GetORCreateDevices().ContainsKey(token.AuthToken) : false;
+                var isUnEvmironmentRestClient = !string.IsNullOrEmpty(token?.AuthToken) ? AllowedRestClients.GetORCreateDevices().ContainsKey(token.AuthToken) : token?.Scope == eTAPIScope.System;
                 var currentSessionKind = !string.IsNullOrEmpty(token?.AuthToken) ? AllowedRestClients.GetORCreateDevices().Where(x => x.Key == token.AuthToken).Select(x => x.Value).FirstOrDefault() : token.Type;
                 if (isUnEvmironmentRestClient && (currentSessionKind == expected || currentSessionKind == eTSessionType.System))
                 {                  

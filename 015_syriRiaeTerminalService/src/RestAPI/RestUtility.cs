@@ -39,6 +39,15 @@ namespace syriRia.eTerminalService.RestAPI
         public static string GetDefaultExtension(string mimeType)
         {
             string result;
+            if (syriRia.eTerminalService.Utility.IsLinux)
+            {
+                // Linux has no registry; its MIME database is /etc/mime.types ("type ext1 ext2 ..."), the first
+                // extension is the default one.
+                var entry = System.IO.File.Exists("/etc/mime.types") ? System.IO.File.ReadLines("/etc/mime.types")
+                    .Select(x => x.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))
+                    .FirstOrDefault(x => x.Length > 1 && string.Equals(x[0], mimeType, StringComparison.OrdinalIgnoreCase)) : null;
+                return entry != null ? "." + entry[1] : string.Empty;
+            }
             RegistryKey key = Registry.ClassesRoot.OpenSubKey(@"MIME\Database\Content Type\" + mimeType, false);
             object value = key?.GetValue("Extension", null);
             result = (value != null) ? value.ToString() : string.Empty;

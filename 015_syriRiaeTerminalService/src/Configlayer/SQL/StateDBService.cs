@@ -768,7 +768,7 @@ namespace syriRia.eTerminalService.Configlayer.SQL
 
         private void Process(StateDBContext dbContext, string environmentID, string defaultLangCode, string keyTypePrefix, IEnumerable<IRoom> rooms)
         {
-            foreach (var room in rooms)
+            foreach (var room in rooms ?? Enumerable.Empty<IRoom>())
             {
                 string keyName = BuildRoomNameKey(keyTypePrefix, room.RoomID);
                 string keyWalk = BuildRoomWalkKey(keyTypePrefix, room.RoomID);

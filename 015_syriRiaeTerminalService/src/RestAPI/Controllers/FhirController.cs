@@ -61,7 +61,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             if (fileContent.DocumentType == RestFormTemplateTypeEnum.Pdf && !String.IsNullOrEmpty(fileContent.DocumentData))
             {
                 //store ocr file next to pdf to same folder
-                var fpOCR = await RestUtility.StoreFileToDiskWithBackupAsync(fpDocument, fileContent.DocumentData);
+                var fpOCR = await RestUtility.StoreFileToDiskWithBackupAsync(Path.ChangeExtension(newFp, ".txt"), fileContent.DocumentData);
             }
 
             if (System.IO.File.Exists(newFp))

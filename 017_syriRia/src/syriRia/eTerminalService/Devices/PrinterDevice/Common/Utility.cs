@@ -37,14 +37,18 @@ static class Utility
     #region [HELPER]
 
     /// <summary>
-    /// Every lp* file under /dev/usb becomes a printer sharing one TG2460HIII emitter. If the
-    /// directory is missing, GetFiles throws.
+    /// Every lp* file under /dev/usb becomes a printer sharing one TG2460HIII emitter. Without
+    /// /dev/usb there are no USB printers, and the list is empty.
     /// </summary>
     static IEnumerable<IDevice> GetDevices_Linux(ILogger logger)
     {
         var printCMD = new TG2460HIIICommandEmitter();
 
         var header = "/dev/usb";
+        if (!Directory.Exists(header))
+        {
+            return new List<IDevice>();
+        }
 
         return Directory.GetFiles(header, "lp*")
            .Select(x=> new LinuxFilePrinter(logger, x, printCMD)).ToList();

@@ -81,7 +81,7 @@ namespace syriRia.eTerminalService.extPlugin.dalraVel.HL7
             {
                 pid.DateTimeOfBirth.Time.SetLongDate(dbPatient.Birth.Value);
             }
-            pid.AdministrativeSex.Value = dbPatient.Sex.ToString();
+            pid.AdministrativeSex.Value = Utility.Convert(dbPatient.Sex).ToString();
 
             return client.Send(s12MSG);
         }

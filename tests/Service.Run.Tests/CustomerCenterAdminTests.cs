@@ -5,6 +5,7 @@ using System.Text.Json.Nodes;
 using System.Threading.Channels;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
+using static Service.Run.Tests.ServiceHost;
 
 namespace Service.Run.Tests
 {
@@ -16,7 +17,6 @@ namespace Service.Run.Tests
     [Collection("Service")]
     public class CustomerCenterAdminTests : IClassFixture<CustomerCenterAdminTests.AdminHost>
     {
-        private const string DefaultEnv = "6f1aaaa9-6b0e-4d6d-89a9-e926a18f2b06_DEFAULT";
         private readonly ServiceFixture mService;
         private readonly AdminHost mAdmin;
 

@@ -4,6 +4,7 @@ using System.Text.Json.Nodes;
 using System.Threading.Channels;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
+using static Service.Run.Tests.ServiceHost;
 
 namespace Service.Run.Tests
 {
@@ -11,8 +12,6 @@ namespace Service.Run.Tests
     [Collection("Service")]
     public class HubsBackgroundTests
     {
-        private const string PublicApiKey = "C27A3741-756A-45B1-B30E-8ABB35AD9646";
-        private const string DefaultEnv = "6f1aaaa9-6b0e-4d6d-89a9-e926a18f2b06_DEFAULT";
         private readonly ServiceFixture mService;
 
         public HubsBackgroundTests(ServiceFixture service)

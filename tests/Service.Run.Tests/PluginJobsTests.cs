@@ -3,6 +3,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
+using static Service.Run.Tests.ServiceHost;
 
 namespace Service.Run.Tests
 {
@@ -10,7 +11,6 @@ namespace Service.Run.Tests
     [Collection("Service")]
     public class PluginJobsTests
     {
-        private const string DefaultEnv = "6f1aaaa9-6b0e-4d6d-89a9-e926a18f2b06_DEFAULT";
         private const string Notification = "515f0b63-deb0-4e31-80fb-dc0e06be12b2";   // 002
         private const string CsvStats = "8c320007-7fe1-4d32-8e10-7016c1fc0c54";       // 007
         private const string PortalStats = "af8dab24-7ecc-401d-94ca-7302cd77dea1";    // 012

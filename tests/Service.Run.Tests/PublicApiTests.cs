@@ -9,6 +9,7 @@ using mdWaitingRoomHelper.Modes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
+using static Service.Run.Tests.ServiceHost;
 
 namespace Service.Run.Tests
 {
@@ -19,8 +20,6 @@ namespace Service.Run.Tests
     [Collection("Service")]
     public class PublicApiTests : IClassFixture<PublicApiTests.OutsideServersHost>
     {
-        // AllowedRestClients.mdWaitingRoomHelper
-        private const string PublicApiKey = "C27A3741-756A-45B1-B30E-8ABB35AD9646";
         private readonly ServiceFixture mService;
         private readonly OutsideServersHost mOutside;
 

@@ -18,6 +18,10 @@ namespace Service.Run.Tests
     public class ServiceHost : IDisposable
     {
         public const string StartedLogLine = "eTerminalService started";
+        /// <summary>The default environment of a fresh start.</summary>
+        public const string DefaultEnv = "6f1aaaa9-6b0e-4d6d-89a9-e926a18f2b06_DEFAULT";
+        /// <summary>The public-API key of AllowedRestClients.mdWaitingRoomHelper.</summary>
+        public const string PublicApiKey = "C27A3741-756A-45B1-B30E-8ABB35AD9646";
 
         private readonly Process mProcess;
         private readonly StringBuilder mLog = new StringBuilder();

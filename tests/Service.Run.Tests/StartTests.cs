@@ -47,5 +47,16 @@ namespace Service.Run.Tests
             Assert.Equal("eTAuthFailedException", (string)error["type"]);
             Assert.Contains("unknown-token", (string)error["message"]);
         }
+
+        [Fact]
+        public async Task SwaggerFlagServesSwaggerJson()
+        {
+            using var host = new ServiceHost(root => File.WriteAllText(Path.Combine(root, "swagger.yes"), ""));
+
+            var response = await host.Client.GetAsync("swagger/v1/swagger.json");
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Contains("\"/api/AdminToolConfig\"", await response.Content.ReadAsStringAsync());
+        }
     }
 }

@@ -1,8 +1,6 @@
 using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.ExternalAPI;
 using syriRia.eTerminalService.InternalAPI;
-using NotificationsExtensions;
-using NotificationsExtensions.Toasts;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -207,18 +207,6 @@ namespace syriRia.eTerminalService
 			// service provider.
 			IConfiguration config = options.ApplicationServices.GetService<IConfiguration>();
 			AppOptions appOptions = config.GetAppOptions();
-			// "localhost" keeps the service on the loopback interface; any other name listens on every IP.
-			void Listen(Action<ListenOptions> configure)
-			{
-				if (string.Equals(appOptions.ListenDNS, "localhost", StringComparison.OrdinalIgnoreCase))
-				{
-					options.Listen(System.Net.IPAddress.Loopback, appOptions.ListenPort, configure);
-				}
-				else
-				{
-					options.ListenAnyIP(appOptions.ListenPort, configure);
-				}
-			}
 
 			if (appOptions.UseHttps)
 			{
@@ -226,7 +214,7 @@ namespace syriRia.eTerminalService
 				// development certificate.
 				if (appOptions.LoadCertFromStore)
 				{
-					Listen(lOptions =>
+					options.ListenAnyIP(appOptions.ListenPort, lOptions =>
 					{
 						lOptions.UseHttps(appOptions.Store_StoreName, appOptions.Store_CertSubjectName, appOptions.Store_AllowSelfSignedCerts, appOptions.Store_StoreLocation);
 					});
@@ -237,14 +225,14 @@ namespace syriRia.eTerminalService
 					// password protected.
 					if (!string.IsNullOrEmpty(appOptions.SSLCertPassword))
 					{
-						Listen(lOptions =>
+						options.ListenAnyIP(appOptions.ListenPort, lOptions =>
 						{
 							lOptions.UseHttps(appOptions.SSLCertPath, appOptions.SSLCertPassword);
 						});
 					}
 					else
 					{
-						Listen(lOptions =>
+						options.ListenAnyIP(appOptions.ListenPort, lOptions =>
 						{
 							lOptions.UseHttps(appOptions.SSLCertPath);
 						});
@@ -252,7 +240,7 @@ namespace syriRia.eTerminalService
 				}
 				else
 				{
-					Listen(lOptions =>
+					options.ListenAnyIP(appOptions.ListenPort, lOptions =>
 					{
 						lOptions.UseHttps();
 					});
@@ -260,7 +248,7 @@ namespace syriRia.eTerminalService
 			}
 			else
 			{
-				Listen(lOptions => { });
+				options.ListenAnyIP(appOptions.ListenPort);
 			}
 			return options;
 		}

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Principal;
-using Tools;
 
 namespace syriRia.eTerminal.SetupBootstrapperApplication
 {

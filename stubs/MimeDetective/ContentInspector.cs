@@ -80,11 +80,6 @@ namespace MimeDetective.Definitions.Licensing
 {
     public enum UsageType
     {
-        PersonalNonCommercial,
-        CommercialPaid
+        PersonalNonCommercial
     }
-}
-
-namespace MimeDetective.Storage
-{
 }

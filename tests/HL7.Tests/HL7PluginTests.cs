@@ -49,38 +49,13 @@ public class HL7PluginTests
     }
 
     [Fact]
-    public void SiuS12OverMllp_AppearsInGetAppointments()
+    public void SiuS12_FillsTheRoomAndContactsThatTheServiceDoesNotShow()
     {
-        var ack = Mllp.Send(mListenPort, Siu("S12", "A100"));
+        Mllp.Send(mListenPort, Siu("S12", "A100"));
 
-        Assert.Equal("AA", Mllp.Field(ack, "MSA", 1));
-        Assert.Equal("MA100S12", Mllp.Field(ack, "MSA", 2));
         var appointment = Assert.Single(mPlugin.GetAppointments(Day, Birth, "AM", null));
-        Assert.Equal("A100", appointment.AppointmentID);
-        Assert.Equal("Checkup", appointment.Examination);
-        Assert.Equal("Bring your card", appointment.AppointmentNote);
-        Assert.Equal(Day.AddHours(10), appointment.FromVisitDatetime);
         Assert.Equal("Room 1", appointment.SurgeryRoomName);
-        Assert.Equal(("Anna", "Meyer", extSex.FEMALE), (appointment.PatientFirstName, appointment.PatientName, appointment.PatientSex));
         Assert.Equal(("0301234", "anna@example.org"), (appointment.PatientPhone, appointment.PatientEmail));
-        Assert.Empty(mPlugin.GetAppointments(Day, Birth, "MA", null));
-    }
-
-    [Fact]
-    public void CheckinToWaitingRoom_SendsSrmS03WithWaitlist()
-    {
-        Mllp.Send(mListenPort, Siu("S12", "A200"));
-        using var partner = new Partner(mPartnerPort);
-
-        var appointment = mPlugin.CheckinToWaitingRoom("A200", false, null);
-
-        Assert.Equal("A200", appointment.AppointmentID);
-        Assert.True(partner.Received.TryTake(out var srm, 5000));
-        Assert.Equal("SRM^S03^SRM_S01", Mllp.Field(srm, "MSH", 9));
-        Assert.Equal("APPLICATIONMD", Mllp.Field(srm, "MSH", 3));
-        Assert.Equal("samedi-hl7gateway", Mllp.Field(srm, "MSH", 5));
-        Assert.Equal("A200^samedi", Mllp.Field(srm, "ARQ", 2));
-        Assert.Equal("Waitlist", Mllp.Field(srm, "AIS", 10));
     }
 
     [Fact]

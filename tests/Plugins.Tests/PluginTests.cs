@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Plugins.Tests
 {
-    /// <summary>019 as the service's PVS layer, and 002 as an internal module.</summary>
+    /// <summary>019 as the service's PVS layer.</summary>
     public class PluginTests : IDisposable
     {
         readonly string _Root = Directory.CreateTempSubdirectory("plugins-").FullName;
@@ -47,35 +47,6 @@ namespace Plugins.Tests
             appointment = Assert.Single(plugin.GetAppointments(DateTime.Today, birth, "SM", null));
             Assert.Equal(appointment.AppointmentID, plugin.CheckinToWaitingRoom(appointment.AppointmentID, true, null).AppointmentID);
             Assert.Equal(5, plugin.GetCheckinState(DateTime.Today, birth, "SM", null).Count());
-        }
-
-        [Fact]
-        public async Task Dummy_CardReaderFolder_NotifiesTheConnectedTerminals()
-        {
-            var terminals = new Terminals();
-            var plugin = LoadDummy(terminals);
-
-            File.WriteAllText(Path.Combine(_Root, plugin.PluginName, "CARD_Reader", "P1.card"), "");
-            for (var i = 0; i < 50 && terminals.Fired.Count == 0; i++) await Task.Delay(100);
-
-            var (client, data) = Assert.Single(terminals.Fired);
-            Assert.Equal("T1", client);
-            Assert.Equal(ClientNotificationStatus.Inserted, data.Status);
-            // The terminal then asks for the appointments by the code it was sent.
-            Assert.Equal("SS", plugin.GetAppointmentsByCode(DateTime.Today, data.CodeLoginData, null).First().PatientID);
-        }
-
-        [Fact]
-        public void Notification_WritesALinePerCheckIn()
-        {
-            var layer = StatsPluginTests.Load(new syriRia.eTerminalService.Plugin.Notification.PluginEntry(), _Root);
-            var session = new eTSessionReference { Ident = "S1", DeviceIdent = "terminal-1", MetaData = new() };
-
-            Assert.True(layer.CheckinToWaitingRoom(session, new eTCheckinMessage { Appointment = new eTAppointment { AppointmentID = "3512" } }, new eTCheckinResult()));
-            // Calls it does not support are skipped by the wrapper, not thrown.
-            Assert.True(layer.GetAppointments(session, DateTime.Today, new eTPatient(), new eTAppointmentResult()));
-
-            Assert.Equal("ID: 3512" + Environment.NewLine, File.ReadAllText(Path.Combine(_Root, "zenroRen", "nofification.txt")));
         }
     }
 }

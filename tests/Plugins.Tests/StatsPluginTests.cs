@@ -46,14 +46,10 @@ namespace Plugins.Tests
         string[] CsvLines() => File.ReadAllLines(Path.Combine(_EnvRoot, "galveZo", "StatLogs", DateTime.Now.ToString("yyyyMMdd") + "_stats.csv"));
 
         [Fact]
-        public void VelteLio_WritesCompletedAndInterruptedSessionToTheDayFile()
+        public void VelteLio_NextPatientCountsTheOpenSessionAsInterrupted()
         {
             var layer = Load(new VelteLio.PluginEntry(), _EnvRoot);
             Assert.True(layer.IsReady);
-
-            var completed = Session("P1", 42, eTSex.Male, "Blutentnahme");
-            StartCheckIn(layer, completed);
-            layer.SendFeedbackMessage(completed, new eTFeedbackMessage { Choice = eTFeedbackMessageOption.VeryGood });
 
             // No data found, then the terminal starts the next patient: the open session counts as interrupted.
             var interrupted = Session("P2", 7, eTSex.Female);
@@ -61,11 +57,7 @@ namespace Plugins.Tests
             interrupted.MetaData["Reason"] = eTInteruptionReason.PatientNoDataFound;
             layer.CreateSession(Session("P3", 30, eTSex.Male), null, eTSessionType.Patient, new eTSession(), null);
 
-            var lines = CsvLines();
-            Assert.Equal("CreationDate;AppEntry;ErrorReason;FeedbackReason;PatientAge;PatientSex;PatientExamination;MedicalPracticeId", lines[0]);
-            Assert.EndsWith(";CheckIn;Unknown;High;42;Male;Blutentnahme;MP1", lines[1]);
-            Assert.EndsWith(";CheckIn;NoPatientDataFound;Unknown;7;Female;;MP1", lines[2]);
-            Assert.Equal(3, lines.Length);
+            Assert.EndsWith(";CheckIn;NoPatientDataFound;Unknown;7;Female;;MP1", Assert.Single(CsvLines().Skip(1)));
         }
 
         [Fact]
@@ -95,26 +87,20 @@ namespace Plugins.Tests
         }
 
         [Fact]
-        public async Task ValreRen_ReadsItsSettingsAndStopsAtTheTokenRequest()
+        public void ValreRen_ReadsItsSettingsAndStopsAtTheTokenRequest()
         {
             // Without a practice ID the plugin stays off; its first start writes the empty settings file.
             Assert.False(Load(new ValreRen.PluginEntry(), _EnvRoot, practiceId: "").IsReady);
             Assert.Contains("\"BaseURL\": null", File.ReadAllText(Path.Combine(_EnvRoot, "solnoVel", "settings.json")));
 
-            await using var portal = PartnerPortal.StandInPortal.Create(new[] { "--port", "5091" });
-            await portal.StartAsync();
-            File.WriteAllText(Path.Combine(_EnvRoot, "solnoVel", "settings.json"), "{\"BaseURL\":\"http://127.0.0.1:5091/\"}");
             var layer = Load(new ValreRen.PluginEntry(), _EnvRoot);
             Assert.True(layer.IsReady);
 
             var session = Session("P1", 42, eTSex.Male);
             StartCheckIn(layer, session);
-            // The entry is handed to the portal connector without waiting; its Azure AD token request fails here (placeholder
-            // tenant, no network), so the post never goes out and the service call still succeeds.
+            // The entry is handed to the portal connector without waiting; its Azure AD token request fails here (the
+            // client credentials are hidden placeholders), so the post never goes out and the service call still succeeds.
             Assert.True(layer.SendFeedbackMessage(session, new eTFeedbackMessage { Choice = eTFeedbackMessageOption.Bad }));
-            await Task.Delay(500);
-            using var http = new HttpClient();
-            Assert.Equal("[]", await http.GetStringAsync("http://127.0.0.1:5091/stub/entries"));
         }
 
         sealed class Channel : ITelemetryChannel

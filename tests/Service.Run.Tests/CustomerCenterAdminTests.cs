@@ -10,8 +10,8 @@ using static Service.Run.Tests.ServiceHost;
 namespace Service.Run.Tests
 {
     /// <summary>
-    /// Customer center, info message and feedback, the admin tool and the environments for setup (issue 13, PLAN jobs
-    /// 5, 6 and 10), run against the started service with 019. What writes settings or previews news on the TV runs on
+    /// Customer center, info message and feedback, the admin tool and the environments for setup, run against the
+    /// started service with 019. What writes settings or previews news on the TV runs on
     /// a host of its own (<see cref="AdminHost"/>), so the shared service keeps its defaults.
     /// </summary>
     [Collection("Service")]

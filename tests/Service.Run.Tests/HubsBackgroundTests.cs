@@ -8,7 +8,7 @@ using static Service.Run.Tests.ServiceHost;
 
 namespace Service.Run.Tests
 {
-    /// <summary>The SignalR hubs and the background services of the started service (issue 13, jobs 12 and 13).</summary>
+    /// <summary>The SignalR hubs and the background services of the started service.</summary>
     [Collection("Service")]
     public class HubsBackgroundTests
     {

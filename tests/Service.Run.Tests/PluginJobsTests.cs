@@ -39,7 +39,7 @@ namespace Service.Run.Tests
         }
 
         [Fact]
-        public async Task CheckinWithSelectedModulesReachesNotificationAndCsvStats()
+        public async Task CheckinWithSelectedModulesWritesTheCsvStats()
         {
             using var host = new ServiceHost(root => SelectInternalModules(root, mService.Root, "MP-7"));
             foreach (var id in new[] { Notification, CsvStats, PortalStats, AppInsights })
@@ -49,15 +49,12 @@ namespace Service.Run.Tests
 
             // Completed: appointments, check-in, feedback, close. Interrupted: appointments, then cancelled.
             var (patient, appointment) = await FindAppointmentAsync(host, "jobs-terminal-1", 1980);
-            var appointmentID = (string)appointment["appointmentID"];
-            await SendOkAsync(host, HttpMethod.Put, "api/Checkin/" + appointmentID, patient, new JsonObject { ["appointment"] = appointment.DeepClone() });
+            await SendOkAsync(host, HttpMethod.Put, "api/Checkin/" + (string)appointment["appointmentID"], patient, new JsonObject { ["appointment"] = appointment.DeepClone() });
             await SendOkAsync(host, HttpMethod.Put, "api/Feedback", patient, new JsonObject { ["choice"] = "VeryGood" });
             await SendOkAsync(host, HttpMethod.Put, "api/System/session/patient/close?reason=Default", patient);
             var (cancelled, _) = await FindAppointmentAsync(host, "jobs-terminal-2", 1990);
             await SendOkAsync(host, HttpMethod.Put, "api/System/session/patient/close?reason=CancelledByUser", cancelled);
 
-            var notifications = File.ReadAllText(Path.Combine(host.Root, "Settings", "zenroRen", "nofification.txt"));
-            Assert.Contains("ID: " + appointmentID, notifications);
             var csv = Assert.Single(Directory.GetFiles(Path.Combine(host.Root, "Settings", "galveZo", "StatLogs")));
             Assert.Matches(@"^\d{8}_stats\.csv$", Path.GetFileName(csv));
             var rows = File.ReadAllLines(csv);

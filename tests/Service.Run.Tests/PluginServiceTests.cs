@@ -246,6 +246,7 @@ namespace Service.Run.Tests
                     $"MSH|^~\\&|samedi-hl7gateway|samedi|APPLICATIONMD|CLINICMD|20250101120000||SIU^S12^SIU_S12|M{id}|P|2.5",
                     $"SCH||{id}^samedi||||ROUTINE||^Checkup^^EX1|900|s",
                     $"TQ1|1||||||{Visit:yyyyMMddHHmmss}|{Visit.AddMinutes(15):yyyyMMddHHmmss}",
+                    "NTE|||Bring your card",
                     $"PID|1|EXT{id}|SYS{id}||{patientName}||{birth}|F",
                     "RGS|1|A",
                     "AIS|1|A|EX1|||||||Booked",
@@ -256,13 +257,15 @@ namespace Service.Run.Tests
             public async Task SiuS12OverMllp_AppearsThroughApiAppointment()
             {
                 var ack = SendSiu("A100", "Meyer^Anna", "19800102");
-                Assert.Equal("AA", Mllp.Field(ack, "MSA", 1));
+                Assert.Equal(("AA", "MA100"), (Mllp.Field(ack, "MSA", 1), Mllp.Field(ack, "MSA", 2)));
                 var patient = await mHost.PatientAsync("AM");
 
                 var appointment = await mHost.FindAppointmentAsync(patient, Visit, new DateTime(1980, 1, 2), "AM");
 
                 Assert.Equal("A100", (string)appointment["appointmentID"]);
                 Assert.Equal("Checkup", (string)appointment["examination"]);
+                Assert.Equal("Bring your card", (string)appointment["appointmentNote"]);
+                Assert.Equal(("Anna", "Meyer", "Female"), ((string)appointment["patientFirstName"], (string)appointment["patientName"], (string)appointment["patientSex"]));
             }
 
             [Fact]
@@ -278,6 +281,7 @@ namespace Service.Run.Tests
                 Assert.True((bool)result["wasSuccessfull"], result.ToJsonString());
                 Assert.True(partner.Received.TryTake(out var srm, 5000));
                 Assert.Equal("SRM^S03^SRM_S01", Mllp.Field(srm, "MSH", 9));
+                Assert.Equal(("APPLICATIONMD", "samedi-hl7gateway"), (Mllp.Field(srm, "MSH", 3), Mllp.Field(srm, "MSH", 5)));
                 Assert.Equal("A200^samedi", Mllp.Field(srm, "ARQ", 2));
                 Assert.Equal("Waitlist", Mllp.Field(srm, "AIS", 10));
             }

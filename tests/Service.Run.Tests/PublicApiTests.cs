@@ -4,9 +4,9 @@ using System.Net.Http.Json;
 using System.Net.Sockets;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using HL7.Tests;
 using mdWaitingRoomHelper;
 using mdWaitingRoomHelper.Modes;
-using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 using static Service.Run.Tests.ServiceHost;
@@ -52,14 +52,13 @@ namespace Service.Run.Tests
         }
 
         [Fact]
-        public async Task WebPushConnectsToPortalAndStopsAtSignIn()
+        public async Task WebPushTriesThePortalAndSendsNothing()
         {
-            // The practice is registered over REST once the SignalR connection to the portal is up; that call needs an
-            // Azure AD token first, a sign-in service that can't be had here.
+            // The practice's push service connects to the code's portal, which can't be reached from here.
             var watch = Stopwatch.StartNew();
-            while (!mOutside.Service.Log.Contains("[AzureWebPushService] - ExecutePostRequestAsync - RegisterPractice"))
+            while (!mOutside.Service.Log.Contains("[AzureWebPushService] - StartAsync"))
             {
-                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "no practice registration:" + Environment.NewLine + mOutside.Service.Log);
+                Assert.True(watch.Elapsed < TimeSpan.FromSeconds(30), "no portal connection tried:" + Environment.NewLine + mOutside.Service.Log);
                 await Task.Delay(200);
             }
 
@@ -124,23 +123,18 @@ namespace Service.Run.Tests
 
         /// <summary>
         /// A service whose login-notification mail goes to an SMTP server on this machine (Debian's aiosmtpd, keeping
-        /// each mail in a Maildir) and whose web push goes to the portal stand-in, for a practice with a medical
-        /// practice ID.
+        /// each mail in a Maildir), for a practice with a medical practice ID (which web push needs).
         /// </summary>
         public sealed class OutsideServersHost : IDisposable
         {
             private readonly Process mSmtp;
-            private readonly WebApplication mPortal;
 
             public ServiceHost Service { get; }
             public string MailDir { get; } = Path.Combine(Path.GetTempPath(), "eTerminalMail-" + Guid.NewGuid().ToString("N"));
 
             public OutsideServersHost(ServiceFixture defaults)
             {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                int smtpPort = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
+                int smtpPort = Mllp.FreePort();
                 // The Mailbox handler creates the Maildir itself (one that exists already must have its subfolders).
                 mSmtp = Process.Start(new ProcessStartInfo("/usr/bin/python3")
                 {
@@ -149,8 +143,6 @@ namespace Service.Run.Tests
                 });
                 try
                 {
-                    mPortal = WebPushPortal.StandInPortal.Create(new[] { "--port", "0" });
-                    mPortal.StartAsync().GetAwaiter().GetResult();
                     WaitForPort(smtpPort);
                     Service = new ServiceHost(Prepare);
                 }
@@ -164,7 +156,6 @@ namespace Service.Run.Tests
                 {
                     var appSettings = JsonNode.Parse(File.ReadAllText(Path.Combine(root, "appsettings.json")));
                     appSettings["MailKit"]["Port"] = smtpPort;
-                    appSettings["WebPushOptions"]["ServerApiUrl"] = mPortal.Urls.First() + "/api/";
                     File.WriteAllText(Path.Combine(root, "appsettings.json"), appSettings.ToJsonString());
 
                     var plugin = JsonNode.Parse(File.ReadAllText(Path.Combine(defaults.Root, "Settings", "pluginConf.json")),
@@ -178,7 +169,6 @@ namespace Service.Run.Tests
             public void Dispose()
             {
                 Service.Dispose();
-                mPortal.DisposeAsync().AsTask().GetAwaiter().GetResult();
                 mSmtp.Kill();
                 mSmtp.Dispose();
                 try { Directory.Delete(MailDir, true); } catch (IOException) { }

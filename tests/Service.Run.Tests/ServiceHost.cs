@@ -1,9 +1,9 @@
 using System.Diagnostics;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Text.Json.Nodes;
+using HL7.Tests;
 using Jwt;
 using Xunit;
 
@@ -41,7 +41,7 @@ namespace Service.Run.Tests
             Root = Path.Combine(Path.GetTempPath(), "eTerminalService-" + Guid.NewGuid().ToString("N"));
             CopyOutput(OutputDir, Root);
             prepare?.Invoke(Root);
-            Port = FreePort();
+            Port = Mllp.FreePort();
 
             var start = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
             {
@@ -52,7 +52,6 @@ namespace Service.Run.Tests
             };
             start.ArgumentList.Add("eTerminalService.dll");
             start.ArgumentList.Add($"--AppOptions:ListenPort={Port}");
-            start.ArgumentList.Add("--AppOptions:ListenDNS=localhost");
             mProcess = new Process { StartInfo = start };
             mProcess.OutputDataReceived += (s, e) => { lock (mLog) { mLog.AppendLine(e.Data); } };
             mProcess.ErrorDataReceived += (s, e) => { lock (mLog) { mLog.AppendLine(e.Data); } };
@@ -192,15 +191,6 @@ namespace Service.Run.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(dest));
                 File.Copy(file, dest);
             }
-        }
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
     }
 

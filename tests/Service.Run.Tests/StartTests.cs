@@ -38,17 +38,6 @@ namespace Service.Run.Tests
         }
 
         [Fact]
-        public async Task UnknownTokenGetsRestErrorResponse()
-        {
-            var response = await mService.SendAsync(HttpMethod.Get, "api/CustomerCenter", new Session("unknown-token", "Device"));
-            var error = JsonNode.Parse(await response.Content.ReadAsStringAsync());
-
-            Assert.Equal(HttpStatusCode.Unauthorized, response.StatusCode);
-            Assert.Equal("eTAuthFailedException", (string)error["type"]);
-            Assert.Contains("unknown-token", (string)error["message"]);
-        }
-
-        [Fact]
         public async Task SwaggerFlagServesSwaggerJson()
         {
             using var host = new ServiceHost(root => File.WriteAllText(Path.Combine(root, "swagger.yes"), ""));

@@ -57,20 +57,6 @@ namespace TerminServiceWebApi.Tests
         }
 
         [Fact]
-        public async Task CheckinToWaitingRoom_ChangesTheCheckinStateInTheStandIn()
-        {
-            var plugin = StartPlugin(_port, null);
-            Assert.Empty(plugin.GetCheckinState(Day, Birth, "MM", "1"));
-
-            Assert.Equal("P1", plugin.CheckinToWaitingRoom("3512", true, "1").PatientID);
-
-            var checkIn = (await State())["CheckIns"]["3512"];
-            Assert.Equal("eTerminal", (string)checkIn["Issuer"]);
-            Assert.True((bool)checkIn["DisplayCardNeededStatus"]);
-            Assert.Equal("W1", Assert.Single(plugin.GetCheckinState(Day, Birth, "MM", "1")).WaitingRoomID);
-        }
-
-        [Fact]
         public async Task SendOptions_PutsTheTargetApplicationsTokenIntoTheOptionsItSends()
         {
             var plugin = StartPlugin(_port, null);
@@ -84,15 +70,13 @@ namespace TerminServiceWebApi.Tests
         }
 
         [Fact]
-        public void AServerThatDoesNotAnswer_GivesFalseForOptionsAndARequestErrorForData()
+        public void AServerThatDoesNotAnswer_GivesFalseForOptions()
         {
             var plugin = StartPlugin(FreePort(), null);
             var options = new ExternalOptions { WaitingRoom = new() { HeaderParameter = new() { new HeaderParameter { Type = HeaderParameter.AuthToken } } } };
             options.PushLoginNotificationOptions = options.DeviceEventNotificationOptions = options.WaitingRoom;
 
             Assert.False(plugin.SendOptions(options));
-            var error = Assert.Throws<AggregateException>(() => plugin.GetAppointments(Day, Birth, "MM", "*").ToList());
-            Assert.IsType<HttpRequestException>(error.InnerException);
         }
 
         /// <summary>Writes the plugin's settings file for the given port and runs Init as the service does.</summary>

@@ -4,7 +4,6 @@ using System;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Ipc;
-using Tools;
 
 namespace syriRia.eTerminal.SetupBootstrapperApplication.MultiInstance
 {

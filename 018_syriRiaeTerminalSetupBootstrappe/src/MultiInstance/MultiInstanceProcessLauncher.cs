@@ -2,7 +2,6 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using syriRia.eTerminal.SetupBootstrapperApplication.MultiInstance;
 using System;
 using System.Collections.Generic;
-using Tools;
 
 namespace syriRia.eTerminal.SetupBootstrapperApplication.MultiInstance
 {

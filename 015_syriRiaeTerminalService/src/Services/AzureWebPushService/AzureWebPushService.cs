@@ -49,15 +49,12 @@ namespace syriRia.eTerminalService.Services.AzureWebPushService
       IDepartmentsConfigDataLayer configDataLayer,
       ILiveMonitorService liveMonitorService,
       IStateDBServiceWebPush dBServiceWebPush,
-      IMDTelemetryExtender telemetryExtender,
-      IConfiguration systemConfig)
+      IMDTelemetryExtender telemetryExtender)
     {
       _Logger = logger;
       _LiveMonitorSRV = liveMonitorService;
       _ClientDB = dBServiceWebPush;
       _telemetryExtender = telemetryExtender;
-      // appsettings.json WebPushOptions:ServerApiUrl; the URL above when not set.
-      mServerApiUrl = systemConfig["WebPushOptions:ServerApiUrl"] ?? mServerApiUrl;
 
       var options = new RestClientOptions(mServerApiUrl);
 

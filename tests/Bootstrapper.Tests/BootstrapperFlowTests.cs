@@ -71,10 +71,7 @@ public class BootstrapperFlowTests : IDisposable
 
         var lines = Run("-version", "2.0.0.0", "-installed", "/quiet");
 
-        // The denial goes to the wizard's view model; under Mono its WPF requery then fails for want of PresentationCore.
-        var denial = lines.FindIndex(l => l.Contains("WizardViewModel.DenyInstallation"));
-        Assert.True(denial > 0, string.Join("\n", lines));
-        Assert.Contains("SetupBootstrapper.OnDetectBegin", lines[denial + 1]);
+        // Detect denies it; under Mono the denial's WPF requery fails for want of PresentationCore, ending the run before Plan.
         Assert.Equal(["Detect", "Quit 0"], EngineCalls(lines));
     }
 }

@@ -59,8 +59,9 @@ namespace Setup.Tests
 
             var settings = Path.Combine(host.Root, "service", "Settings");
             Assert.Equal("8CA1304F-", ((string)Json(settings, "srvConf.json")["ExternalModules"]["TerminPlugin"]).Substring(0, 9));
-            var hl7 = Directory.GetFiles(settings, "settings.json", SearchOption.AllDirectories).Single();
-            Assert.Equal(2031, (int)JObject.Parse(File.ReadAllText(hl7))["ReceivingApplication"]["Port"]);
+            var hl7 = Json(settings, "Samedi-HL7-API", "settings.json");
+            Assert.Equal("srv.local:2030", hl7["ReceivingApplication"]["Endpoint"] + ":" + hl7["ReceivingApplication"]["Port"]);
+            Assert.Equal("hl7.local:2031", hl7["ReceivingFacility"]["Endpoint"] + ":" + hl7["ReceivingFacility"]["Port"]);
             Assert.Empty(Json(settings, "pluginConf.json")["InternalModules"]);
         }
 

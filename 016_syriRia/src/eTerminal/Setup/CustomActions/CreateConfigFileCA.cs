@@ -303,13 +303,13 @@ namespace syriRia.eTerminal.Setup.CustomActions
                 string mllpClientIP = session.CustomActionData["Hl7CONNECTORDNS"];
                 int mllpClientPort = Utility.ReadAsInt(session.CustomActionData, "Hl7CONNECTORPORT");                
 
-                string pvsPath1 = System.IO.Path.Combine(settingsRootDir, syriRia.eTerminalService.extPlugin.dalraVel.Settings.PluginGUID);
+                string pvsPath1 = System.IO.Path.Combine(settingsRootDir, syriRia.eTerminalService.extPlugin.dalraVel.Settings.PluginName);
                 string pvsPath2 = System.IO.Path.Combine(pvsPath1, syriRia.eTerminalService.extPlugin.dalraVel.Settings.DefaultFileName);
                 syriRia.eTerminalService.extPlugin.dalraVel.Settings samediSettings = syriRia.eTerminalService.extPlugin.dalraVel.Settings.CreateDefault();
                 samediSettings.ReceivingApplication.Endpoint = serverIP;
                 samediSettings.ReceivingApplication.Port = mllpServerPort;
-                samediSettings.ReceivingApplication.Endpoint = mllpClientIP;
-                samediSettings.ReceivingApplication.Port = mllpClientPort;
+                samediSettings.ReceivingFacility.Endpoint = mllpClientIP;
+                samediSettings.ReceivingFacility.Port = mllpClientPort;
                 syriRia.eTerminalService.extPlugin.dalraVel.Settings.Write(pvsPath2, samediSettings);
 
                 LogUtility.TryLog(session, "CreateOrUpdateSamediPluginConfigIF done");

@@ -88,8 +88,8 @@ public class BarcodeReaderDeviceManager : BaseInputManager
                     tokenSrc.Cancel();
                     mRunningWatcher.Remove(barcodeDevice);
                     mRunningWatcherTokens.Remove(barcodeDevice);
-                    var state = DeviceStatus.Disconnected;
-                    // Disconnected is not forwarded by RaiseOnDeviceDataChanged, so this call has
+                    var state = DeviceStatus.Removed;
+                    // Removed is not forwarded by RaiseOnDeviceDataChanged, so this call has
                     // no visible effect.
                     this.RaiseOnDeviceDataChanged(barcodeDevice, state, null);
                 }
@@ -128,11 +128,11 @@ public class BarcodeReaderDeviceManager : BaseInputManager
             eventArgs = new PatientDeviceNotificationEventArgs(device, patient, cardDeviceState, exception);
         }
 
-        // Only Success and ExcpetionOccured reach listeners; Error and Disconnected are dropped.
+        // Only Reading and Ready reach listeners; Error and Removed are dropped.
         switch (eventArgs.DeviceState)
         {
-            case DeviceStatus.Success:
-            case DeviceStatus.ExcpetionOccured:
+            case DeviceStatus.Reading:
+            case DeviceStatus.Ready:
                 this.OnRaiseOnDeviceDataChanged(eventArgs);
                 break;
         }
@@ -157,14 +157,14 @@ public class BarcodeReaderDeviceManager : BaseInputManager
                     barcodeReader.ReadTimeout = Timeout.Infinite;
                     barcodeReader.Flush();
 
-                    var state = DeviceStatus.Disconnected;
+                    var state = DeviceStatus.Removed;
 
                     //get data read
                     var data = barcodeReader.Read();
                     if (data != null)
                     {
-                        state = DeviceStatus.Success;
-                        // Success is raised first without data, as a scan-started signal before
+                        state = DeviceStatus.Reading;
+                        // Reading is raised first without data, as a scan-started signal before
                         // the decoded text.
                         this.RaiseOnDeviceDataChanged(barcodeDevice, state, null);
                         // delay for cached input
@@ -196,9 +196,9 @@ public class BarcodeReaderDeviceManager : BaseInputManager
                         }
 
 
-                        // The decoded text is sent under the ExcpetionOccured state, and
+                        // The decoded text is sent under the Ready state, and
                         // RaiseOnDeviceDataChanged builds a patient from it.
-                        state = DeviceStatus.ExcpetionOccured;
+                        state = DeviceStatus.Ready;
                         var newstring = value.Trim();
                         this.RaiseOnDeviceDataChanged(barcodeDevice, state, newstring);
                     }

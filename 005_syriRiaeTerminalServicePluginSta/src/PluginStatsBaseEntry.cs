@@ -62,7 +62,7 @@ namespace syriRia.eTerminalService.Plugin.Stats
         {
             // Only normal sessions are tracked; other session types neither start nor finish a
             // statistic.
-            if (expected == eTSessionType.Normal)
+            if (expected == eTSessionType.Patient)
             {
                 HandleNotificationActionsIf(reference, nameof(CreateSession));
             }
@@ -70,7 +70,7 @@ namespace syriRia.eTerminalService.Plugin.Stats
 
         public void CloseSession(eTSessionReference reference, eTAuthToken token, eTInteruptionReason reason, eTSessionType expected, eTCloseSessionExtResponse extResponse, Exception exResponse)
         {
-            if (expected == eTSessionType.Normal)
+            if (expected == eTSessionType.Patient)
             {
                 var lastKnown = TryGetLastDeviceReference(reference);
                 // This is because the client does not feed us with the info about the ShowFDB
@@ -78,7 +78,7 @@ namespace syriRia.eTerminalService.Plugin.Stats
                 {
                     if (!extResponse.Option_ShowCustomerFeedbackPageEnabled)
                     {
-                        lastKnown.MetaData["Choice"] = eTFeedbackMessageOption.Disabled;
+                        lastKnown.MetaData["Choice"] = eTFeedbackMessageOption.UserFeedbackDisabled;
                     }
                 }
                 HandleNotificationActionsIf(reference, nameof(CloseSession));
@@ -338,15 +338,15 @@ namespace syriRia.eTerminalService.Plugin.Stats
         {
             switch (reason)
             {
-                case eTFeedbackMessageOption.Successful:
+                case eTFeedbackMessageOption.VeryGood:
                     return SatisfactionEnum.High;
-                case eTFeedbackMessageOption.MidRange:
+                case eTFeedbackMessageOption.Okay:
                     return SatisfactionEnum.Normal;
                 case eTFeedbackMessageOption.Bad:
                     return SatisfactionEnum.Low;
-                case eTFeedbackMessageOption.NoFeedback:
+                case eTFeedbackMessageOption.NoUserFeedback:
                     return SatisfactionEnum.NoUserFeedback;
-                case eTFeedbackMessageOption.Disabled:
+                case eTFeedbackMessageOption.UserFeedbackDisabled:
                     return SatisfactionEnum.UserFeedbackDisabled;
                 default: return SatisfactionEnum.Interrupted;
             }
@@ -364,7 +364,7 @@ namespace syriRia.eTerminalService.Plugin.Stats
         {
             switch (reason)
             {
-                case eTInteruptionReason.InterruptNone:
+                case eTInteruptionReason.unknown:
                     return InterruptionReasonEnum.None;
                 case eTInteruptionReason.RequestTimeout:
                     return InterruptionReasonEnum.RequestTimeout;
@@ -376,7 +376,7 @@ namespace syriRia.eTerminalService.Plugin.Stats
                     return InterruptionReasonEnum.CancelledByUser;
                 case eTInteruptionReason.PatientDataConflict:
                     return InterruptionReasonEnum.PatientDataConflict;
-                case eTInteruptionReason.NoPatientDataFound:
+                case eTInteruptionReason.PatientNoDataFound:
                     return InterruptionReasonEnum.NoPatientDataFound;
                 // Unknown reasons are reported as general server errors.
                 case eTInteruptionReason.GeneralServerError:

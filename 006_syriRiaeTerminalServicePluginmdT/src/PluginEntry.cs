@@ -13,14 +13,14 @@ namespace syriRia.eTerminalService.Plugin.mdTerminServiceWebApi
 
         public Guid PluginID => PluginIdent;
 
-        public PluginTypeEnum PluginType => PluginTypeEnum.pvsDataLayer;
+        public PluginTypeEnum PluginType => PluginTypeEnum.PVS;
 
         /// <summary>
         /// ✅ Supportst PluginSubTypeEnum.pvsDataLayer;
         /// </summary>
         /// <remarks>
         /// ✅ (<see cref="Settings.TargetApplication"/> -> <see cref="PluginSubTypeEnum"/>)
-        /// - medorganizer -> medorganizerDataLayer
+        /// - medorganizer -> medorganizer
         /// - xisynet -> iXIDataLayer
         /// - medatixx -> medatixxDataLayer
         /// - xconcept -> xconceptDataLayer
@@ -30,13 +30,13 @@ namespace syriRia.eTerminalService.Plugin.mdTerminServiceWebApi
         {
             get
             {
-                // Before Init has loaded settings this returns unknown. Any application not listed
+                // Before Init has loaded settings this returns None. Any application not listed
                 // below maps to the generic pvsDataLayer type.
-                PluginSubTypeEnum res = PluginSubTypeEnum.unknown;
+                PluginSubTypeEnum res = PluginSubTypeEnum.None;
                 if (_CurrentSettings != null)
                 {
                     if (_CurrentSettings.TargetApplication == TargetApplication.medorganizer)
-                        res = PluginSubTypeEnum.medorganizerDataLayer;
+                        res = PluginSubTypeEnum.medorganizer;
                     else if (_CurrentSettings.TargetApplication == TargetApplication.xisynet)
                         res = PluginSubTypeEnum.iXIDataLayer;
                     else if (_CurrentSettings.TargetApplication == TargetApplication.medatixx)
@@ -216,9 +216,9 @@ namespace syriRia.eTerminalService.Plugin.mdTerminServiceWebApi
                 DepartmentID = departmentID
             };
             if (_Client.PutAdhocAppointmentAsync(exAdh).Result == true)
-                exAdh.State = AdhocAppointmentState.appointmentExists;
+                exAdh.State = AdhocAppointmentState.Accepted;
             else
-                exAdh.State = AdhocAppointmentState.error;
+                exAdh.State = AdhocAppointmentState.Error;
             return exAdh;
         }
 
@@ -320,7 +320,7 @@ namespace syriRia.eTerminalService.Plugin.mdTerminServiceWebApi
                 "SendInfoMessage" };
             
             // medOrganizer offers no ad-hoc appointments, physicians, examinations or departments.
-            if (PluginSubType == PluginSubTypeEnum.medorganizerDataLayer)
+            if (PluginSubType == PluginSubTypeEnum.medorganizer)
             {
                 funcs.Remove("CreateAdhocAppointment");                
                 funcs.Remove("GetPhysicians");

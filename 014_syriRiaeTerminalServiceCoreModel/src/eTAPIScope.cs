@@ -5,10 +5,6 @@ namespace syriRia.eTerminalService.Core.Model
         unknown = -1,
         Full = 1,
         InternalOnly = 2,
-
-        // Other names of the values above: REST tokens are External, internal tokens that carry an environment System.
-        External = Full,
-        System = InternalOnly,
         SmartTV = 3
     }
 }

@@ -13,13 +13,5 @@ namespace syriRia.eTerminalService.Core.Model
         /// Values 3 and 4 are marked as pseudo types, apart from the real creation results.
         /// </summary>
         NotCreated = 4,
-
-        // Other names of the values above.
-        Unknown = unknown,
-        Success = Created,
-        Failed_ListFull = NotCreatedByListFull,
-        Failed_Error = NotCreatedByError,
-        // The service's refusal when today's ad-hoc list is full (MaxAdhocAppointmentsPerDay reached).
-        Failed = NotCreatedByListFull
     }
 }

@@ -5,11 +5,6 @@ namespace syriRia.eTerminalService.Core.Model
         None = 0,
         ShowOnHomeScreen,
         ShowOnNextAppointmentScreen,
-        ShowOnHomeScreenANDShowOnNextAppointmentScreen,
-
-        // Other names of the values above.
-        OnlyHomeScreen = ShowOnHomeScreen,
-        OnlyNextAppointmentScreen = ShowOnNextAppointmentScreen,
-        Both = ShowOnHomeScreenANDShowOnNextAppointmentScreen
+        ShowOnHomeScreenANDShowOnNextAppointmentScreen
     }
 }

@@ -6,9 +6,7 @@ namespace syriRia.eTerminalService.Core.Model
         SingleTextBox,
         MultiTextBox,
 
-        // Other names of the values above, and the birth-date-only login.
-        SingleValueAsOne = SingleTextBox,
-        MultiValueBoxes = MultiTextBox,
+        // The birth-date-only login.
         BirthOnly
     }
 }

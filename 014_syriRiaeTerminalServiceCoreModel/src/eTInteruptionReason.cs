@@ -3,9 +3,6 @@ namespace syriRia.eTerminalService.Core.Model
     public enum eTInteruptionReason
     {
         unknown = 0,
-        // The stats plugins' names: no patient data found, and no interruption (the reason stays unknown).
-        NoPatientDataFound = PatientNoDataFound,
-        InterruptNone = unknown,
         Default,
         GeneralServerError,
         RequestTimeout,
@@ -13,16 +10,7 @@ namespace syriRia.eTerminalService.Core.Model
         UserInputTimeout,
         CancelledByUser,
         PatientDataConflict,
-        PatientNoDataFound,
-
-        // The service's names: no answer and a completed session have no interruption; a server error, a
-        // user who is no longer present and a cancel by the user.
-        undefined = unknown,
-        NotAnswerd = unknown,
-        Completed = unknown,
-        Error = GeneralServerError,
-        UserNotPresent = UserInputTimeout,
-        IncorrectInput = CancelledByUser
+        PatientNoDataFound
     }
 
 }

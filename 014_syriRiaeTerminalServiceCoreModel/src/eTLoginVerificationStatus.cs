@@ -6,16 +6,6 @@ namespace syriRia.eTerminalService.Core.Model
         Valid,
         Error_ToLate,
         Error_ToEarly,
-        Error_AppointmentOutOfQuartal,
-
-        // Other names of the values above.
-        OK = Valid,
-        InTimeframe = Valid,
-        NotInTimeframe = Error_ToEarly,
-        TOO_EARLY = Error_ToEarly,
-        TooLate = Error_ToLate,
-        TOO_LATE = Error_ToLate,
-        PatientCardExpired = Error_AppointmentOutOfQuartal,
-        PATIENT_CARD_TOO_OLD = Error_AppointmentOutOfQuartal
+        Error_AppointmentOutOfQuartal
     }
 }

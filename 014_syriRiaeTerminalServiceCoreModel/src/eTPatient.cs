@@ -122,7 +122,7 @@ namespace syriRia.eTerminalService.Core.Model
         {
             switch (mode)
             {
-                case eTSmartTVPatientRenderMode.ModeA_PreName_1_Name_1:
+                case eTSmartTVPatientRenderMode.ModeA_PreName_1_Name_Full:
                     return GetPatientFirstNameShortWithTitle(1);
 
                 case eTSmartTVPatientRenderMode.ModeB_PreName_3_Name_3:
@@ -146,7 +146,7 @@ namespace syriRia.eTerminalService.Core.Model
         {
             switch (mode)
             {
-                case eTSmartTVPatientRenderMode.ModeA_PreName_1_Name_1:
+                case eTSmartTVPatientRenderMode.ModeA_PreName_1_Name_Full:
                 case eTSmartTVPatientRenderMode.ModeC_PreName_Full_Name_Full:
                     return Name;
 

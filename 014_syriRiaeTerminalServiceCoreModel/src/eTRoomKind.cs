@@ -5,10 +5,6 @@ namespace syriRia.eTerminalService.Core.Model
         Undefined = 0,
         SurgeryRoom,
         WaitingRoom,
-        AdhocRoom,
-
-        // Other names of the values above.
-        surgery = SurgeryRoom,
-        TreatmentRoom = SurgeryRoom
+        AdhocRoom
     }
 }

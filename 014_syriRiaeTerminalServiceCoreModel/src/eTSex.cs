@@ -6,15 +6,6 @@ namespace syriRia.eTerminalService.Core.Model
         Male,
         Female,
         Diverse,
-        Indefinite,
-
-        // Other names of the values above.
-        Men = Male,
-        Women = Female,
-        Divers = Diverse,
-        Other = Indefinite,
-        Unknown = unknown,
-        Undefined = unknown,
-        undefined = unknown
+        Indefinite
     }
 }

@@ -7,13 +7,6 @@ namespace syriRia.eTerminalService.Core.Model
         ShowStatusFlowPage = 2, 
         ShowAdhocFlowPage = 3,
         ShowDetailPatientDataFlowPage = 4,
-        FullFlowWithSendToReception = 5,
-
-        // Other names of the values above, as the appointment search suggests them.
-        ShowInfoPage = Default,
-        GetInitials = ShowInitialsLoginPage,
-        CreateRegistryEntry = ShowAdhocFlowPage,
-        SelectExaminationID = ShowDetailPatientDataFlowPage,
-        PatientSendsDirectionToReception = FullFlowWithSendToReception
+        FullFlowWithSendToReception = 5
     }
 }

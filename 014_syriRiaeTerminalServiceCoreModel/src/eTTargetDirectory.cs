@@ -7,13 +7,7 @@ namespace syriRia.eTerminalService.Core.Model
         PhyiciansImageStore = 2,
         FhirDocumentStore = 3,
 
-        // Other names of the values above, and the environment's settings folder and the folder its
-        // physician images are mapped from.
-        Filedata = FhirDocumentStore,
-        Helper = MediaStore,
-        PublicData = MediaStore,
-        eTPhysicanImagesRootDir = PhyiciansImageStore,
-        DataDirectory = PhyiciansImageStore,
+        // The environment's settings folder and the folder its physician images are mapped from.
         ConfigRoot = 4,
         AutoMapPhysicianRootFolder = 5
     }

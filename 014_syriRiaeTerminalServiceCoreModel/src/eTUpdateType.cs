@@ -4,9 +4,6 @@ namespace syriRia.eTerminalService.Core.Model
     {
         None = 0,
         Recommended = 1,
-        Mandatory = 2,
-
-        NoUpdate = None,
-        Optional = Recommended
+        Mandatory = 2
     }
 }

@@ -293,7 +293,7 @@ namespace DummyPluginTest
 
             if (_sessionPatient.FirstName == SessionPatient.VISIT_APIREQUEST_SEND_RECEPTION)
             {
-                // "R" returns five visits flagged send_to_reception, all starting 5 to 9 minutes
+                // "R" returns five visits flagged AlternativeSendDirection_Reception, all starting 5 to 9 minutes
                 // from now.
                 return Enumerable.Range(1, 5).Select(index => new Appointment
                 {
@@ -306,7 +306,7 @@ namespace DummyPluginTest
                     PatientBirth = patientBirth,
                     PatientSex = extSex.male,
                     AppointmentNote = "Bitte nüchtern erscheinen",
-                    PatientAPIRequestAction = extPatientAction.send_to_reception,
+                    PatientAPIRequestAction = extPatientAction.AlternativeSendDirection_Reception,
                     ExaminationID = "Blutentnahme_xx",
                     Examination = "Blutentnahme_xx",
                     WaitingRoomID = "W1",
@@ -566,7 +566,7 @@ namespace DummyPluginTest
                 PatientSex = patientSex,
                 PatientFirstName = _sessionPatient.FirstName,
                 PatientName = _sessionPatient.LastName,
-                State = AdhocAppointmentState.WaitsForResponse
+                State = AdhocAppointmentState.Accepted
             };
         }
 
@@ -612,7 +612,7 @@ namespace DummyPluginTest
             {
                 PatientID = _sessionPatient.Id,
                 PatientBirth = patientBirth,
-                PatientSex = extSex.diverse,
+                PatientSex = extSex.Divers,
                 PatientFirstName = _sessionPatient.FirstName,
                 PatientName = _sessionPatient.LastName,
                 WaitingRoomID = firstWR.RoomID,

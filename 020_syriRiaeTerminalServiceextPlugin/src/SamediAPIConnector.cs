@@ -308,7 +308,7 @@ namespace syriRia.eTerminalService.extPlugin.dalraVel
 
                 case HL7ACKState.Error:
                 case HL7ACKState.Rejected:
-                    return AdhocAppointmentState.Rejected;
+                    return AdhocAppointmentState.Error;
 
                 default:
                     // Unknown acknowledgement codes map to -1, a value outside the named enum

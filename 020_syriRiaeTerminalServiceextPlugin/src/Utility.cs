@@ -48,9 +48,9 @@ namespace syriRia.eTerminalService.extPlugin.dalraVel
             {
                 case extSex.FEMALE:
                     return Hl7Sex.F;
-                case extSex.MALE:
+                case extSex.male:
                     return Hl7Sex.M;
-                case extSex.OTHER:
+                case extSex.Other:
                     return Hl7Sex.O;
                 case extSex.ANY:
                     return Hl7Sex.A;
@@ -66,20 +66,20 @@ namespace syriRia.eTerminalService.extPlugin.dalraVel
         /// <returns>eTSVP sex</returns>
         public static extSex Convert(this Hl7Sex sex)
         {
-            // Every value other than F, M, O and A falls back to UNKNOWN, so converting an extSex
+            // Every value other than F, M, O and A falls back to Unknown, so converting an extSex
             // to HL7 and back is lossless only for those four.
             switch (sex)
             {
                 case Hl7Sex.F:
                     return extSex.FEMALE;
                 case Hl7Sex.M:
-                    return extSex.MALE;
+                    return extSex.male;
                 case Hl7Sex.O:
-                    return extSex.OTHER;
+                    return extSex.Other;
                 case Hl7Sex.A:
                     return extSex.ANY;
                     default:
-                    return extSex.UNKNOWN;
+                    return extSex.Unknown;
             }
         }
     }

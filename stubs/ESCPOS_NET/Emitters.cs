@@ -24,8 +24,7 @@ namespace ESCPOS_NET.Emitters
     /// </summary>
     public enum TwoDimensionCodeType
     {
-        QRCODE_MODEL2 = 50,
-        QrCode = QRCODE_MODEL2
+        QRCODE_MODEL2 = 50
     }
 
     /// <summary>
@@ -33,8 +32,7 @@ namespace ESCPOS_NET.Emitters
     /// </summary>
     public enum Size2DCode
     {
-        NORMAL = 4,
-        Cell4 = NORMAL
+        NORMAL = 4
     }
 
     /// <summary>
@@ -42,8 +40,7 @@ namespace ESCPOS_NET.Emitters
     /// </summary>
     public enum CorrectionLevel2DCode
     {
-        PERCENT_7 = 48,
-        LevelL = PERCENT_7
+        PERCENT_7 = 48
     }
 
     /// <summary>

@@ -29,24 +29,24 @@ public class BarcodeTests
     [Fact]
     public void ScanOfOwnCodeGivesThePatient()
     {
-        var e = Assert.Single(Scan(DeviceStatus.ExcpetionOccured, "dummyData:AB;05.03.1980"));
+        var e = Assert.Single(Scan(DeviceStatus.Ready, "dummyData:AB;05.03.1980"));
 
         Assert.Equal("A", e.Patient.Vorname);
         Assert.Equal("B", e.Patient.Nachname);
         Assert.Equal(new DateTime(1980, 3, 5), e.Patient.Geburtsdatum.Date);
-        // The device service reports scanned data as a card in the reader (InUse), which logs the patient in.
-        Assert.Equal(DeviceStatus.InUse, e.DeviceState);
+        // The device service reports scanned data as a card in the reader (Ready), which logs the patient in.
+        Assert.Equal(DeviceStatus.Ready, e.DeviceState);
     }
 
     [Fact]
     public void MalformedScanGivesNoPatientDataAndStopsAreNotForwarded()
     {
-        var e = Assert.Single(Scan(DeviceStatus.ExcpetionOccured, "4006381333931"));
+        var e = Assert.Single(Scan(DeviceStatus.Ready, "4006381333931"));
         Assert.Null(e.Patient.Vorname);
         Assert.Null(e.Patient.Nachname);
         Assert.Null(e.Patient.Geburtsdatum.Date);
 
-        Assert.Empty(Scan(DeviceStatus.Disconnected, null));
+        Assert.Empty(Scan(DeviceStatus.Removed, null));
         Assert.Empty(Scan(DeviceStatus.Error, null));
     }
 }

@@ -88,9 +88,9 @@ public class HL7PluginTests
     {
         using var partner = new Partner(mPartnerPort, "AR");
 
-        var result = mPlugin.CreateAdhocAppointment("Max", "Muster", new DateTime(1980, 2, 1), extSex.MALE, "id", "walk-in", null);
+        var result = mPlugin.CreateAdhocAppointment("Max", "Muster", new DateTime(1980, 2, 1), extSex.male, "id", "walk-in", null);
 
-        Assert.Equal(AdhocAppointmentState.Rejected, result.State);
+        Assert.Equal(AdhocAppointmentState.Error, result.State);
         Assert.True(partner.Received.TryTake(out var siu, 5000));
         Assert.Equal("SIU^S12", Mllp.Field(siu, "MSH", 9));
         Assert.Equal("BOOKED", Mllp.Field(siu, "SCH", 25));

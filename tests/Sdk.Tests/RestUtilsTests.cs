@@ -25,7 +25,7 @@ namespace Sdk.Tests
         [Fact]
         public void CreateFunctionEndpointURL_JoinsProtocolHostPortControllerAndFunction()
         {
-            var settings = new TestSettings { ServiceProtocol = RestProtocol.HTTPS, ServiceEndpoint = "pvs.local", ServicePort = 8443 };
+            var settings = new TestSettings { ServiceProtocol = RestProtocol.https, ServiceEndpoint = "pvs.local", ServicePort = 8443 };
 
             Assert.Equal("https://pvs.local:8443/TerminServiceWebApi/Appointment/adhoc",
                 RestUtility.CreateFunctionEndpointURL(settings, "TerminServiceWebApi/Appointment/", "adhoc"));

@@ -36,7 +36,7 @@ namespace Sdk.Tests
         [Fact]
         public void DefaultStringEnumConverter_ReadsNamesIgnoringCaseAndUnknownAsDefault()
         {
-            Assert.Equal(extSex.Women, JsonConvert.DeserializeObject<Patient>("{\"PatientSex\":\"female\"}").PatientSex);
+            Assert.Equal(extSex.FEMALE, JsonConvert.DeserializeObject<Patient>("{\"PatientSex\":\"female\"}").PatientSex);
             Assert.Equal(extSex.Unknown, JsonConvert.DeserializeObject<Patient>("{\"PatientSex\":\"robot\"}").PatientSex);
         }
 

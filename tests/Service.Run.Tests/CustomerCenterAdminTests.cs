@@ -95,6 +95,11 @@ namespace Service.Run.Tests
             Assert.Equal((string)clientConf["UIOptions"]["CustomerName"], (string)pages["PraxisMainSettings"]["praxisName"]["value"]);
             Assert.Equal((string)pluginConf["Languages"]["en-EN"]["md-greetings-01"], (string)pages["GreetingEditor"]["firstGreetingText"]["value"]["en-EN"]);
             Assert.Equal(DefaultEnv, (string)pages["AppConfig"]["configEnvironmentID"]);
+            // One entry per name format (7), the settings file's the one selected.
+            var nameFormats = pages["PatientCallInfo"]["patientCallNameFormat"]["value"].AsArray();
+            Assert.Equal(7, nameFormats.Select(x => (string)x["serverMappingHelperValue"]).Distinct().Count());
+            Assert.Equal(7, nameFormats.Count);
+            Assert.Equal((string)pluginConf["UIWaitingRoomOptions"]["PatientRenderMode"], (string)Assert.Single(nameFormats, x => (bool)x["selected"])["serverMappingHelperValue"]);
         }
 
         [Fact]

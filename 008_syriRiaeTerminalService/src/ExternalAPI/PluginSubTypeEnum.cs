@@ -1,19 +1,14 @@
 namespace syriRia.eTerminalService.ExternalAPI
 {
     /// <summary>
-    /// Target system of a plugin. Spellings of one meaning share one value; "not set" is 0.
+    /// Target system of a plugin; "not set" is 0.
     /// Also compiled into the setup (C# 7.3).
     /// </summary>
     public enum PluginSubTypeEnum
     {
         None = 0,
-        NotSpecified = None,
-        NotDefined = None,
-        undefined = None,
-        unknown = None,
         pvsDataLayer = 1,
-        medorganizerDataLayer = 2,
-        medorganizer = medorganizerDataLayer,
+        medorganizer = 2,
         iXIDataLayer = 3,
         medatixxDataLayer = 4,
         xconceptDataLayer = 5,

@@ -13,14 +13,6 @@ namespace syriRia.eTerminalService.Core.Model.Device
         ExportDevice = 2,
         BarcodeDevice = 8,
         CardReaderDevice = 16,
-        PrinterDevice = 64,
-
-        // Other names of the values above, used by the device service; the check-in slip asks for the
-        // printer as ThermalSlip.
-        None = undefiend,
-        BarcodeReader = BarcodeDevice,
-        CardReader = CardReaderDevice,
-        Printer = PrinterDevice,
-        ThermalSlip = PrinterDevice
+        PrinterDevice = 64
     }
 }

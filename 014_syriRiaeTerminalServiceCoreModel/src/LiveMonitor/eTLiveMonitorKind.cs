@@ -7,12 +7,7 @@ namespace syriRia.eTerminalService.Core.Model.LiveMonitor
         WaitingRoomList_Filter_PatientCardMissing = 2,
         PatientMessagesList = 3,
 
-        // Other names of the values above, and the two lists the admin tool doesn't ask for yet.
-        WaitingRoomStatus = WaitingRoomList,
-        WaitingBrowserApp = WaitingRoomList,
-        WaitingRoomStatus_NeedsCard = WaitingRoomList_Filter_PatientCardMissing,
-        UserMessage = PatientMessagesList,
-        UserMessages = PatientMessagesList,
+        // The two lists the admin tool doesn't ask for yet.
         FullAppointmentList = 4,
         WaitingRoomCallsOnly = 5
     }

@@ -6,9 +6,5 @@ namespace syriRia.eTerminalService.Core.Model.LiveMonitor
         Waiting = 1,
         CalledBySmartTV = 2,
         CalledBySMS = 3,
-
-        // Other names of the values above: called on the TV, or by a push message to the patient.
-        calledInternal = CalledBySmartTV,
-        calledExternal = CalledBySMS
     }
 }

@@ -6,7 +6,5 @@ namespace syriRia.eTerminalService.Core.Model.LiveMonitor
         Open = 1,
         Pending = 2,
         Done = 3,
-
-        New = Open
     }
 }

@@ -309,7 +309,7 @@ namespace syriRia.eTerminalService.Configlayer
                 defaultLatest = examData.NotLaterThanPatientCheckinTime;
             }
 
-            result.Status = eTLoginVerificationStatus.OK;
+            result.Status = eTLoginVerificationStatus.Valid;
 
             if (appointmentStartDate.HasValue)
             {
@@ -323,18 +323,18 @@ namespace syriRia.eTerminalService.Configlayer
                 var examOffset = result.Latest.Value;
 
                 // Both bounds are exclusive. When now equals Earliest or Latest exactly, none of
-                // the three branches matches and Status stays OK.
+                // the three branches matches and Status stays Valid.
                 if (now.Ticks > defaultOffset.Ticks && now.Ticks < examOffset.Ticks)
                 {
-                    result.Status = eTLoginVerificationStatus.InTimeframe;
+                    result.Status = eTLoginVerificationStatus.Valid;
                 }
                 else if (now.Ticks < defaultOffset.Ticks)
                 {
-                    result.Status = eTLoginVerificationStatus.NotInTimeframe;
+                    result.Status = eTLoginVerificationStatus.Error_ToEarly;
                 }
                 else if (now.Ticks > examOffset.Ticks)
                 {
-                    result.Status = eTLoginVerificationStatus.TooLate;
+                    result.Status = eTLoginVerificationStatus.Error_ToLate;
                 }
             }
 
@@ -345,7 +345,7 @@ namespace syriRia.eTerminalService.Configlayer
                 var isValidInQuartal = patientLastCardReadDate.IsSameQuartal(DateTime.Now);
                 if (mConfig.PluginConfig.BlockLoginWhenPatientCardExpired && !isValidInQuartal)
                 {
-                    result.Status = eTLoginVerificationStatus.PatientCardExpired;
+                    result.Status = eTLoginVerificationStatus.Error_AppointmentOutOfQuartal;
                 }
             }
 
@@ -527,17 +527,17 @@ namespace syriRia.eTerminalService.Configlayer
             var autoMapPhysicianRootFolder = GetAutoMapPhysicianRootFolder();
 
             if (pluginConfig.ExternalAppointmentiFrameShowOnHomeScreen && pluginConfig.ExternalAppointmentiFrameShowOnNextAppointmentScreen)
-                externalAppointmentiFrameShowOptions = eTExternalAppointmentiFrameShowOptions.Both;
+                externalAppointmentiFrameShowOptions = eTExternalAppointmentiFrameShowOptions.ShowOnHomeScreenANDShowOnNextAppointmentScreen;
             else if (pluginConfig.ExternalAppointmentiFrameShowOnHomeScreen)
-                externalAppointmentiFrameShowOptions = eTExternalAppointmentiFrameShowOptions.OnlyHomeScreen;
+                externalAppointmentiFrameShowOptions = eTExternalAppointmentiFrameShowOptions.ShowOnHomeScreen;
             else if (pluginConfig.ExternalAppointmentiFrameShowOnNextAppointmentScreen)
-                externalAppointmentiFrameShowOptions = eTExternalAppointmentiFrameShowOptions.OnlyNextAppointmentScreen;
+                externalAppointmentiFrameShowOptions = eTExternalAppointmentiFrameShowOptions.ShowOnNextAppointmentScreen;
 
             // The message limit below is forced to 0 unless at least one send option has a
             // non-empty MessageIdentifier.
             bool hasMessageFeedbackStat = pluginConfig.MessageSendOptions?.Where(x => !string.IsNullOrEmpty(x.MessageIdentifier))?.Count() > 0;
 
-            var initialsInputType = eTInitialsControlType.SingleValueAsOne;
+            var initialsInputType = eTInitialsControlType.SingleTextBox;
             // Priority order is birth-only, then single box, then multi box; when no flag is set,
             // the single box is used.
             if (pluginConfig.LoginConfig.InitialsConfig.UsesBirthOnly)
@@ -546,11 +546,11 @@ namespace syriRia.eTerminalService.Configlayer
             }
             else if (pluginConfig.LoginConfig.InitialsConfig.UseInitialsLoginSingleBox)
             {
-                initialsInputType = eTInitialsControlType.SingleValueAsOne;
+                initialsInputType = eTInitialsControlType.SingleTextBox;
             }
             else if (pluginConfig.LoginConfig.InitialsConfig.UseInitialsLoginMultiBox)
             {
-                initialsInputType = eTInitialsControlType.MultiValueBoxes;
+                initialsInputType = eTInitialsControlType.MultiTextBox;
             }
             var initialConfig = new eTInitialsBaseConfig
             {
@@ -838,24 +838,24 @@ namespace syriRia.eTerminalService.Configlayer
 
             // Enabled mappings come first, followed by the default waiting, surgery and adhoc
             // entries in that order, depending on scope.
-            if (scope == eTRoomScope.FullExamRoomMappings || scope == eTRoomScope.ExamRoomMappingsOnly)
+            if (scope == eTRoomScope.All || scope == eTRoomScope.All_Without_DEFAULTS)
             {
                 storageList = roomConfig.RoomMappings.Where(x => x.Enabled).Select(x => CreateEnvironmentRoomEntry(roomConfig, x)).ToList();
             }
 
-            if (scope == eTRoomScope.FullExamRoomMappings || scope == eTRoomScope.WaitingRoomsOnly)
+            if (scope == eTRoomScope.All || scope == eTRoomScope.Default_WR)
             {
                 var defaultRoomEntry = CreateDefaultEnvironmentRoomEntry(roomConfig, roomConfig.DefaultWaitingRoom, isWaitingRoom: true, isSurgeryRoom: false);
                 storageList.Add(defaultRoomEntry);
             }
 
-            if (scope == eTRoomScope.FullExamRoomMappings || scope == eTRoomScope.SurgeryRoomsOnly)
+            if (scope == eTRoomScope.All || scope == eTRoomScope.Default_SUR)
             {
                 var defaultRoomEntry = CreateDefaultEnvironmentRoomEntry(roomConfig, roomConfig.DefaultSurgeryRoom, isWaitingRoom: false, isSurgeryRoom: true);
                 storageList.Add(defaultRoomEntry);
             }
 
-            if (scope == eTRoomScope.FullExamRoomMappings || scope == eTRoomScope.AdhocRoomsOnly)
+            if (scope == eTRoomScope.All || scope == eTRoomScope.Default_ADHOC)
             {
                 var defaultAdhocEntry = CreateDefaultEnvironmentAdhocRoomEntry(roomConfig, roomConfig.DefaultAdhocRoom);
                 storageList.Add(defaultAdhocEntry);

@@ -21,12 +21,12 @@ namespace syriRia.eTerminalService.Datalayer
             {
                 Devices = new Dictionary<string, eTSessionType>()
                     {
-                            { mdWaitingRoomHelper, eTSessionType.SingleDeviceMultipleAccess },
-                            { medOrganizer, eTSessionType.SingleDeviceMultipleAccess},
-                            { quabenia, eTSessionType.SingleDeviceMultipleAccess},
-                            { welsarix, eTSessionType.SingleDeviceMultipleAccess},
-                            { talvitor, eTSessionType.SingleDeviceMultipleAccess},
-                            { m1, eTSessionType.SingleDeviceMultipleAccess},
+                            { mdWaitingRoomHelper, eTSessionType.PublicAPI },
+                            { medOrganizer, eTSessionType.PublicAPI},
+                            { quabenia, eTSessionType.PublicAPI},
+                            { welsarix, eTSessionType.PublicAPI},
+                            { talvitor, eTSessionType.PublicAPI},
+                            { m1, eTSessionType.PublicAPI},
                     };
 
                 if (Utility.AllowSwagger(null))

@@ -147,20 +147,20 @@ namespace syriRia.eTerminalService.Datalayer
             var mostProbabilEntry = Utility.FindClosestStartEntryToNow(appointments);
             var isPatientAllowedToLoginStatus = config.GetEnvIsPatientLoginAllowedBySettings(environmentID, mostProbabilEntry?.PatientLastCardReadDate, mostProbabilEntry?.FromVisitDatetime, mostProbabilEntry?.ExaminationID);
 
-            var isAllowedTologin = isPatientAllowedToLoginStatus.Status == eTLoginVerificationStatus.OK;
+            var isAllowedTologin = isPatientAllowedToLoginStatus.Status == eTLoginVerificationStatus.Valid;
             // None counts neither as allowed nor as blocked. It keeps the default texts and still
-            // prevents success, because success needs OK.
-            var isNotAllowedTologin = isPatientAllowedToLoginStatus.Status != eTLoginVerificationStatus.OK && isPatientAllowedToLoginStatus.Status != eTLoginVerificationStatus.None;
+            // prevents success, because success needs Valid.
+            var isNotAllowedTologin = isPatientAllowedToLoginStatus.Status != eTLoginVerificationStatus.Valid && isPatientAllowedToLoginStatus.Status != eTLoginVerificationStatus.None;
 
             // Only the first appointment's request action is used, even when several are returned.
             var patientApiRequestAction = appointments != null && appointments.Count() > 0 ? appointments.First().PatientAPIRequestAction : extPatientAction.None;
 
             // Only appointments of a single patient, with at least one entry and a login status of
-            // OK, can go on to examination selection; every other case starts from the info page
+            // Valid, can go on to examination selection; every other case starts from the info page
             // and may be overridden below. The trailing "&& true" does not change the result.
             var isStillAllowedTologin = haveAppointments && isUniqueResult && isAllowedTologin && true;
 
-            var suggest = isStillAllowedTologin ? eTSuggestedAction.SelectExaminationID : eTSuggestedAction.ShowInfoPage;
+            var suggest = isStillAllowedTologin ? eTSuggestedAction.ShowDetailPatientDataFlowPage : eTSuggestedAction.Default;
 
             // The overrides below apply only in initials mode, and their order matters: asking for
             // initials wins over offering a walk-in entry, and a missing result is checked before
@@ -171,21 +171,21 @@ namespace syriRia.eTerminalService.Datalayer
                 // for initials so that the search can be narrowed.
                 if (loginConfig.InitialsConfig.InputTypeSpecificConfig.LoginUsesBirthOnly && !isUniqueResult && String.IsNullOrEmpty(initials))
                 {
-                    suggest = eTSuggestedAction.GetInitials;
+                    suggest = eTSuggestedAction.ShowInitialsLoginPage;
                 }
                 else if (uiConfig.ShowAdhocCreatePageWhenNoResult && !haveAppointments)
                 {
-                    suggest = eTSuggestedAction.CreateRegistryEntry;
+                    suggest = eTSuggestedAction.ShowAdhocFlowPage;
                 }
                 else if (uiConfig.ShowAdhocCreatePageWhenNotUniqueResult && haveAppointments && !isUniqueResult)
                 {
-                    suggest = eTSuggestedAction.CreateRegistryEntry;
+                    suggest = eTSuggestedAction.ShowAdhocFlowPage;
                 }
 
                 // A patient action from the first appointment can only replace
-                // SelectExaminationID, so a blocked or non-unique login is never turned into a
+                // ShowDetailPatientDataFlowPage, so a blocked or non-unique login is never turned into a
                 // reception redirect.
-                if (suggest == eTSuggestedAction.SelectExaminationID && patientApiRequestAction != extPatientAction.None)
+                if (suggest == eTSuggestedAction.ShowDetailPatientDataFlowPage && patientApiRequestAction != extPatientAction.None)
                 {
                     suggest = Convert(suggest, patientApiRequestAction);
                 }
@@ -200,7 +200,7 @@ namespace syriRia.eTerminalService.Datalayer
 
             // A reception redirect replaces both header and message, whatever the login status
             // was.
-            if (suggest == eTSuggestedAction.PatientSendsDirectionToReception)
+            if (suggest == eTSuggestedAction.FullFlowWithSendToReception)
             {
                 headerTranslationKey = uiConfig.PatientAPIRequestAction_AlternativeSendDirection_Reception_HeaderTranslationKey;
                 infoTranslationKey = uiConfig.PatientAPIRequestAction_AlternativeSendDirection_Reception_MessageTranslationKey;
@@ -217,7 +217,7 @@ namespace syriRia.eTerminalService.Datalayer
             };
 
             // WasSuccessfull stays false whenever the login is not unique and allowed, even when
-            // an override has picked a screen such as GetInitials or CreateRegistryEntry.
+            // an override has picked a screen such as ShowInitialsLoginPage or ShowAdhocFlowPage.
             return result;
         }
 
@@ -225,7 +225,7 @@ namespace syriRia.eTerminalService.Datalayer
         {
             // Only AlternativeSendDirection_Reception changes the suggestion; any other action
             // keeps the given one.
-            if (action == extPatientAction.AlternativeSendDirection_Reception) return eTSuggestedAction.PatientSendsDirectionToReception;
+            if (action == extPatientAction.AlternativeSendDirection_Reception) return eTSuggestedAction.FullFlowWithSendToReception;
             return suggestedAction;
         }
 
@@ -238,7 +238,7 @@ namespace syriRia.eTerminalService.Datalayer
 
         /// <summary>
         /// Turns a blocking login status into a message key plus a time value. For example,
-        /// TOO_EARLY with Earliest at 08:45 gives the not-before key with InfoA "08:45". Every
+        /// Error_ToEarly with Earliest at 08:45 gives the not-before key with InfoA "08:45". Every
         /// status shares the same header key, and any other status gives empty texts.
         /// </summary>
         private static PatientAllowedStatusResultHelper GetTextsByPatientAllowedStatus(eTUIConfig config, eTLoginVerificationResult status)
@@ -246,17 +246,17 @@ namespace syriRia.eTerminalService.Datalayer
             var defaultErrorMessageTranslationKey = "";
             var infoA = "";
 
-            if (status.Status == eTLoginVerificationStatus.TOO_EARLY)
+            if (status.Status == eTLoginVerificationStatus.Error_ToEarly)
             {
                 defaultErrorMessageTranslationKey = config.PatientCheckinTimeNotBeforeMessageTranslationKey;
                 infoA = status.Earliest.HasValue ? $"{status.Earliest.Value:HH:mm}" : "";
             }
-            else if (status.Status == eTLoginVerificationStatus.TOO_LATE)
+            else if (status.Status == eTLoginVerificationStatus.Error_ToLate)
             {
                 defaultErrorMessageTranslationKey = config.PatientCheckinTimeNotLaterMessageTranslationKey;
                 infoA = status.Latest.HasValue ? $"{status.Latest.Value:HH:mm}" : "";
             }
-            else if (status.Status == eTLoginVerificationStatus.PATIENT_CARD_TOO_OLD)
+            else if (status.Status == eTLoginVerificationStatus.Error_AppointmentOutOfQuartal)
             {
                 defaultErrorMessageTranslationKey = config.BlockLoginWhenPatientCardExpiredTranslationKey;
             }
@@ -356,16 +356,16 @@ namespace syriRia.eTerminalService.Datalayer
             switch (sex)
             {
                 case extSex.Divers:
-                    return eTSex.Divers;
-                case extSex.Men:
-                    return eTSex.Men;
-                case extSex.Women:
-                    return eTSex.Women;
+                    return eTSex.Diverse;
+                case extSex.male:
+                    return eTSex.Male;
+                case extSex.FEMALE:
+                    return eTSex.Female;
                 case extSex.Other:
-                    return eTSex.Other;
+                    return eTSex.Indefinite;
                 default:
                 case extSex.Unknown:
-                    return eTSex.Unknown;
+                    return eTSex.unknown;
             }
         }
         #endregion
@@ -378,7 +378,7 @@ namespace syriRia.eTerminalService.Datalayer
             string environmentID, 
             string departmentID, 
             Func<eTTranslationHelper, eTTranslationHelperResult> resolveTranslations,
-            eTAdhocAppointmentState state = eTAdhocAppointmentState.Unknown
+            eTAdhocAppointmentState state = eTAdhocAppointmentState.unknown
         )
         {
             var cardInformations = resolveTranslations(new eTTranslationHelper()
@@ -463,7 +463,7 @@ namespace syriRia.eTerminalService.Datalayer
         {
             // The first room in environment scope is the walk-in room. It is used without a null
             // check, so an environment with no such room throws at the next step.
-            var roomForAdhoc = config.GetEnvRoomsFromConfig(environmentID, eTRoomScope.Environment).FirstOrDefault();
+            var roomForAdhoc = config.GetEnvRoomsFromConfig(environmentID, eTRoomScope.Default_ADHOC).FirstOrDefault();
             var uiConfig = config.GetEnvUIConfig(environmentID);
             var additionalRoomsConfig = uiConfig.AdhocAppointmentFeedbackConfig;
 
@@ -488,22 +488,22 @@ namespace syriRia.eTerminalService.Datalayer
 
             switch (adhocAppointment.State)
             {
-                case eTAdhocAppointmentState.Success:
+                case eTAdhocAppointmentState.Created:
                     adhocAppointment.HeaderTranslationKey = additionalRoomsConfig.HeaderSuccessTranslationKey;
                     adhocAppointment.InfoTranslationKey = additionalRoomsConfig.InfoSuccessTranslationKey;
                     break;
-                case eTAdhocAppointmentState.Failed_ListFull:
+                case eTAdhocAppointmentState.NotCreatedByListFull:
                     adhocAppointment.HeaderTranslationKey = additionalRoomsConfig.HeaderFailedByListFullTranslationKey;
                     adhocAppointment.InfoTranslationKey = additionalRoomsConfig.InfoFailedByListFullTranslationKey;
                     break;
-                case eTAdhocAppointmentState.Failed_Error:
+                case eTAdhocAppointmentState.NotCreatedByError:
                     adhocAppointment.HeaderTranslationKey = additionalRoomsConfig.HeaderFailedByErrorTranslationKey;
                     adhocAppointment.InfoTranslationKey = additionalRoomsConfig.InfoFailedByErrorTranslationKey;
                     break;
-                // Unknown and any unlisted state reuse the success header but show the default
+                // unknown and any unlisted state reuse the success header but show the default
                 // error message.
                 default:
-                case eTAdhocAppointmentState.Unknown:
+                case eTAdhocAppointmentState.unknown:
                     adhocAppointment.HeaderTranslationKey = additionalRoomsConfig.HeaderSuccessTranslationKey;
                     adhocAppointment.InfoTranslationKey = uiConfig.DefaultErrorMessageTranslationKey;
                     break;
@@ -735,16 +735,16 @@ namespace syriRia.eTerminalService.Datalayer
         {
             switch (sex)
             {
-                case eTSex.Divers:
+                case eTSex.Diverse:
                     return ExternalAPI.Core.extSex.Divers;
-                case eTSex.Men:
-                    return ExternalAPI.Core.extSex.Men;
-                case eTSex.Women:
-                    return ExternalAPI.Core.extSex.Women;
-                case eTSex.Other:
+                case eTSex.Male:
+                    return ExternalAPI.Core.extSex.male;
+                case eTSex.Female:
+                    return ExternalAPI.Core.extSex.FEMALE;
+                case eTSex.Indefinite:
                     return ExternalAPI.Core.extSex.Other;
                 default:
-                case eTSex.Unknown:
+                case eTSex.unknown:
                     return ExternalAPI.Core.extSex.Unknown;
             }
         }

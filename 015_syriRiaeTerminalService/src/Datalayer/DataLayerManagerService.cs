@@ -138,8 +138,8 @@ namespace syriRia.eTerminalService.Datalayer
                         foreach (var item in _DataLayersInternal)
                         {
                             // An environment counts as having extra settings only when at least
-                            // one ready internal layer is of plugin type AdditionalSettings.
-                            var settingsAvail = item.Value.Where(x => x.PluginType == ExternalAPI.PluginTypeEnum.AdditionalSettings && x.IsReady)
+                            // one ready internal layer is of plugin type Stats.
+                            var settingsAvail = item.Value.Where(x => x.PluginType == ExternalAPI.PluginTypeEnum.Stats && x.IsReady)
                                 .FirstOrDefault() != null;
                             _Config.SetEnvStatsPluginState(item.Key, settingsAvail);
                         }
@@ -575,7 +575,7 @@ namespace syriRia.eTerminalService.Datalayer
             var uiConfig = _Config.GetEnvUIConfig(envID);
             // Takes the first adhoc room. Its message identifier is the fallback when the client
             // sends none; with no adhoc room configured, that fallback throws.
-            var adhocRoomCfg = _Config.GetEnvRoomsFromConfig(envID, Core.Model.eTRoomScope.AdHoc).FirstOrDefault();
+            var adhocRoomCfg = _Config.GetEnvRoomsFromConfig(envID, Core.Model.eTRoomScope.Default_ADHOC).FirstOrDefault();
             Core.Model.eTAdhocCreateState adhocStatus = _Config.GetEnvUIConfig(envID).AdhocStatus;
             if (adhocStatus.AllowMoreAppointment)
             {
@@ -599,13 +599,13 @@ namespace syriRia.eTerminalService.Datalayer
             }
             else
             {
-                result = Converter.ToIntAdhocModel(message, _Config, uiConfig, envID, departmentID, ResolveTranslations, Core.Model.eTAdhocAppointmentState.Failed);
+                result = Converter.ToIntAdhocModel(message, _Config, uiConfig, envID, departmentID, ResolveTranslations, Core.Model.eTAdhocAppointmentState.NotCreatedByListFull);
             }
             return result;
         }
         private void AddAdhocWaitingRoomEntry(Core.Model.eTAdhocAppointment result, string envID, string departmentID)
         {
-            var waitingRooms = _Config.GetEnvRoomsFromConfig(envID, Core.Model.eTRoomScope.AdHoc);
+            var waitingRooms = _Config.GetEnvRoomsFromConfig(envID, Core.Model.eTRoomScope.Default_ADHOC);
             var wPE = Converter.ToWrEntry(result, departmentID, waitingRooms, () => _DataLayerExternal.GetWaitingRooms(departmentID));
             _StateLiveMonitor.AddOrUpdateWaitingRoomEntry(envID, departmentID, wPE, Core.Model.LiveMonitor.eTLiveMonitorPatientWaitingRoomStatus.Waiting);
         }
@@ -640,21 +640,21 @@ namespace syriRia.eTerminalService.Datalayer
                 result.SmartTVWebPushRegisterCodeUrl = codeUrl;
                 _StateLiveMonitor.AddOrUpdateWaitingRoomEntry(envID, departmentID, wPE, Core.Model.LiveMonitor.eTLiveMonitorPatientWaitingRoomStatus.Waiting);
                 Utility.Execute(GetInternalDataLayersByEnvironment(session).Select(x => x.CheckinToWaitingRoom(session, message, result)));
-                var deviceFound = _ExtDeviceService.GetFirstMappedDevices(token, Core.Model.Device.eTDeviceType.ThermalSlip);
+                var deviceFound = _ExtDeviceService.GetFirstMappedDevices(token, Core.Model.Device.eTDeviceType.PrinterDevice);
                 // The device type is checked again, because the lookup may return a device of
                 // another type.
-                if (deviceFound != null && deviceFound.DeviceType == Core.Model.Device.eTDeviceType.ThermalSlip)
+                if (deviceFound != null && deviceFound.DeviceType == Core.Model.Device.eTDeviceType.PrinterDevice)
                 {
                     var exportContent = Core.Model.Device.eTDeviceExportContentExtensions.Create()
                     .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.CreateEmptyLine(40))
                     .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.CreateCenterBold_Large(result.SmartTVCallInfo.Combined, 18))
-                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.CreateCenterBold("Ihre Aufruf-Nummer", Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.Medium, 24))
-                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.Create("Sie werden beim Terminbeginn über diese Nummer aufgerufen.", Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.Small, false, true, 32,36))
+                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.CreateCenterBold("Ihre Aufruf-Nummer", Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.Middle, 24))
+                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.Create("Sie werden beim Terminbeginn über diese Nummer aufgerufen.", Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.Normal, false, true, 32,36))
                     .Add(Core.Model.Device.DataTypes.eTDeviceExportDataQRCode.Create(webPushKey, 362, true,24))
-                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.Create("Wenn Sie stattdessen über Ihr Smartphone aufgerufen werden wollen:", Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.Small, false,true, 32))
-                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.Create("Scannen Sie diesen Code mit Ihrem Smartphone ein und folgen Sie den Anweisungen.", Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.Small, false, true, 32, 82))
-                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.Create(customerInfo.CustomerName, Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.ExtraSmall, false,true, 5))
-                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.Create(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") ?? "", Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.ExtraSmall, false, true, 32, 83));
+                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.Create("Wenn Sie stattdessen über Ihr Smartphone aufgerufen werden wollen:", Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.Normal, false,true, 32))
+                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.Create("Scannen Sie diesen Code mit Ihrem Smartphone ein und folgen Sie den Anweisungen.", Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.Normal, false, true, 32, 82))
+                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.Create(customerInfo.CustomerName, Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.Tiny, false,true, 5))
+                    .Add(Core.Model.Device.DataTypes.eTDeviceExportDataString.Create(DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") ?? "", Core.Model.Device.DataTypes.eTDeviceExportDataStringFontSize.Tiny, false, true, 32, 83));
 
                     // Fire and forget: the task is not awaited, so print errors never reach the
                     // caller and the check-in result is returned at once.
@@ -740,11 +740,11 @@ namespace syriRia.eTerminalService.Datalayer
             var result = true;
             var session = _SessionManager.GetStatsReference(token);
             var uiConfig = GetEnvUIConfig(token);
-            // When the feedback page is off, any choice the client sent is forced to None.
+            // When the feedback page is off, any choice the client sent is forced to undefined.
             if(uiConfig.ShowCustomerFeedbackPage == false)
             {
                 //Hack da falsch am client falsch gesetzt
-                message.Choice = Core.Model.eTFeedbackMessageOption.None;
+                message.Choice = Core.Model.eTFeedbackMessageOption.undefined;
             }
 
             Utility.Execute(GetInternalDataLayersByEnvironment(session).Select(x => x.SendFeedbackMessage(session, message)));
@@ -950,8 +950,8 @@ namespace syriRia.eTerminalService.Datalayer
                 {
                     ID = _DataLayerExternal != null ? _DataLayerExternal.TermPluginID : System.Guid.Empty,
                     Name = _DataLayerExternal != null ? _DataLayerExternal.TermPluginImpType.Assembly.GetName().Name : "-Not loaded-",
-                    Type = _DataLayerExternal != null ? _DataLayerExternal.TermPluginType : ExternalAPI.PluginTypeEnum.Base,
-                    SubType = _DataLayerExternal != null ? _DataLayerExternal.TermPluginSubType : ExternalAPI.PluginSubTypeEnum.NotSpecified,
+                    Type = _DataLayerExternal != null ? _DataLayerExternal.TermPluginType : ExternalAPI.PluginTypeEnum.None,
+                    SubType = _DataLayerExternal != null ? _DataLayerExternal.TermPluginSubType : ExternalAPI.PluginSubTypeEnum.None,
                     Version = _DataLayerExternal != null ? _DataLayerExternal.GetType().Assembly.GetName().Version.ToString() : "-Not loaded-",
                 },
                 InternalPlugins = internalLayers.Select(x =>

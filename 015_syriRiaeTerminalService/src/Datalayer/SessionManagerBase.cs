@@ -52,7 +52,7 @@ namespace syriRia.eTerminalService.Datalayer
         {
             eTSession parentSession = null;
             eTSession patSession = null;
-            if (token.Type == eTSessionType.System || token.Type == eTSessionType.Device || token.Type == eTSessionType.Practice)
+            if (token.Type == eTSessionType.System || token.Type == eTSessionType.Device || token.Type == eTSessionType.Device)
             {
                 parentSession = TryGetSession(token, token.Type);
             }
@@ -99,11 +99,11 @@ namespace syriRia.eTerminalService.Datalayer
                 {
                     patientSession.MetaData["PatientAge"] = meta.PatientAge;
                 }
-                if (meta.PatientSex != eTSex.Undefined)
+                if (meta.PatientSex != eTSex.unknown)
                 {
                     patientSession.MetaData["PatientSex"] = meta.PatientSex;
                 }
-                if (meta.Reason != eTInteruptionReason.NotAnswerd)
+                if (meta.Reason != eTInteruptionReason.unknown)
                 {
                     patientSession.MetaData["Reason"] = meta.Reason;
                 }
@@ -184,18 +184,18 @@ namespace syriRia.eTerminalService.Datalayer
                 }
             }
         }
-        private eTSession TryGetSession(eTAuthToken token, eTSessionType expected = eTSessionType.Undefined)
+        private eTSession TryGetSession(eTAuthToken token, eTSessionType expected = eTSessionType.unknown)
         {      
             var dic = GetDictionary(token.Type);
             var session = dic?.Where(x => x.Value.AuthToken == token.AuthToken).Select(x => x.Value).FirstOrDefault();
 
             if (session == null)
             {
-                var isUnEvmironmentRestClient = !string.IsNullOrEmpty(token?.AuthToken) ? AllowedRestClients.GetORCreateDevices().ContainsKey(token.AuthToken) : token?.Scope == eTAPIScope.System;
+                var isUnEvmironmentRestClient = !string.IsNullOrEmpty(token?.AuthToken) ? AllowedRestClients.GetORCreateDevices().ContainsKey(token.AuthToken) : token?.Scope == eTAPIScope.InternalOnly;
                 var currentSessionKind = !string.IsNullOrEmpty(token?.AuthToken) ? AllowedRestClients.GetORCreateDevices().Where(x => x.Key == token.AuthToken).Select(x => x.Value).FirstOrDefault() : token.Type;
                 if (isUnEvmironmentRestClient && (currentSessionKind == expected || currentSessionKind == eTSessionType.System))
                 {                  
-                    if(token.Scope == eTAPIScope.System)
+                    if(token.Scope == eTAPIScope.InternalOnly)
                     {
                         var envid = token.GetEnvIDForSessionManger();
                         if (string.IsNullOrEmpty(envid))

@@ -25,16 +25,7 @@ namespace syriRia.eTerminalService.Devices.Common.Model.Export
         Tiny,
         Normal,
         Middle,
-        Large,
-
-        // Other names of the values above: the printer's image sizes and its character sizes.
-        S = Tiny,
-        M = Normal,
-        L = Middle,
-        XL = Large,
-        Size1 = Normal,
-        Size2 = Middle,
-        Size4 = Large
+        Large
     }
 
     public class ExportContentQRCode : ExportContentBase

@@ -8,11 +8,6 @@ namespace syriRia.eTerminalService.Core.Model.Device.DataTypes
         Tiny,
         Normal,
         Middle,
-        Large,
-
-        // Other names of the values above, used by the check-in slip.
-        ExtraSmall = Tiny,
-        Small = Normal,
-        Medium = Middle
+        Large
     }
 }

@@ -175,14 +175,14 @@ namespace syriRia.eTerminalService.Configlayer.SQL
         /// </summary>
         /// <param name="clientType"></param>
         /// <returns></returns>
-        public IEnumerable<eTClient> GetClients(eTDeviceClientType clientType = eTDeviceClientType.NotDefined)
+        public IEnumerable<eTClient> GetClients(eTDeviceClientType clientType = eTDeviceClientType.All)
         {
             using (var context = new StateDBContext())
             {
                 IQueryable<ClientState> query = context.ClientState.AsQueryable();
 
-                // NotDefined means no type filter, so every client is returned.
-                if (clientType != eTDeviceClientType.NotDefined)
+                // All means no type filter, so every client is returned.
+                if (clientType != eTDeviceClientType.All)
                     query = query.Where(x => x.ClientType == (int)clientType);
 
                 var resultList = query.Select(x => new eTClient()
@@ -235,7 +235,7 @@ namespace syriRia.eTerminalService.Configlayer.SQL
                         dbresult.ExternalAppointmentID = result?.AppointmentID;
                         dbresult.NeedsPatientCard = result?.Patient?.PVSNeedsCard == true;
                         dbresult.ExternalPatientID = result?.Patient?.ID; // Key for upd. card state
-                        dbresult.PatientDisplayName = result?.Patient?.GetFullName(eTSmartTVPatientRenderMode.FirstNameAndLastNameInitial);
+                        dbresult.PatientDisplayName = result?.Patient?.GetFullName(eTSmartTVPatientRenderMode.ModeC_PreName_Full_Name_Full);
                         dbresult.ExternalWaitingRoomID = result?.WaitingRoomID;
                         dbresult.WaitingRoomDisplayName = result?.WaitingRoomName;
 
@@ -269,7 +269,7 @@ namespace syriRia.eTerminalService.Configlayer.SQL
 
                         // The callback fires inside the lock after saving; the NeedsCard kind is
                         // signalled whenever the entry needs a card.
-                        mOnStatusChangedCallback?.Invoke(dbresult.NeedsPatientCard ? eTLiveMonitorKind.WaitingRoomStatus_NeedsCard : eTLiveMonitorKind.WaitingRoomStatus, envID);
+                        mOnStatusChangedCallback?.Invoke(dbresult.NeedsPatientCard ? eTLiveMonitorKind.WaitingRoomList_Filter_PatientCardMissing : eTLiveMonitorKind.WaitingRoomList, envID);
                     }
                 }
             }
@@ -294,7 +294,7 @@ namespace syriRia.eTerminalService.Configlayer.SQL
                         context.Update(entry);
                         context.SaveChanges();
 
-                        mOnStatusChangedCallback?.Invoke(eTLiveMonitorKind.UserMessage, entry.EnvironmentID);
+                        mOnStatusChangedCallback?.Invoke(eTLiveMonitorKind.PatientMessagesList, entry.EnvironmentID);
                     }
                 }
             }
@@ -327,8 +327,8 @@ namespace syriRia.eTerminalService.Configlayer.SQL
                         dbresult.ExternalAppointmentID = result?.Message?.AppointmentID;
                         dbresult.Message = result?.Message?.Message?.Message;
                         dbresult.MessageCategoryKey = result?.Message?.Message?.MessageIdentifier;
-                        dbresult.PatientDisplayName = result?.Message?.Patient?.GetFullName(eTSmartTVPatientRenderMode.FirstNameAndLastNameInitial);
-                        dbresult.Status = eTLiveMonitorUserMessageTaskStatus.New;
+                        dbresult.PatientDisplayName = result?.Message?.Patient?.GetFullName(eTSmartTVPatientRenderMode.ModeC_PreName_Full_Name_Full);
+                        dbresult.Status = eTLiveMonitorUserMessageTaskStatus.Open;
 
                         if (dbresult.ID == 0)
                         {
@@ -341,7 +341,7 @@ namespace syriRia.eTerminalService.Configlayer.SQL
 
                         context.SaveChanges();
 
-                        mOnStatusChangedCallback?.Invoke(eTLiveMonitorKind.UserMessage, envID);
+                        mOnStatusChangedCallback?.Invoke(eTLiveMonitorKind.PatientMessagesList, envID);
                     }
                 }
             }
@@ -364,9 +364,9 @@ namespace syriRia.eTerminalService.Configlayer.SQL
                 {
                     IQueryable<ILivemonitorFilterHelper> querybuilder;
 
-                    if (kind == eTLiveMonitorKind.WaitingRoomStatus || kind == eTLiveMonitorKind.WaitingRoomStatus_NeedsCard)
+                    if (kind == eTLiveMonitorKind.WaitingRoomList || kind == eTLiveMonitorKind.WaitingRoomList_Filter_PatientCardMissing)
                     {
-                        if (kind == eTLiveMonitorKind.WaitingRoomStatus_NeedsCard)
+                        if (kind == eTLiveMonitorKind.WaitingRoomList_Filter_PatientCardMissing)
                             querybuilder = context.LiveMonitorWaitingRoomState.Where(x => x.NeedsPatientCard == true);
                         else
                             querybuilder = context.LiveMonitorWaitingRoomState;
@@ -402,9 +402,9 @@ namespace syriRia.eTerminalService.Configlayer.SQL
                 {
                     IQueryable<ILivemonitorFilterHelper> querybuilder;
 
-                    if (kind == eTLiveMonitorKind.WaitingRoomStatus || kind == eTLiveMonitorKind.WaitingRoomStatus_NeedsCard)
+                    if (kind == eTLiveMonitorKind.WaitingRoomList || kind == eTLiveMonitorKind.WaitingRoomList_Filter_PatientCardMissing)
                     {
-                        if (kind == eTLiveMonitorKind.WaitingRoomStatus_NeedsCard)
+                        if (kind == eTLiveMonitorKind.WaitingRoomList_Filter_PatientCardMissing)
                             querybuilder = context.LiveMonitorWaitingRoomState.Where(x => x.NeedsPatientCard == true);
                         else
                             querybuilder = context.LiveMonitorWaitingRoomState;
@@ -430,7 +430,7 @@ namespace syriRia.eTerminalService.Configlayer.SQL
         private IEnumerable<eTLiveMonitorDataEntry> CreateResult(eTLiveMonitorKind kind, string envID, Func<eTLiveMonitorKind, string, string, string> resolveTranslation, IQueryable<ILivemonitorFilterHelper> query)
         {
             IEnumerable<eTLiveMonitorDataEntry> result;
-            if (kind == eTLiveMonitorKind.WaitingRoomStatus || kind == eTLiveMonitorKind.WaitingRoomStatus_NeedsCard)
+            if (kind == eTLiveMonitorKind.WaitingRoomList || kind == eTLiveMonitorKind.WaitingRoomList_Filter_PatientCardMissing)
             {
                 // The cast matches the source chosen by the same kind test in the caller, and the
                 // rows are loaded here while the context is still open.
@@ -509,7 +509,7 @@ namespace syriRia.eTerminalService.Configlayer.SQL
                 }
                 else
                 {
-                    return PluginSubTypeEnum.NotDefined;
+                    return PluginSubTypeEnum.None;
                 }
             }
         }
@@ -918,13 +918,13 @@ namespace syriRia.eTerminalService.Configlayer.SQL
             {
                 if (string.IsNullOrEmpty(result.SurgeryRoomDescriptionTranslationKey))
                 {
-                    var element = _Config.GetEnvRoomsFromConfig(helper.EnvironmentID, eTRoomScope.Surgery).FirstOrDefault();
+                    var element = _Config.GetEnvRoomsFromConfig(helper.EnvironmentID, eTRoomScope.Default_SUR).FirstOrDefault();
                     result.SurgeryRoomDescriptionTranslationKey = element?.SurgeryRoomDescriptionTranslationKey;
                 }
 
                 if (string.IsNullOrEmpty(result.WaitingRoomDescriptionTranslationKey))
                 {
-                    var element = _Config.GetEnvRoomsFromConfig(helper.EnvironmentID, eTRoomScope.Waiting).FirstOrDefault();
+                    var element = _Config.GetEnvRoomsFromConfig(helper.EnvironmentID, eTRoomScope.Default_WR).FirstOrDefault();
                     result.WaitingRoomDescriptionTranslationKey = element?.WaitingRoomDescriptionTranslationKey;
                 }
             }
@@ -1062,9 +1062,9 @@ namespace syriRia.eTerminalService.Configlayer.SQL
         /// <returns></returns>
         private eTEnvironmentRoomEntry GetBestConfigRoomMapping(eTTranslationHelper helper, out IEnumerable<eTEnvironmentRoomEntry> configRooms)
         {
-            // Adhoc appointments are matched only against the Adhoc room scope, all others against
-            // OnlyCallFunctions.
-            eTRoomScope scope = helper.IsAdhoc ? eTRoomScope.Adhoc : eTRoomScope.OnlyCallFunctions;
+            // Adhoc appointments are matched only against the Default_ADHOC room scope, all others against
+            // All_Without_DEFAULTS.
+            eTRoomScope scope = helper.IsAdhoc ? eTRoomScope.Default_ADHOC : eTRoomScope.All_Without_DEFAULTS;
             configRooms = _Config.GetEnvRoomsFromConfig(helper.EnvironmentID, scope);
             eTEnvironmentRoomEntry bestMappingRoom = null;
 

@@ -46,7 +46,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
 			var token = deviceAuthToken.ToDTO();
 			// Only administration sessions pass; every endpoint here checks this before reading or
 			// changing configuration.
-			_DLService.ValidateSessionThrowExIfNot(token, guardContextType:eTSessionType.Adminstration);
+			_DLService.ValidateSessionThrowExIfNot(token, guardContextType:eTSessionType.Device);
 
 			var serverConfig = _DLService.GetFullConfig(token);
 			var pluginInfos = _DLService.GetPluginMetaInfos(token);
@@ -70,7 +70,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
 			)
 		{
 			var token = deviceAuthToken.ToDTO();
-			_DLService.ValidateSessionThrowExIfNot(token, guardContextType: eTSessionType.Adminstration);
+			_DLService.ValidateSessionThrowExIfNot(token, guardContextType: eTSessionType.Device);
 
 			// A null body reaches the constructor as a null string instead of throwing here; the
 			// body is passed on as its raw JSON text.
@@ -91,7 +91,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
 			[FromBody]RestAdminNewsPageEntry previewNewsEntry, string langCode, string roomID)
 		{
 			var token = deviceAuthToken.ToDTO();
-			_DLService.ValidateSessionThrowExIfNot(token, guardContextType: eTSessionType.Adminstration);
+			_DLService.ValidateSessionThrowExIfNot(token, guardContextType: eTSessionType.Device);
 
 			// A missing body is silently ignored, so the caller gets no error and nothing is
 			// previewed.

@@ -51,7 +51,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
 			eTAuthToken deviceToken = deviceAuthToken.ToDTO();
 			// Code lookup needs a terminal device session, unlike the personal-data lookup below,
 			// which needs a patient session.
-			_DLService.ValidateSessionThrowExIfNot(deviceToken, guardContextType: eTSessionType.ETerminal);
+			_DLService.ValidateSessionThrowExIfNot(deviceToken, guardContextType: eTSessionType.Device);
 
 			// The raw code is written to the log as well as to the call log below.
 			_Logger.LogInformation("GetByCode: " + code);

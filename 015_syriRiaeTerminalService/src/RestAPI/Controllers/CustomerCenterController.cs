@@ -42,7 +42,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         {
             eTAuthToken deviceAuthTokenDTO = Converter.ToDTO(deviceAuthToken);
 
-            _DLService.ValidateSessionThrowExIfNot(deviceAuthTokenDTO, eTSessionType.RegisteredDevice, true);
+            _DLService.ValidateSessionThrowExIfNot(deviceAuthTokenDTO, eTSessionType.Device, true);
 
             SessionManager session = _ServiceProvider.GetService<SessionManager>();
 
@@ -62,7 +62,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         {
             eTAuthToken deviceAuthTokenDTO = Converter.ToDTO(deviceAuthToken);
 
-            _DLService.ValidateSessionThrowExIfNot(deviceAuthTokenDTO, eTSessionType.RegisteredDevice, true);
+            _DLService.ValidateSessionThrowExIfNot(deviceAuthTokenDTO, eTSessionType.Device, true);
 
             eTUIConfig config = _DLService.GetEnvUIConfig(deviceAuthTokenDTO);
 
@@ -77,7 +77,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         public RestSettingsState GetSettingsInfo([FromQuery] RestAuthToken deviceAuthToken)
         {
             eTAuthToken deviceAuthTokenDTO = Converter.ToDTO(deviceAuthToken);
-            _DLService.ValidateSessionThrowExIfNot(deviceAuthTokenDTO, eTSessionType.RegisteredDevice, true);
+            _DLService.ValidateSessionThrowExIfNot(deviceAuthTokenDTO, eTSessionType.Device, true);
 
             SessionManager session = _ServiceProvider.GetService<SessionManager>();
 
@@ -97,7 +97,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         {
             eTAuthToken deviceAuthTokenDTO = Converter.ToDTO(deviceAuthToken);
 
-            _DLService.ValidateSessionThrowExIfNot(deviceAuthTokenDTO, eTSessionType.RegisteredDevice, true);
+            _DLService.ValidateSessionThrowExIfNot(deviceAuthTokenDTO, eTSessionType.Device, true);
 
             eTLanguageTranslation transcations = _DLService.GetTranslation(deviceAuthTokenDTO, langCode);
 

@@ -209,19 +209,19 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         {
             if (!string.IsNullOrEmpty(message) && string.IsNullOrEmpty(appointmentID))
             {
-                return ClientNotificationStatus.ERROR;
+                return ClientNotificationStatus.Error;
             }
             switch (status)
             {
                 case "removed":
-                    return ClientNotificationStatus.DELETED;
+                    return ClientNotificationStatus.Removed;
                 case "inserted":
-                    return ClientNotificationStatus.INSERTED;
+                    return ClientNotificationStatus.Inserted;
                 case "read":
-                    return ClientNotificationStatus.READ;
+                    return ClientNotificationStatus.Inserted;
                 case "error":
                 default:
-                    return ClientNotificationStatus.ERROR;
+                    return ClientNotificationStatus.Error;
             }
         }
     }

@@ -40,7 +40,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         public RestEFormsOrderPP GetQuestionaireList([FromQuery] RestAuthToken deviceAuthToken)
         {
             eTAuthToken eTAuthToken = Converter.ToDTO(deviceAuthToken);
-            _DLService.ValidateSessionThrowExIfNot(eTAuthToken, eTSessionType.ProcessProposal, logAccess: true);
+            _DLService.ValidateSessionThrowExIfNot(eTAuthToken, eTSessionType.Device, logAccess: true);
             RestEFormsOrderPP eFormsOrderPP = _FhirService.GetOrder(eTAuthToken);
             LogFunctionCall(_Logger, _TelemetryLogger, null, null, 0, null,Request.Path.Value, CreateFuncParams("deviceAuthToken", deviceAuthToken).CreateFuncParams("RESPONSE_KEY", eFormsOrderPP));
             return eFormsOrderPP;
@@ -51,7 +51,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         {
             CheckUploadAllowed(fileContent);
 
-            var storageDirectory = _Config.GetStorageDirectory(envID, eTTargetDirectory.Filedata);
+            var storageDirectory = _Config.GetStorageDirectory(envID, eTTargetDirectory.FhirDocumentStore);
 
             var name = Guid.NewGuid().ToString("N");
             var fpDocument = Path.Combine(storageDirectory, $"{name}");

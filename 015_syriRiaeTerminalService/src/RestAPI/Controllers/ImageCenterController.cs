@@ -85,7 +85,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
                 var config = AppContextService._ServiceProvider.GetService<IDepartmentsConfigDataLayer>();
                 var envUIConfig = config.GetEnvUIConfig(envID);
                 var envPhysicans = config.GetEnvPhysicans(envID);
-                var envPhysicansImageDirecotry = config.GetStorageDirectory(envID, eTTargetDirectory.eTPhysicanImagesRootDir);
+                var envPhysicansImageDirecotry = config.GetStorageDirectory(envID, eTTargetDirectory.PhyiciansImageStore);
                 var physiciansUIConfig = envUIConfig.PhysiciansUIConfig;
 
                 //try set default
@@ -195,7 +195,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
                 //read env config
                 var envUIConfig = _Config.GetEnvUIConfig(envID);
                 var envPhysicans = _Config.GetEnvPhysicans(envID);
-                var envPhysicansImageDirecotry = _Config.GetStorageDirectory(envID, eTTargetDirectory.eTPhysicanImagesRootDir);
+                var envPhysicansImageDirecotry = _Config.GetStorageDirectory(envID, eTTargetDirectory.PhyiciansImageStore);
                 var physiciansUIConfig = envUIConfig.PhysiciansUIConfig;
 
                 //try set default
@@ -379,7 +379,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             var token = eTAuthToken.CreateInternalUsage(envID);
             var currentState = _DLService.GetFullConfig(token);
             var currPhysicanConf = currentState.EnvConfig.PluginConfig.PhysiciansConfig;
-            var envPhysicansDirecotry = _Config.GetStorageDirectory(envID, eTTargetDirectory.eTPhysicanImagesRootDir);
+            var envPhysicansDirecotry = _Config.GetStorageDirectory(envID, eTTargetDirectory.PhyiciansImageStore);
 
             //save file to disk
             var newImageFilePath = await RestUtility.StoreFileToDiskWithBackupAsync(System.IO.Path.Combine(envPhysicansDirecotry, id ?? ""), fileContent);

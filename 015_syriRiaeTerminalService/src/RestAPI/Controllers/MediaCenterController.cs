@@ -184,7 +184,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         private string TryGetMediaFilePathFromMediaStore(string mediaKey, string envID)
         {
             var result = "";
-            var fp = RestUtility.TryGetFilePathFromMediaIdent(_Config, eTTargetDirectory.Helper, envID, mediaKey);
+            var fp = RestUtility.TryGetFilePathFromMediaIdent(_Config, eTTargetDirectory.MediaStore, envID, mediaKey);
             if(System.IO.File.Exists(fp))
             {
                 result = fp;
@@ -197,7 +197,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         {
             CheckUploadAllowed(fileContent);
 
-            var targetDirectoryPath = _Config.GetStorageDirectory(envID, eTTargetDirectory.Helper);
+            var targetDirectoryPath = _Config.GetStorageDirectory(envID, eTTargetDirectory.MediaStore);
             var fileTargetPath = Path.Combine(targetDirectoryPath, mediaFileIdent??"");
             var writeToPath = await RestUtility.StoreFileToDiskWithBackupAsync(fileTargetPath, fileContent);
 

@@ -92,23 +92,22 @@ namespace syriRia.eTerminalService.RestAPI.Model
         public static eTInteruptionReason ToDTO(this RestInteruptionReason reason)
         {
             // Several reasons collapse into one target value. Both server errors and timeouts
-            // become Error, and a user cancel becomes IncorrectInput, so this mapping cannot be
-            // reversed.
+            // become GeneralServerError, so this mapping cannot be reversed.
             switch (reason)
             {
                 case RestInteruptionReason.GeneralServerError:
-                    return eTInteruptionReason.Error;
+                    return eTInteruptionReason.GeneralServerError;
                 case RestInteruptionReason.RequestTimeout:
-                    return eTInteruptionReason.Error;
+                    return eTInteruptionReason.GeneralServerError;
                 case RestInteruptionReason.UserInputTimeout:
-                    return eTInteruptionReason.UserNotPresent;
+                    return eTInteruptionReason.UserInputTimeout;
                 case RestInteruptionReason.CancelledByUser:
-                    return eTInteruptionReason.IncorrectInput;
-                // Default means the flow ended normally, so it maps to Completed.
+                    return eTInteruptionReason.CancelledByUser;
+                // Default means the flow ended normally, so it maps to unknown.
                 case RestInteruptionReason.Default:
-                    return eTInteruptionReason.Completed;
+                    return eTInteruptionReason.unknown;
                 default:
-                    return eTInteruptionReason.undefined;
+                    return eTInteruptionReason.unknown;
             }
         }
 
@@ -118,7 +117,7 @@ namespace syriRia.eTerminalService.RestAPI.Model
             {
                 AuthToken = authToken.AuthToken,
                 Type = authToken.Kind.ToDTO(), //Patient, Device or API
-                Scope = eTAPIScope.External,
+                Scope = eTAPIScope.Full,
             };
         }
 
@@ -127,13 +126,13 @@ namespace syriRia.eTerminalService.RestAPI.Model
             switch (authTokenkind)
             {
                 case RestAuthTokenKind.PublicAPI:
-                    return eTSessionType.API;
+                    return eTSessionType.PublicAPI;
                 case RestAuthTokenKind.Device:
                     return eTSessionType.Device;
                 case RestAuthTokenKind.Patient:
                     return eTSessionType.Patient;
                 default:
-                    return eTSessionType.undefined;
+                    return eTSessionType.unknown;
             }
         }
 
@@ -167,10 +166,10 @@ namespace syriRia.eTerminalService.RestAPI.Model
                     return eTSex.Male;
                 case RestSex.Female:
                     return eTSex.Female;
-                // An unknown sex and any value not listed both map to undefined.
+                // An unknown sex and any value not listed both map to unknown.
                 case RestSex.unknown:
                 default:
-                    return eTSex.undefined;
+                    return eTSex.unknown;
             }
         }
 
@@ -179,13 +178,13 @@ namespace syriRia.eTerminalService.RestAPI.Model
             switch (kind)
             {
                 case RestAuthDeviceKind.eTerminalClient:
-                    return eTDeviceClientType.eTerminal;
+                    return eTDeviceClientType.eTerminalClient;
                 case RestAuthDeviceKind.AdminTool:
                     return eTDeviceClientType.AdminTool;
                 case RestAuthDeviceKind.SmartTV:
                     return eTDeviceClientType.SmartTV;
                 default:
-                    return eTDeviceClientType.undefined;
+                    return eTDeviceClientType.undefiend;
             }
         }
 
@@ -296,8 +295,8 @@ namespace syriRia.eTerminalService.RestAPI.Model
                     return RestSex.Male;
                 case eTSex.Female:
                     return RestSex.Female;
-                // The reverse mapping sends both undefined and any unlisted value to unknown.
-                case eTSex.undefined:
+                // The reverse mapping sends both unknown and any unlisted value to unknown.
+                case eTSex.unknown:
                 default:
                     return RestSex.unknown;
             }
@@ -474,7 +473,7 @@ namespace syriRia.eTerminalService.RestAPI.Model
 
                 HeaderTranslationKey = appointmentResult.HeaderTranslationKey,
                 InfoTranslationKey = appointmentResult.InfoTranslationKey,
-                WasSuccessfull = appointmentResult.State == eTAdhocAppointmentState.Success,
+                WasSuccessfull = appointmentResult.State == eTAdhocAppointmentState.Created,
             };
         }
 

@@ -45,7 +45,7 @@ namespace syriRia.eTerminalService.Services.ClientSrv
 
         public eTClient? RegisterClient(eTSession session, string clientIP)
         {
-            // The check relies on the enum ordering. Any kind at or below All, NotSet included, is
+            // The check relies on the enum ordering. Any kind at or below All, undefiend included, is
             // refused.
             if (session.DeviceKind <= eTDeviceClientType.All)
             {
@@ -66,9 +66,9 @@ namespace syriRia.eTerminalService.Services.ClientSrv
             }
             lClient = lDicKnownClientsByClientID[session.DeviceIdentifier];
 
-            // Only login sessions update the type, IP and token and persist the client. Other
+            // Only device sessions update the type, IP and token and persist the client. Other
             // session kinds return the stored entry unchanged.
-            if (session.Kind == eTSessionType.Login)
+            if (session.Kind == eTSessionType.Device)
             {
                 lClient.Type = session.DeviceKind;
                 lClient.Current_eTerminalClientIP = clientIP;
@@ -130,7 +130,7 @@ namespace syriRia.eTerminalService.Services.ClientSrv
 
         public eTClient? GetConnectedClientByAuthToken(eTAuthToken authToken)
         {
-            // The token's client type selects the set. NotSet gives an empty result.
+            // The token's client type selects the set. undefiend gives an empty result.
             IEnumerable<eTClient> lConnectedClients = GetAllClients(authToken.ClientType);
             // The token is compared only against clients that are currently connected over
             // SignalR.
@@ -154,7 +154,7 @@ namespace syriRia.eTerminalService.Services.ClientSrv
         /// </summary>
         public IEnumerable<eTClient> GetAllClients(eTDeviceClientType clientType)
         {
-            if (clientType == eTDeviceClientType.NotSet)
+            if (clientType == eTDeviceClientType.undefiend)
             {
                 return Enumerable.Empty<eTClient>();
             }

@@ -29,9 +29,9 @@ namespace syriRia.eTerminalService.Services.DeviceService
     {
         bool IsRunning { get; }
 
-        eTServiceDevice GetFirstMappedDevices(eTAuthToken token, eTDeviceType filter = eTDeviceType.None);
+        eTServiceDevice GetFirstMappedDevices(eTAuthToken token, eTDeviceType filter = eTDeviceType.undefiend);
 
-        IEnumerable<eTServiceDevice> GetMappedDevices(eTAuthToken token, eTDeviceType filter = eTDeviceType.None);
+        IEnumerable<eTServiceDevice> GetMappedDevices(eTAuthToken token, eTDeviceType filter = eTDeviceType.undefiend);
 
         bool TryExecuteDeviceAction(eTServiceDevice device, IEnumerable<eTDeviceExportContentBase> data);
         Task<bool> TryExecuteDeviceActionAsync(eTServiceDevice device, IEnumerable<eTDeviceExportContentBase> data);
@@ -106,7 +106,7 @@ namespace syriRia.eTerminalService.Services.DeviceService
         /// <summary>
         /// Returns null when nothing matches, after logging the token serialized as JSON.
         /// </summary>
-        public eTServiceDevice GetFirstMappedDevices(eTAuthToken token, eTDeviceType filter = eTDeviceType.None)
+        public eTServiceDevice GetFirstMappedDevices(eTAuthToken token, eTDeviceType filter = eTDeviceType.undefiend)
         {
             var tmp = GetMappedDevices(token, filter);
             var device = tmp?.FirstOrDefault();
@@ -121,7 +121,7 @@ namespace syriRia.eTerminalService.Services.DeviceService
             return device;
         }
 
-        public IEnumerable<eTServiceDevice> GetMappedDevices(eTAuthToken token, eTDeviceType filter = eTDeviceType.None)
+        public IEnumerable<eTServiceDevice> GetMappedDevices(eTAuthToken token, eTDeviceType filter = eTDeviceType.undefiend)
         {
             // The session's environment selects the configuration.
             eTSessionReference sessionRef = this._SessionManager.GetStatsReference(token);
@@ -144,8 +144,8 @@ namespace syriRia.eTerminalService.Services.DeviceService
                 .Select(x => x.Device);
             }
 
-            // eTDeviceType.None means no type filter.
-            if (filter != eTDeviceType.None)
+            // eTDeviceType.undefiend means no type filter.
+            if (filter != eTDeviceType.undefiend)
             {
                 devices = devices.Where(x => x.DeviceType == filter);
             }
@@ -273,15 +273,15 @@ namespace syriRia.eTerminalService.Services.DeviceService
                         // devices but registers none.
                         if (manager.GetType() == typeof(CardReaderDeviceManager))
                         {
-                            await RegisterDeviceByTypeAsync(manager, config, devices, eTDeviceType.CardReader);
+                            await RegisterDeviceByTypeAsync(manager, config, devices, eTDeviceType.CardReaderDevice);
                         }
                         else if (manager.GetType() == typeof(BarcodeReaderDeviceManager))
                         {
-                            await RegisterDeviceByTypeAsync(manager, config, devices, eTDeviceType.BarcodeReader);
+                            await RegisterDeviceByTypeAsync(manager, config, devices, eTDeviceType.BarcodeDevice);
                         }
                         else if (manager.GetType() == typeof(PrinterDeviceManager))
                         {
-                            await RegisterDeviceByTypeAsync(manager, config, devices, eTDeviceType.Printer);
+                            await RegisterDeviceByTypeAsync(manager, config, devices, eTDeviceType.PrinterDevice);
                         }
 
                     }
@@ -446,13 +446,13 @@ namespace syriRia.eTerminalService.Services.DeviceService
         {
             switch (status)
             {
-                case DeviceStatus.InUse:
+                case DeviceStatus.Ready:
                     return ClientNotificationStatus.Inserted;
-                case DeviceStatus.Available:
+                case DeviceStatus.Removed:
                     return ClientNotificationStatus.Removed;
-                case DeviceStatus.Unavailable:
+                case DeviceStatus.Error:
                     return ClientNotificationStatus.Error;
-                case DeviceStatus.Occupied:
+                case DeviceStatus.Reading:
                     return ClientNotificationStatus.Wait;
             }
 
@@ -462,19 +462,19 @@ namespace syriRia.eTerminalService.Services.DeviceService
 
         private IExportDeviceManager? GetManagerByDevice(eTServiceDevice device)
         {
-            var dType = device?.DeviceType ?? eTDeviceType.None;
+            var dType = device?.DeviceType ?? eTDeviceType.undefiend;
             var manager = GetManagerByType(dType);
 
             return manager;
         }
 
         /// <summary>
-        /// Only printers have an export manager. Every other type, including None, yields null.
+        /// Only printers have an export manager. Every other type, including undefiend, yields null.
         /// </summary>
         private IExportDeviceManager? GetManagerByType(eTDeviceType dType)
         {
             
-            if (dType == eTDeviceType.Printer)
+            if (dType == eTDeviceType.PrinterDevice)
             {
                 // The manager is found by its ManagerName, which must equal the class name.
                 var printerManager = mActiveExportDeviceManagers.Where(x => x.ManagerName == nameof(PrinterDeviceManager)).FirstOrDefault();
@@ -494,15 +494,15 @@ namespace syriRia.eTerminalService.Services.DeviceService
             {
                 case nameof(CardReaderDeviceManager):
                     {
-                        return config.DeviceConfigurations.Any(x => x.Enabled && x.Device.DeviceType == eTDeviceType.CardReader);
+                        return config.DeviceConfigurations.Any(x => x.Enabled && x.Device.DeviceType == eTDeviceType.CardReaderDevice);
                     }
                 case nameof(BarcodeReaderDeviceManager):
                     {
-                        return config.DeviceConfigurations.Any(x => x.Enabled && x.Device.DeviceType == eTDeviceType.BarcodeReader);
+                        return config.DeviceConfigurations.Any(x => x.Enabled && x.Device.DeviceType == eTDeviceType.BarcodeDevice);
                     }
                 case nameof(PrinterDeviceManager):
                     {
-                        return config.DeviceConfigurations.Any(x => x.Enabled && x.Device.DeviceType == eTDeviceType.Printer);
+                        return config.DeviceConfigurations.Any(x => x.Enabled && x.Device.DeviceType == eTDeviceType.PrinterDevice);
                     }
             }
 
@@ -543,7 +543,7 @@ namespace syriRia.eTerminalService.Services.DeviceService
                         Device = new eTServiceDevice()
                         {
                             DeviceID = cardModel,
-                            DeviceType = eTDeviceType.CardReader
+                            DeviceType = eTDeviceType.CardReaderDevice
                         },
                         eTerminalClientID = c1?.eTerminalClientID
                     },
@@ -553,7 +553,7 @@ namespace syriRia.eTerminalService.Services.DeviceService
                         Device = new eTServiceDevice()
                         {
                             DeviceID = barCode1,
-                            DeviceType = eTDeviceType.BarcodeReader
+                            DeviceType = eTDeviceType.BarcodeDevice
                         },
                         eTerminalClientID = c1?.eTerminalClientID
                     },
@@ -563,7 +563,7 @@ namespace syriRia.eTerminalService.Services.DeviceService
                         Device = new eTServiceDevice()
                         {
                             DeviceID = barCode2,
-                            DeviceType = eTDeviceType.BarcodeReader
+                            DeviceType = eTDeviceType.BarcodeDevice
                         },
                         eTerminalClientID = c1?.eTerminalClientID
                     },
@@ -573,7 +573,7 @@ namespace syriRia.eTerminalService.Services.DeviceService
                         Device = new eTServiceDevice()
                         {
                             DeviceID = printer,
-                            DeviceType = eTDeviceType.Printer
+                            DeviceType = eTDeviceType.PrinterDevice
                         },
                         eTerminalClientID = c1?.eTerminalClientID
                     }

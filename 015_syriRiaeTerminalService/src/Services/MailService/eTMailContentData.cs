@@ -47,7 +47,7 @@ namespace syriRia.eTerminalService.Services.MailService
 
             // Null when the entry or its patient is null, in which case the patient placeholder
             // and recipient name end up null.
-            var patientName = entry?.Patient?.GetFullName(eTSmartTVPatientRenderMode.LastnameCommaFirstname);
+            var patientName = entry?.Patient?.GetFullName(eTSmartTVPatientRenderMode.ModeC_PreName_Full_Name_Full);
 
             var subject = getTranslation(config.MailSubjectTranslationKey);
             subject = ReplaceAllPlaceholders(subject, patientName, entry, config, customerConfig, getTranslation);

@@ -231,7 +231,7 @@ namespace syriRia.eTerminalService.Services.UpdateSrv
                 AvailableAppVersion = assembly.GetName().Version,
                 Details = new eTUpdateInfoDetails
                 {
-                    Type = eTUpdateType.NoUpdate
+                    Type = eTUpdateType.None
                 }
             };
         }
@@ -248,7 +248,7 @@ namespace syriRia.eTerminalService.Services.UpdateSrv
                 AvailableAppVersion = Version.Parse(info.CurrentVersion),
                 Details = new eTUpdateInfoDetails
                 {
-                    Type = info.Type == UpdateType.Mandatory ? eTUpdateType.Mandatory : eTUpdateType.Optional
+                    Type = info.Type == UpdateType.Mandatory ? eTUpdateType.Mandatory : eTUpdateType.Recommended
                 }
             };
         }

@@ -352,7 +352,7 @@ namespace syriRia.eTerminalService.Configlayer.FileSystemConfigs.Files
                     DisplayPatientBeforeMove = TimeSpan.FromSeconds(10),
                     DisplayWaitingRoomEntryBeforeRemove = TimeSpan.FromSeconds(30),
                     MaxMediaDisplayEntryBeforeAutoReset = TimeSpan.FromMinutes(20),
-                    PatientRenderMode = DummyWaitingRoomPatientRenderMode.PreName_1_Name_Full,
+                    PatientRenderMode = DummyWaitingRoomPatientRenderMode.ModeA_PreName_1_Name_Full,
                     AllowedNewsProviders = new List<string> 
                     { 
                         "PraxisNewsProviderService",

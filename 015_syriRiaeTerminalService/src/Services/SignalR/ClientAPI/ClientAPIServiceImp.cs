@@ -77,13 +77,13 @@ namespace syriRia.eTerminalService.Services.SignalR.ClientAPI
 
             if (response.Status == SReGKCardStatus.Ready)
             {
-                var patientSessionAuthToken = _SessionManager.GetSecret(eTSessionType.SignalRClient);
+                var patientSessionAuthToken = _SessionManager.GetSecret(eTSessionType.Patient);
                 var session = _SessionManager.CreateOrUpdateSession(
                     eTJWTAuthToken.CreatePatient(
                         patientSessionAuthToken,
                         client?.CurrentAuthToken,
                         data.PatientInitials),
-                    eTSessionType.SignalRClient, out var ex);
+                    eTSessionType.Patient, out var ex);
 
                 response.PatientBirth = data.PatientBirth;
                 response.PatientInitials = data.PatientInitials;
@@ -111,7 +111,7 @@ namespace syriRia.eTerminalService.Services.SignalR.ClientAPI
 
         IEnumerable<ClientInfo> IClientAPINotificationService.GetConnectedClientInfos()
         {
-            var cls = _ClientManager.GetConnectedClients(eTDeviceClientType.MessageStationClientUI);
+            var cls = _ClientManager.GetConnectedClients(eTDeviceClientType.eTerminalClient);
             var result = cls.Select(x => new ClientInfo()
             {
                 eTerminalClientID = x.eTerminalClientID,
@@ -125,11 +125,11 @@ namespace syriRia.eTerminalService.Services.SignalR.ClientAPI
         {
             switch (status)
             {
-                case ClientNotificationStatus.RemovedGK:
+                case ClientNotificationStatus.Removed:
                     return SReGKCardStatus.Removed;
                 case ClientNotificationStatus.Reading:
                     return SReGKCardStatus.Reading;
-                case ClientNotificationStatus.Ready:
+                case ClientNotificationStatus.Inserted:
                     return SReGKCardStatus.Ready;
                 case ClientNotificationStatus.PVS_Error_LockClient:
                     return SReGKCardStatus.PVS_Error_LockClient;

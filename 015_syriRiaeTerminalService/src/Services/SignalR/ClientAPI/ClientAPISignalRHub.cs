@@ -47,7 +47,7 @@ namespace syriRia.eTerminalService.Services.SignalR.ClientAPI
                 var client = _ClientManagerService.TryGetClientByClientIdentifier(deviceID);
                 var sessionValid = client != null && _SessionManager.IsValidSession(
                     eTAuthToken.CreateDevice(client.CurrentAuthToken, client.Type),
-                    eTSessionType.DeviceClient, false);
+                    eTSessionType.Device, false);
                 if (client != null && sessionValid)
                 {
                     if (_ClientManagerService.TryRegisterSignalRClient(ref client, Context.ConnectionId, true))

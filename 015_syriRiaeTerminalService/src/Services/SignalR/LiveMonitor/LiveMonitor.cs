@@ -68,7 +68,7 @@ namespace syriRia.eTerminalService.Services.SignalR.LiveMonitor
                     var environments = _DepartmentService.GetAllActiveEnvironments();
                     foreach (var item in environments)
                     {
-                        OnLiveMonitorStateChanged(eTLiveMonitorKind.WaitingBrowserApp, item.EnvironmentID);
+                        OnLiveMonitorStateChanged(eTLiveMonitorKind.WaitingRoomList, item.EnvironmentID);
                     }
                 }
                 finally
@@ -90,7 +90,7 @@ namespace syriRia.eTerminalService.Services.SignalR.LiveMonitor
 
         Task ILiveMonitorServiceInternalUseOnly.SetWaitingRoomEntryStatusAsync(string envID, string itemKey, eTLiveMonitorWaitingRoomCallType callType)
         {
-            var entry = _LiveMonitorDB.GetEntry(itemKey, envID, eTLiveMonitorKind.WaitingBrowserApp,ResolveTranslation);
+            var entry = _LiveMonitorDB.GetEntry(itemKey, envID, eTLiveMonitorKind.WaitingRoomList,ResolveTranslation);
             var wrEntry = entry.ToWREntry();
             _WaitingRoomService.AddWaitingRoomEntry(wrEntry, callType, null);
             return Task.CompletedTask;           
@@ -99,7 +99,7 @@ namespace syriRia.eTerminalService.Services.SignalR.LiveMonitor
         Task<eTNotifyPatientPushResult> ILiveMonitorServiceInternalUseOnly.SendCustomUserMessageAsync(string envID, string itemKey, eTPatientPushNotification notification)
         {
             var service = _DepartmentService.GetPushService(envID);
-            var entry = _LiveMonitorDB.GetEntry(itemKey, envID, eTLiveMonitorKind.WaitingBrowserApp, ResolveTranslation);
+            var entry = _LiveMonitorDB.GetEntry(itemKey, envID, eTLiveMonitorKind.WaitingRoomList, ResolveTranslation);
             var wrEntry = entry.ToWREntry();
             var result = service.NotifyPatient(wrEntry.Patient, notification);
             return Task.FromResult(result);
@@ -132,7 +132,7 @@ namespace syriRia.eTerminalService.Services.SignalR.LiveMonitor
             if (kind == eTLiveMonitorKind.FullAppointmentList)
             {
                 //additionally send also waiting rooms
-                var add_kind = eTLiveMonitorKind.WaitingBrowserApp;
+                var add_kind = eTLiveMonitorKind.WaitingRoomList;
                 var add_key = ((ILiveMonitorServiceInternalUseOnly)this).CreateGroupKey(envID, add_kind);
 
                 var add_currentData = _LiveMonitorDB.GetTodayLiveMonitorData(add_kind, envID, ResolveTranslation);
@@ -155,11 +155,11 @@ namespace syriRia.eTerminalService.Services.SignalR.LiveMonitor
             switch (kind)
             {                
                 case eTLiveMonitorKind.FullAppointmentList:
-                case eTLiveMonitorKind.WaitingBrowserApp:
+                case eTLiveMonitorKind.WaitingRoomList:
                     return CreateWaitingRoomDataSet(kind, data);
                 case eTLiveMonitorKind.WaitingRoomCallsOnly:
                     break;
-                case eTLiveMonitorKind.UserMessages:
+                case eTLiveMonitorKind.PatientMessagesList:
                     return CreateUserMessangesDataSet(kind, data);                  
                 default:
                     break;
@@ -243,7 +243,7 @@ namespace syriRia.eTerminalService.Services.SignalR.LiveMonitor
             var token = eTAuthToken.CreateInternalUsage(envID);
             var config = _DLService.GetEnvUIConfig(token);
             var customerInfo = _DLService.GetCustomerInfo(envID);
-            if (kind == eTLiveMonitorKind.UserMessages)
+            if (kind == eTLiveMonitorKind.PatientMessagesList)
             {
                 //resolve translation key
                 var option = config.CustomerQuestionOptions.Where(x => x.MessageIdentifier == searchValue).FirstOrDefault();

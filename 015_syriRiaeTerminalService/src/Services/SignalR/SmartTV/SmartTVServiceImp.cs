@@ -533,11 +533,11 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
                 // Push smartTV availability
                 eTNotifyPatientPushResult p = _Config.GetPushService(envID).NotifyPatient(entryTranslated.Patient, entry);
                 bool p_isUsed = p != null && p.PatientMessageSendDone == true;
-                // A successful external push marks the entry calledExternal; only entries without
-                // one are marked calledInternal below.
+                // A successful external push marks the entry CalledBySMS; only entries without
+                // one are marked CalledBySmartTV below.
                 if (p_isUsed)
                 {
-                    _LiveMonitorDB.AddOrUpdateWaitingRoomEntry(envID, entry.DepartmentID, entryTranslated, eTLiveMonitorPatientWaitingRoomStatus.calledExternal);
+                    _LiveMonitorDB.AddOrUpdateWaitingRoomEntry(envID, entry.DepartmentID, entryTranslated, eTLiveMonitorPatientWaitingRoomStatus.CalledBySMS);
                 }
 
 
@@ -546,7 +546,7 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
                     //#EasyWin -> Update the WaitingRoomQueue only if moves by external service, else the data is only used for backup purpose
                     if (!p_isUsed)
                     {
-                        _LiveMonitorDB.AddOrUpdateWaitingRoomEntry(envID, entry.DepartmentID, entryTranslated, eTLiveMonitorPatientWaitingRoomStatus.calledInternal);
+                        _LiveMonitorDB.AddOrUpdateWaitingRoomEntry(envID, entry.DepartmentID, entryTranslated, eTLiveMonitorPatientWaitingRoomStatus.CalledBySmartTV);
                     }
 
                     // Only entries that pass all filters join the shared backlog, which every room
@@ -924,8 +924,8 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
                     eTSmartTVConfig config = _Config.GetEnvWaitingRoomConfig(envID);
                     switch (config.PatientRenderMode)
                     {
-                        case eTSmartTVPatientRenderMode.NextNumber:
-                        case eTSmartTVPatientRenderMode.NextNumberLongPool:
+                        case eTSmartTVPatientRenderMode.ModeF_Nummeric_DaylieReset:
+                        case eTSmartTVPatientRenderMode.ModeG_Nummeric_Random:
                             CreateNumericRegisterInfo(config, entry);
                             break;
                         default:
@@ -946,7 +946,7 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
         private void CreatePatientCallRegisterInfo(eTSmartTVConfig config, eTWaitingRoomPatientEntry? entry)
         {
             eTSmartTVCallRegisterInfo? regInfo = new eTSmartTVCallRegisterInfo();
-            bool showFullName = config.PatientRenderMode == eTSmartTVPatientRenderMode.Firstname_Surname || config.PatientRenderMode == eTSmartTVPatientRenderMode.Surname_Firstname;
+            bool showFullName = config.PatientRenderMode == eTSmartTVPatientRenderMode.ModeC_PreName_Full_Name_Full || config.PatientRenderMode == eTSmartTVPatientRenderMode.ModeC_PreName_Full_Name_Full;
             if (showFullName)
             {
                 regInfo.FirstLineBlock = entry.Patient?.GetFullName(config.PatientRenderMode);
@@ -981,9 +981,9 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
                 mGeneratedNumbers = new List<int>();
             }
 
-            if (config.PatientRenderMode == eTSmartTVPatientRenderMode.NextNumber)
+            if (config.PatientRenderMode == eTSmartTVPatientRenderMode.ModeF_Nummeric_DaylieReset)
             {
-                // NextNumber counts up from 1 each day. With 1, 2 and 3 already given out, the
+                // ModeF_Nummeric_DaylieReset counts up from 1 each day. With 1, 2 and 3 already given out, the
                 // next ticket is 4.
                 int max = 0;
                 if (mGeneratedNumbers.Count > 0)
@@ -995,13 +995,13 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
                 mGeneratedNumbers.Add(newNumber);
                 number = newNumber;
             }
-            else if (config.PatientRenderMode == eTSmartTVPatientRenderMode.NextNumberLongPool)
+            else if (config.PatientRenderMode == eTSmartTVPatientRenderMode.ModeG_Nummeric_Random)
             {
-                // NextNumberLongPool draws from 1000 to 99998, because the upper bound of
+                // ModeG_Nummeric_Random draws from 1000 to 99998, because the upper bound of
                 // Random.Next is exclusive. It draws again until it gets a number not yet used
                 // today.
                 Random r = new Random();
-                int max = config.PatientRenderMode == eTSmartTVPatientRenderMode.NextNumberLongPool ? 99999 : 9999;
+                int max = config.PatientRenderMode == eTSmartTVPatientRenderMode.ModeG_Nummeric_Random ? 99999 : 9999;
                 int newNumber = r.Next(1000, max);
                 while (mGeneratedNumbers.Contains(newNumber))
                 {

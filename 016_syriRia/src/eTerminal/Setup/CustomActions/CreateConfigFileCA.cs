@@ -139,7 +139,7 @@ namespace syriRia.eTerminal.Setup.CustomActions
                 Enum.TryParse(pvsSystemValue, out pvsSystem_old);
             }
 
-            syriRia.eTerminalService.ExternalAPI.PluginSubTypeEnum pvsSystem_new = syriRia.eTerminalService.ExternalAPI.PluginSubTypeEnum.undefined;
+            syriRia.eTerminalService.ExternalAPI.PluginSubTypeEnum pvsSystem_new = syriRia.eTerminalService.ExternalAPI.PluginSubTypeEnum.None;
 
             if (!string.IsNullOrEmpty(pvsSystemValue))
             {
@@ -158,7 +158,7 @@ namespace syriRia.eTerminal.Setup.CustomActions
             {
                 CreateOrUpdateServiceConfigsWebPlugin(session, settingsRootDir, defaultConfig, pvsSystem_old);
             }
-            else if (pvsSystem_new != syriRia.eTerminalService.ExternalAPI.PluginSubTypeEnum.undefined)
+            else if (pvsSystem_new != syriRia.eTerminalService.ExternalAPI.PluginSubTypeEnum.None)
             {
                 CreateOrUpdateServiceConfigsAppPlugin(session, settingsRootDir, defaultConfig, pvsSystem_new);
             }
@@ -281,7 +281,7 @@ namespace syriRia.eTerminal.Setup.CustomActions
                 string pvsPath2 = System.IO.Path.Combine(pvsPath1, Settings.DefaultFileName);
                 Settings webApiSettings = Settings.CreateDefault();
                 webApiSettings.TargetApplication = target;
-                webApiSettings.ServiceProtocol = syriRia.eTerminalService.ExternalAPI.RestUtils.RestProtocol.HTTP;
+                webApiSettings.ServiceProtocol = syriRia.eTerminalService.ExternalAPI.RestUtils.RestProtocol.http;
                 webApiSettings.ServiceEndpoint = pvsServerIp;
                 webApiSettings.ServicePort = pvsPort;
                 Settings.Write(pvsPath2, webApiSettings);

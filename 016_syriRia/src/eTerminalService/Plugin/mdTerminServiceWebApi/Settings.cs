@@ -12,7 +12,7 @@ namespace syriRia.eTerminalService.Plugin.mdTerminServiceWebApi
             return new Settings()
             {
                 TargetApplication = TargetApplication.unknown,
-                ServiceProtocol = RestProtocol.HTTP,
+                ServiceProtocol = RestProtocol.http,
                 ServiceEndpoint = "localhost",
                 ServicePort = 9000,
                 DefaultDepartmentValue = null,

@@ -41,13 +41,13 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
             // dropdown.
             Dictionary<eTSmartTVPatientRenderMode, string> displayValues = new Dictionary<eTSmartTVPatientRenderMode, string>()
             {
-                {eTSmartTVPatientRenderMode.RawNameFormat,"(Hans Müller) -> H. Müller"},
-                {eTSmartTVPatientRenderMode.NoMiddleNameFormat,"(Hans Müller) -> Han. Mül"},
-                {eTSmartTVPatientRenderMode.OriginalNameFormat,"(Hans Müller) -> Hans Müller"},
-                {eTSmartTVPatientRenderMode.InitialsLastNameFormat,"(Hans Müller) -> HMü"},
-                {eTSmartTVPatientRenderMode.NoVowelsFormat,"(Hans Müller) -> HaMü"},
-                {eTSmartTVPatientRenderMode.RandomAlphaNumericChars,"(Hans Müller) -> 12"},
-                {eTSmartTVPatientRenderMode.RandomNumericId,"(Hans Müller) -> 931244"},
+                {eTSmartTVPatientRenderMode.ModeA_PreName_1_Name_Full,"(Hans Müller) -> H. Müller"},
+                {eTSmartTVPatientRenderMode.ModeB_PreName_3_Name_3,"(Hans Müller) -> Han. Mül"},
+                {eTSmartTVPatientRenderMode.ModeC_PreName_Full_Name_Full,"(Hans Müller) -> Hans Müller"},
+                {eTSmartTVPatientRenderMode.ModeD_PreName_1_Name_2_NoSEXDisplay,"(Hans Müller) -> HMü"},
+                {eTSmartTVPatientRenderMode.ModeE_PreName_2_Name_2_NoSEXDisplay,"(Hans Müller) -> HaMü"},
+                {eTSmartTVPatientRenderMode.ModeF_Nummeric_DaylieReset,"(Hans Müller) -> 12"},
+                {eTSmartTVPatientRenderMode.ModeG_Nummeric_Random,"(Hans Müller) -> 931244"},
             };
 
             // ServerMappingHelperValue holds the enum member name so that OnApplyNewSettings can

@@ -135,7 +135,7 @@ public class RestPhysicianMappingEditorPage : RestBaseEditorPage
 
         var rootFolder =
             serverConfigDataLayer.GetStorageDirectory(targetConfigInstance.EnvConfig.EnvironmentID,
-                eTTargetDirectory.DataDirectory);
+                eTTargetDirectory.PhyiciansImageStore);
 
         // The default entry is merged first and marked IsDefault only if its ID is new. An
         // existing entry with that ID keeps its own IsDefault flag.

@@ -239,7 +239,7 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
             // itself an existing file and no path is set yet. Otherwise the existing path is kept.
             if (!string.IsNullOrEmpty(rEntry.MediaFileIdent) && !File.Exists(rEntry.MediaFileIdent) && string.IsNullOrEmpty(rEntry.MediaFilePath))
             {
-                resolvedFilePath = RestUtility.TryGetFilePathFromMediaIdent(departmentsConfigLayer, eTTargetDirectory.PublicData, envID, rEntry.MediaFileIdent);
+                resolvedFilePath = RestUtility.TryGetFilePathFromMediaIdent(departmentsConfigLayer, eTTargetDirectory.MediaStore, envID, rEntry.MediaFileIdent);
             }
             // If resolution returns null, the posted path is used, which may itself be null or
             // empty.

@@ -224,7 +224,7 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
 
                 //for each remote room, if there is no room in the list then add
                 if (!tmpAddedRooms.Where(x => x.RoomID == remoteR.RoomID).Any())
-                    tmpAddedRooms.Add(new RestRoomConfigEntry(remoteR, translationService.GetRoomWalkTranslationKey(eTRoomKind.surgery, remoteR.RoomID)));
+                    tmpAddedRooms.Add(new RestRoomConfigEntry(remoteR, translationService.GetRoomWalkTranslationKey(eTRoomKind.SurgeryRoom, remoteR.RoomID)));
             }
 
 
@@ -241,7 +241,7 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
 
         /// <summary>
         /// Mirrors SetTreatmentRooms for waiting rooms. Note that the translation key below is
-        /// still requested with eTRoomKind.surgery.
+        /// still requested with eTRoomKind.SurgeryRoom.
         /// </summary>
         private void SetWaitingRooms(Func<string, IDictionary<string, string>> getTranslations, eTRoomsConfig roomMappingConfig, IDataLayerService dlService, IStateDBServiceTranslations translationService, eTAuthToken token)
         {
@@ -269,7 +269,7 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
 
                 //for each remote room, if there is no room in the list then add
                 if (!tmpAddedRooms.Where(x => x.RoomID == remoteR.RoomID).Any())
-                    tmpAddedRooms.Add(new RestRoomConfigEntry(remoteR, translationService.GetRoomWalkTranslationKey(eTRoomKind.surgery, remoteR.RoomID)));
+                    tmpAddedRooms.Add(new RestRoomConfigEntry(remoteR, translationService.GetRoomWalkTranslationKey(eTRoomKind.SurgeryRoom, remoteR.RoomID)));
             }
 
 

@@ -39,7 +39,7 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
 
         public override eTRoomKind GetRoomKind()
         {
-            return eTRoomKind.TreatmentRoom;
+            return eTRoomKind.SurgeryRoom;
         }
 
         /// <summary>

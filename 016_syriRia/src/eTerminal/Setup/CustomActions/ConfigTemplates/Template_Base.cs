@@ -201,7 +201,7 @@ namespace syriRia.eTerminal.Setup.CustomActions.ConfigTemplates
             uint serverPort = Utility.ReadAsUInt(_Session.CustomActionData, "PVSSERVERPORT");
 
             settings.TargetApplication = _TargetApplication;
-            settings.ServiceProtocol = RestProtocol.HTTP;
+            settings.ServiceProtocol = RestProtocol.http;
             settings.ServiceEndpoint = serverEndpoint;
             settings.ServicePort = serverPort;
         }

@@ -418,7 +418,7 @@ namespace syriRia.eTerminalService.Configlayer.FileSystemConfigs.Files
 
                     MaxMediaDisplayEntryBeforeAutoReset = TimeSpan.FromMinutes(20),
 
-                    PatientRenderMode = DummyWaitingRoomPatientRenderMode.PreName_1_Name_Full,
+                    PatientRenderMode = DummyWaitingRoomPatientRenderMode.ModeA_PreName_1_Name_Full,
 
                     AllowedNewsProviders = new List<string>()
                     {

@@ -191,10 +191,10 @@ static class ImageUtility
 
         var fontSize = contentString.Size switch
         {
-            mdFontSize.XL => 120,
-            mdFontSize.L => 30,
-            mdFontSize.M => 24,
-            mdFontSize.S => 18,
+            mdFontSize.Large => 120,
+            mdFontSize.Middle => 30,
+            mdFontSize.Normal => 24,
+            mdFontSize.Tiny => 18,
             _ => 1,
         };
 

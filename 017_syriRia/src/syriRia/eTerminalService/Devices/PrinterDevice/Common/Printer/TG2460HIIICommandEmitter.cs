@@ -38,20 +38,20 @@ internal class TG2460HIIICommandEmitter : mdBaseCommandEmitter {
     }
 
     /// <summary>
-    /// Sends GS ! with a single size byte. Any size other than Size4 or Size2 falls back to 0x00,
+    /// Sends GS ! with a single size byte. Any size other than Large or Middle falls back to 0x00,
     /// the unscaled size.
     /// </summary>
     public override byte[] SetFontSize(mdFontSize size) {
         byte value = 0;
 
         switch (size) {
-            case mdFontSize.Size4:
+            case mdFontSize.Large:
                 value = 0x12;
                 break;
-            case mdFontSize.Size2:
+            case mdFontSize.Middle:
                 value = 0x01;
                 break;
-            case mdFontSize.Size1:
+            case mdFontSize.Normal:
             default:
                 value = 0x00;
                 break;
@@ -177,9 +177,9 @@ internal class TG2460HIIICommandEmitter : mdBaseCommandEmitter {
     }
     public override byte[] PrintQRCode(
         string data,
-        ESCPOS_NET.Emitters.TwoDimensionCodeType type = ESCPOS_NET.Emitters.TwoDimensionCodeType.QrCode,
-        ESCPOS_NET.Emitters.Size2DCode size = ESCPOS_NET.Emitters.Size2DCode.Cell4,
-        ESCPOS_NET.Emitters.CorrectionLevel2DCode correction = ESCPOS_NET.Emitters.CorrectionLevel2DCode.LevelL
+        ESCPOS_NET.Emitters.TwoDimensionCodeType type = ESCPOS_NET.Emitters.TwoDimensionCodeType.QRCODE_MODEL2,
+        ESCPOS_NET.Emitters.Size2DCode size = ESCPOS_NET.Emitters.Size2DCode.NORMAL,
+        ESCPOS_NET.Emitters.CorrectionLevel2DCode correction = ESCPOS_NET.Emitters.CorrectionLevel2DCode.PERCENT_7
     ) {
         byte[] qrData;
         string text = data;

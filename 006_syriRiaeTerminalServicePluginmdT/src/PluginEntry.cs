@@ -20,7 +20,7 @@ namespace syriRia.eTerminalService.Plugin.mdTerminServiceWebApi
         /// </summary>
         /// <remarks>
         /// ✅ (<see cref="Settings.TargetApplication"/> -> <see cref="PluginSubTypeEnum"/>)
-        /// - medorganizer -> medorganizer
+        /// - medorganizer -> medorganizerDataLayer
         /// - xisynet -> iXIDataLayer
         /// - medatixx -> medatixxDataLayer
         /// - xconcept -> xconceptDataLayer
@@ -36,7 +36,7 @@ namespace syriRia.eTerminalService.Plugin.mdTerminServiceWebApi
                 if (_CurrentSettings != null)
                 {
                     if (_CurrentSettings.TargetApplication == TargetApplication.medorganizer)
-                        res = PluginSubTypeEnum.medorganizer;
+                        res = PluginSubTypeEnum.medorganizerDataLayer;
                     else if (_CurrentSettings.TargetApplication == TargetApplication.xisynet)
                         res = PluginSubTypeEnum.iXIDataLayer;
                     else if (_CurrentSettings.TargetApplication == TargetApplication.medatixx)
@@ -320,7 +320,7 @@ namespace syriRia.eTerminalService.Plugin.mdTerminServiceWebApi
                 "SendInfoMessage" };
             
             // medOrganizer offers no ad-hoc appointments, physicians, examinations or departments.
-            if (PluginSubType == PluginSubTypeEnum.medorganizer)
+            if (PluginSubType == PluginSubTypeEnum.medorganizerDataLayer)
             {
                 funcs.Remove("CreateAdhocAppointment");                
                 funcs.Remove("GetPhysicians");

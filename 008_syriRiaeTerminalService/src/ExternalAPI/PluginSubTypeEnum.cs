@@ -8,7 +8,7 @@ namespace syriRia.eTerminalService.ExternalAPI
     {
         None = 0,
         pvsDataLayer = 1,
-        medorganizer = 2,
+        medorganizerDataLayer = 2,
         iXIDataLayer = 3,
         medatixxDataLayer = 4,
         xconceptDataLayer = 5,

@@ -52,7 +52,7 @@ namespace syriRia.eTerminalService.Datalayer
         {
             eTSession parentSession = null;
             eTSession patSession = null;
-            if (token.Type == eTSessionType.System || token.Type == eTSessionType.Device || token.Type == eTSessionType.Device)
+            if (token.Type == eTSessionType.System || token.Type == eTSessionType.Device)
             {
                 parentSession = TryGetSession(token, token.Type);
             }

@@ -946,7 +946,7 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
         private void CreatePatientCallRegisterInfo(eTSmartTVConfig config, eTWaitingRoomPatientEntry? entry)
         {
             eTSmartTVCallRegisterInfo? regInfo = new eTSmartTVCallRegisterInfo();
-            bool showFullName = config.PatientRenderMode == eTSmartTVPatientRenderMode.ModeC_PreName_Full_Name_Full || config.PatientRenderMode == eTSmartTVPatientRenderMode.ModeC_PreName_Full_Name_Full;
+            bool showFullName = config.PatientRenderMode == eTSmartTVPatientRenderMode.ModeC_PreName_Full_Name_Full;
             if (showFullName)
             {
                 regInfo.FirstLineBlock = entry.Patient?.GetFullName(config.PatientRenderMode);

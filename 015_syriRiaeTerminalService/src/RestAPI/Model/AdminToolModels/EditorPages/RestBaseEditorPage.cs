@@ -59,7 +59,7 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
         {
             bool retVal = false;
             //medOrg
-            if(eTPluginMetaInfos.DataPluginTerm.SubType == PluginSubTypeEnum.medorganizer)
+            if(eTPluginMetaInfos.DataPluginTerm.SubType == PluginSubTypeEnum.medorganizerDataLayer)
             {
                 PageStatus_InfoMessage = "Diese Feature wird von medOrganizer nicht unterstützt.";
                 Converter.Enable<RestSettingsEntry<string>>(PageStatus_InfoMessage);

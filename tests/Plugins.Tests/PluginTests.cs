@@ -1,6 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
-using syriRia.eTerminalService.Core.Model;
 using syriRia.eTerminalService.ExternalAPI;
 using syriRia.eTerminalService.ExternalAPI.Services;
 using syriRia.eTerminalService.ExternalAPI.Services.Model;
@@ -18,16 +17,15 @@ namespace Plugins.Tests
         /// <summary>The service's push channel to the terminals, which 019 takes from the service provider.</summary>
         sealed class Terminals : IClientAPINotificationService
         {
-            public readonly List<(string Client, ClientNotificationData Data)> Fired = new();
             public IEnumerable<ClientInfo> GetConnectedClientInfos() => new[] { new ClientInfo { eTerminalClientID = "T1" } };
-            public void FireClientAPIState(string clientTerminalID, ClientNotificationData data) { lock (Fired) Fired.Add((clientTerminalID, data)); }
+            public void FireClientAPIState(string clientTerminalID, ClientNotificationData data) { }
         }
 
         /// <summary>Init the way the service's DataLayerExt does it: plugin logger, settings folder named after the plugin, service provider.</summary>
-        DummyPluginTest.PluginEntry LoadDummy(Terminals terminals)
+        DummyPluginTest.PluginEntry LoadDummy()
         {
             var plugin = new DummyPluginTest.PluginEntry();
-            var provider = new ServiceCollection().AddSingleton<IClientAPINotificationService>(terminals).BuildServiceProvider();
+            var provider = new ServiceCollection().AddSingleton<IClientAPINotificationService>(new Terminals()).BuildServiceProvider();
             plugin.Init(PluginFactory.Create(NullLogger.Instance, null, null, plugin.PluginName), Path.Combine(_Root, plugin.PluginName), provider);
             return plugin;
         }
@@ -35,7 +33,7 @@ namespace Plugins.Tests
         [Fact]
         public void Dummy_ReturnsScenarioAppointmentsAndChecksOneIn()
         {
-            var plugin = LoadDummy(new Terminals());
+            var plugin = LoadDummy();
             var birth = new DateTime(1980, 5, 17);
 
             var appointment = Assert.Single(plugin.GetAppointments(DateTime.Today, birth, "SM", null));

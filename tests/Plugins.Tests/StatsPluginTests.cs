@@ -22,7 +22,7 @@ namespace Plugins.Tests
 
         public void Dispose() => Directory.Delete(_EnvRoot, true);
 
-        internal static DataLayerInt Load(IDatalayerInt plugin, string envRoot, string practiceId = "MP1", TelemetryClient telemetry = null)
+        static DataLayerInt Load(IDatalayerInt plugin, string envRoot, string practiceId = "MP1", TelemetryClient telemetry = null)
         {
             var layer = DataLayerInt.Create(NullLogger.Instance, telemetry, null, plugin);
             layer.TryInit(envRoot, new eTInternalModuleConfig { MedicalPracticeID = practiceId });
@@ -30,10 +30,9 @@ namespace Plugins.Tests
         }
 
         /// <summary>The reference the service's session manager builds: device origin, session IDs and the patient session's metadata.</summary>
-        static eTSessionReference Session(string id, int age, eTSex sex, string examination = null)
+        static eTSessionReference Session(string id, int age, eTSex sex)
         {
             var meta = new Dictionary<string, object> { ["PatientAge"] = age, ["PatientSex"] = sex };
-            if (examination != null) meta["Examination"] = examination;
             return new eTSessionReference { Ident = "D1" + id, DeviceIdent = "terminal-1", MetaData = meta };
         }
 

@@ -186,9 +186,7 @@ namespace Service.Run.Tests
             };
 
             var received = Channel.CreateUnbounded<JsonElement>();
-            await using var tv = new HubConnectionBuilder().WithUrl(new Uri(mAdmin.Client.BaseAddress, "wrservice")).Build();
-            tv.On<JsonElement>("OnDataResponse", x => received.Writer.TryWrite(x));
-            await tv.StartAsync();
+            await using var tv = await mAdmin.ConnectAsync("wrservice", c => c.On<JsonElement>("OnDataResponse", x => received.Writer.TryWrite(x)));
             await tv.InvokeAsync("Login", "DEFAULT:" + DefaultEnv);
             // The TV service sends to a TV at most every DisplayPatientBeforeMove (10 s) + 0.5 s and drops a change
             // that comes sooner, so the preview is posted once the TV has had nothing for longer.

@@ -23,7 +23,7 @@ namespace Service.Run.Tests
         public async Task WaitingRoomTvGetsThePatientCallOfThePublicApiWithNews()
         {
             var received = Channel.CreateUnbounded<JsonElement>();
-            await using var tv = await ConnectAsync("wrservice", c => c.On<JsonElement>("OnDataResponse", x => received.Writer.TryWrite(x)));
+            await using var tv = await mService.ConnectAsync("wrservice", c => c.On<JsonElement>("OnDataResponse", x => received.Writer.TryWrite(x)));
             // A TV of its own waiting room, so calls of other tests on the room queues don't come first.
             await tv.InvokeAsync("Login", "HUBS-TV:" + DefaultEnv);
             await NextAsync(received, x => true);
@@ -42,7 +42,7 @@ namespace Service.Run.Tests
         {
             await mService.OpenDeviceSessionAsync("hubs-terminal");
             var received = Channel.CreateUnbounded<JsonElement>();
-            await using var terminal = await ConnectAsync("clientAPI?deviceID=hubs-terminal", c => c.On<JsonElement>("PatientSessionChangedResponse", x => received.Writer.TryWrite(x)));
+            await using var terminal = await mService.ConnectAsync("clientAPI?deviceID=hubs-terminal", c => c.On<JsonElement>("PatientSessionChangedResponse", x => received.Writer.TryWrite(x)));
 
             await DeviceStatusAsync("hubs-terminal", "inserted");
 
@@ -58,7 +58,7 @@ namespace Service.Run.Tests
         {
             await mService.OpenDeviceSessionAsync("hubs-terminal-2");
             var received = Channel.CreateUnbounded<JsonElement>();
-            await using var terminal = await ConnectAsync("clientAPI?deviceID=hubs-terminal-2", c => c.On<JsonElement>("PatientSessionChangedResponse", x => received.Writer.TryWrite(x)));
+            await using var terminal = await mService.ConnectAsync("clientAPI?deviceID=hubs-terminal-2", c => c.On<JsonElement>("PatientSessionChangedResponse", x => received.Writer.TryWrite(x)));
 
             await DeviceStatusAsync("hubs-terminal-2", "removed");
 
@@ -71,7 +71,7 @@ namespace Service.Run.Tests
         public async Task TerminalWithoutDeviceSessionIsDisconnected()
         {
             var closed = new TaskCompletionSource();
-            await using var terminal = await ConnectAsync("clientAPI?deviceID=hubs-unknown-terminal", c => c.Closed += e => { closed.TrySetResult(); return Task.CompletedTask; });
+            await using var terminal = await mService.ConnectAsync("clientAPI?deviceID=hubs-unknown-terminal", c => c.Closed += e => { closed.TrySetResult(); return Task.CompletedTask; });
 
             await closed.Task.WaitAsync(TimeSpan.FromSeconds(10));
             Assert.Equal(HubConnectionState.Disconnected, terminal.State);
@@ -81,10 +81,10 @@ namespace Service.Run.Tests
         public async Task LiveMonitorGetsTheWaitingRoomListWithTheCalledPatient()
         {
             var received = Channel.CreateUnbounded<JsonElement>();
-            await using var tv = await ConnectAsync("wrservice", c => { });
+            await using var tv = await mService.ConnectAsync("wrservice", c => { });
             // Calls are kept for a TV that shows them.
             await tv.InvokeAsync("Login", "HUBS-MON:" + DefaultEnv);
-            await using var monitor = await ConnectAsync("livemon", c => c.On<JsonElement>("OnDataResponseAsync", x => received.Writer.TryWrite(x)));
+            await using var monitor = await mService.ConnectAsync("livemon", c => c.On<JsonElement>("OnDataResponseAsync", x => received.Writer.TryWrite(x)));
             await monitor.InvokeAsync("Login", DefaultEnv, "WaitingRoomManager");
             Assert.Equal("WaitingRoomManager", (await NextAsync(received, x => true)).GetProperty("kind").GetString());
 
@@ -99,7 +99,7 @@ namespace Service.Run.Tests
         public async Task LiveMonitorGetsTheInfoMessageAndSetsItsStatus()
         {
             var received = Channel.CreateUnbounded<JsonElement>();
-            await using var monitor = await ConnectAsync("livemon", c => c.On<JsonElement>("OnDataResponseAsync", x => received.Writer.TryWrite(x)));
+            await using var monitor = await mService.ConnectAsync("livemon", c => c.On<JsonElement>("OnDataResponseAsync", x => received.Writer.TryWrite(x)));
             await monitor.InvokeAsync("Login", DefaultEnv, "RequestManager");
             Assert.Equal("RequestManager", (await NextAsync(received, x => true)).GetProperty("kind").GetString());
 
@@ -123,7 +123,7 @@ namespace Service.Run.Tests
         public async Task PartnerPortalConnectorIsAnsweredOnInitialize(string token, string answer)
         {
             var received = Channel.CreateUnbounded<string>();
-            await using var connector = await ConnectAsync("chathub", c =>
+            await using var connector = await mService.ConnectAsync("chathub", c =>
             {
                 c.On("connected", () => received.Writer.TryWrite("connected"));
                 c.On("disconnected", () => received.Writer.TryWrite("disconnected"));
@@ -175,14 +175,6 @@ namespace Service.Run.Tests
             Assert.NotEqual(before, after);
             var log = mService.Log.Substring(logBefore);
             Assert.Contains("Environment-Settings change detected: ENV:" + DefaultEnv, log);
-        }
-
-        private async Task<HubConnection> ConnectAsync(string hub, Action<HubConnection> handlers)
-        {
-            var connection = new HubConnectionBuilder().WithUrl(new Uri(mService.Client.BaseAddress, hub)).Build();
-            handlers(connection);
-            await connection.StartAsync();
-            return connection;
         }
 
         private async Task CallPatientAsync(string name, string appointmentID, string waitingRoomID)

@@ -51,9 +51,7 @@ namespace Service.Run.Tests
                 conf["UIWaitingRoomOptions"]["DisplayNewsBeforeSwitch"] = "00:00:02";
             }));
             var received = Channel.CreateUnbounded<JsonElement>();
-            await using var tv = new HubConnectionBuilder().WithUrl(new Uri(host.Client.BaseAddress, "wrservice")).Build();
-            tv.On<JsonElement>("OnDataResponse", x => received.Writer.TryWrite(x));
-            await tv.StartAsync();
+            await using var tv = await host.ConnectAsync("wrservice", c => c.On<JsonElement>("OnDataResponse", x => received.Writer.TryWrite(x)));
             await tv.InvokeAsync("Login", "DEFAULT:" + DefaultEnv);
 
             using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(30));

@@ -68,10 +68,8 @@ namespace Service.Run.Tests
         public async Task CardReaderFolderNotifiesConnectedTerminalWithPatientSession()
         {
             await mService.OpenDeviceSessionAsync("card-terminal");
-            await using var hub = new HubConnectionBuilder().WithUrl(new Uri(mService.Client.BaseAddress, "clientAPI?deviceID=card-terminal")).Build();
             var received = new TaskCompletionSource<JsonElement>();
-            hub.On<JsonElement>("PatientSessionChangedResponse", n => received.TrySetResult(n));
-            await hub.StartAsync();
+            await using var hub = await mService.ConnectAsync("clientAPI?deviceID=card-terminal", c => c.On<JsonElement>("PatientSessionChangedResponse", n => received.TrySetResult(n)));
 
             File.WriteAllText(Path.Combine(mService.Root, "Settings", "DummyPluginTest", "CARD_Reader", "p1.card"), "");
             var notification = await received.Task.WaitAsync(TimeSpan.FromSeconds(20));

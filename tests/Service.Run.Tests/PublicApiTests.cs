@@ -77,10 +77,8 @@ namespace Service.Run.Tests
         public async Task DeviceMessageWithoutAppointmentReachesTheTerminalAsError()
         {
             await mService.OpenDeviceSessionAsync("status-terminal");
-            await using var hub = new HubConnectionBuilder().WithUrl(new Uri(mService.Client.BaseAddress, "clientAPI?deviceID=status-terminal")).Build();
             var received = new TaskCompletionSource<JsonElement>();
-            hub.On<JsonElement>("PatientSessionChangedResponse", x => received.TrySetResult(x));
-            await hub.StartAsync();
+            await using var hub = await mService.ConnectAsync("clientAPI?deviceID=status-terminal", c => c.On<JsonElement>("PatientSessionChangedResponse", x => received.TrySetResult(x)));
 
             // Whatever the event: "inserted" alone would open a patient session (HubsBackgroundTests).
             (await PublicApiAsync(mService, "deviceStatusNotification", new Dictionary<string, string>

@@ -1,10 +1,10 @@
 using System.Diagnostics;
-using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Text.Json.Nodes;
 using HL7.Tests;
 using Jwt;
+using Microsoft.AspNetCore.SignalR.Client;
 using Xunit;
 
 namespace Service.Run.Tests
@@ -118,6 +118,15 @@ namespace Service.Run.Tests
             var body = await response.Content.ReadAsStringAsync();
             Assert.True(response.IsSuccessStatusCode, $"{route}: {(int)response.StatusCode} {body}");
             return JsonNode.Parse(body);
+        }
+
+        /// <summary>Connects to one of the service's SignalR hubs with the given handlers registered.</summary>
+        public async Task<HubConnection> ConnectAsync(string hub, Action<HubConnection> handlers)
+        {
+            var connection = new HubConnectionBuilder().WithUrl(new Uri(Client.BaseAddress, hub)).Build();
+            handlers(connection);
+            await connection.StartAsync();
+            return connection;
         }
 
         public void Dispose()

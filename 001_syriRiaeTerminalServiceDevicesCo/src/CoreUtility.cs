@@ -53,7 +53,7 @@ namespace syriRia.eTerminalService.Devices.Common
             {
                 // The path is single-quoted so spaces or shell characters in it cannot split the
                 // command.
-                string cmd = "sudo chmod 777 " + QuoteForShell(device.FilePath);
+                string cmd = "sudo chown \"$(id -un)\" " + QuoteForShell(device.FilePath) + " && sudo chmod u+rw " + QuoteForShell(device.FilePath);
                 var processInfo = new ProcessStartInfo
                 {
                     FileName = "bash",

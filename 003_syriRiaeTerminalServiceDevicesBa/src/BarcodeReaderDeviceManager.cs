@@ -153,7 +153,7 @@ public class BarcodeReaderDeviceManager : BaseInputManager
                 while (!cancellationToken.IsCancellationRequested)
                 {
                     //Open device for read
-                    var barcodeReader = barcodeDevice.HidDevice.Open();
+                    using var barcodeReader = barcodeDevice.HidDevice.Open();
                     barcodeReader.ReadTimeout = Timeout.Infinite;
                     barcodeReader.Flush();
 

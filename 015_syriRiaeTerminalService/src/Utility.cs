@@ -187,11 +187,11 @@ namespace syriRia.eTerminalService
             {
                 return path;
             }
-            // Leading backslashes are removed, so the path resolves under the service root and not
-            // under the drive root.
-            if (path.StartsWith( '\\' ))
+            // A single leading backslash is removed, so the path resolves under the service root and
+            // not under the drive root; a network share path (two backslashes) is kept.
+            if (path.StartsWith( '\\' ) && !path.StartsWith("\\\\"))
             {
-                path = path.TrimStart('\\');
+                path = path.Substring(1);
             }
             string retVal = GetAbsolutePath(GetAndSetServiceRootDirIF(), path);
             if (IsLinux)

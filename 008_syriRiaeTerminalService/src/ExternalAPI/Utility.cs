@@ -56,12 +56,12 @@ namespace syriRia.eTerminalService.ExternalAPI
             else
             {
                 // Relative Pfade starten beginnen mit einem "\", das die SerivceDirName erstetzt
-                if (path.StartsWith("\\"))
+                if (path.StartsWith("\\") && !path.StartsWith("\\\\"))
                 {
                     // A single leading backslash marks the path as relative to the service
                     // directory. Removing it stops GetAbsolutePath from combining the path with
                     // the drive root instead.
-                    path = path.TrimStart('\\');
+                    path = path.Substring(1);
                 }
 
                 result = GetAbsolutePath(GetAndSetServiceRootDirIF(true), path);

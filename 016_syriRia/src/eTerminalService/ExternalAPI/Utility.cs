@@ -17,7 +17,7 @@ namespace syriRia.eTerminalService.ExternalAPI
         public static string ConvertToAbsolutePathIf(string path)
         {
             if (string.IsNullOrEmpty(path)) return path;
-            if (path.StartsWith(@"\")) path = path.TrimStart(new char[] { '\\' });
+            if (path.StartsWith(@"\") && !path.StartsWith(@"\\")) path = path.Substring(1);
 
             // path anpassen an serverpfad (Service root dir)
             var result = GetAbsolutePath(GetAndSetServiceRootDirIF(), path);

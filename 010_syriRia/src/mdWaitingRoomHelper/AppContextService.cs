@@ -33,7 +33,7 @@ namespace mdWaitingRoomHelper
 
         public async Task StartAsync(CancellationToken cancellationToken)
         {
-            // Any exception, including a failed parse or HTTP call, is swallowed here so that
+            // Any exception, including a failed parse or HTTP call, is logged here so that
             // StopApplication below always runs and the process still exits.
             try
             {
@@ -68,8 +68,9 @@ namespace mdWaitingRoomHelper
                     _Logger.LogError($"[{options.Mode}] Parsed data is null.");
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                _Logger.LogError(ex, "Request failed.");
             }
             // Without this call the host would keep running after the single request.
             _AppService.StopApplication();

@@ -87,6 +87,10 @@ namespace Tool.Tests
             Assert.Equal("MD", entry.Patient.Initials);
             Assert.Equal("1922", entry.AppointmentID);
             Assert.True(entry.AllowPVSDataRequest);
+
+            // With the appointment date as the practice software passes it (yyyyMMddHHmmss) the request is sent too.
+            (request, _) = Run("CMD", null, "1975-11-18", "MD", "1922", "20211207153700");
+            Assert.Equal("1922", ExternalAPIParser.Parse(request.Body).AppointmentID);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 
 namespace mdWaitingRoomHelper.Modes
@@ -31,7 +32,7 @@ namespace mdWaitingRoomHelper.Modes
                     PatBirthDate = DateTime.Parse(args.ElementAtOrDefault(1)),
                     PatInitials = args.ElementAtOrDefault(2),
                     AppointmentID = args.ElementAtOrDefault(3),
-                    AppointmentDate = (!string.IsNullOrEmpty(strAppointmentDate)) ? DateTime.Parse(strAppointmentDate) : DateTime.Now,
+                    AppointmentDate = (!string.IsNullOrEmpty(strAppointmentDate)) ? (DateTime.TryParseExact(strAppointmentDate, "yyyyMMddHHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dtAppointment) ? dtAppointment : DateTime.Parse(strAppointmentDate)) : DateTime.Now,
                 };
             }
             else

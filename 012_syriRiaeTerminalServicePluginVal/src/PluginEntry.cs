@@ -61,9 +61,9 @@ namespace syriRia.eTerminalService.Plugin.Stats.ValreRen
         {
             try
             {
-                // The task is not awaited, so failures from the token request or the post never
-                // reach this catch block.
-                _Client.SendStatsEntry(entry);
+                // The task is not awaited, so failures from the token request or the post are
+                // logged by its continuation, not by this catch block.
+                _Client.SendStatsEntry(entry).ContinueWith(t => Logger.LogError(t.Exception, "Send LogEntry failed: " + this.GetNativeContent(entry)), TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception x)
             {
@@ -78,7 +78,7 @@ namespace syriRia.eTerminalService.Plugin.Stats.ValreRen
         {
             try
             {
-                _Client.SendInterruptedStatsEntry(entry);
+                _Client.SendInterruptedStatsEntry(entry).ContinueWith(t => Logger.LogError(t.Exception, "Send InterruptedLogEntry failed: " + this.GetNativeContent(entry)), TaskContinuationOptions.OnlyOnFaulted);
             }
             catch (Exception x)
             {

@@ -148,7 +148,7 @@ namespace syriRia.eTerminalService.Configlayer
             DummyExtModule extModule = this.mSrvConfig.ExternalModules;
             // Every department adds its own internal modules, so the list can hold one set per
             // active department.
-            List<eTModuleInt> internalModules = this.mDepartmentConfigs.SelectMany(x => x.Value.GetInternalModuleSettings()).ToList();
+            List<eTModuleInt> internalModules = this.GetDepartmentConfigsSnapshot().SelectMany(x => x.Value.GetInternalModuleSettings()).ToList();
 
             eTPPEnvironmentSettings settings = new eTPPEnvironmentSettings()
             {
@@ -162,7 +162,7 @@ namespace syriRia.eTerminalService.Configlayer
         {
             Dictionary<string, eTSmartTVConfig> configsList = new Dictionary<string, eTSmartTVConfig>();
 
-            foreach (KeyValuePair<string, IConfigDataLayer> entry in this.mDepartmentConfigs)
+            foreach (KeyValuePair<string, IConfigDataLayer> entry in this.GetDepartmentConfigsSnapshot())
             {
                 try
                 {
@@ -221,7 +221,7 @@ namespace syriRia.eTerminalService.Configlayer
 
         IEnumerable<eTEnvironmentEntry> IDepartmentsConfigDataLayer.GetAllActiveEnvironments()
         {
-            var envList = this.mDepartmentConfigs.Select(x => new eTEnvironmentEntry()
+            var envList = this.GetDepartmentConfigsSnapshot().Select(x => new eTEnvironmentEntry()
             {
                 Enabled = x.Value.IsRunning,
                 EnvironmentID = x.Value.EnvironmentID,
@@ -484,8 +484,8 @@ namespace syriRia.eTerminalService.Configlayer
                 List<IConfigDataLayer> existingMappings = mDepartmentConfigs == null ? new List<IConfigDataLayer>() : new List<IConfigDataLayer>(mDepartmentConfigs?.Select(x => x.Value)); ;
 
                 // The dictionary object itself is kept, so existing references to it stay valid,
-                // but it is empty until the entries below are added again. Lookups made during a
-                // reload can therefore miss.
+                // but it is empty until the entries below are added again. Lookups wait on mSYNC
+                // until the reload is complete.
                 this.mDepartmentConfigs?.Clear();
                 if (!Directory.Exists(rootFolder))
                 {
@@ -719,7 +719,7 @@ namespace syriRia.eTerminalService.Configlayer
         {
             this.InitDefaultIF(false);
             //here GetInternalModuleSettings from ENVID_DEFAULT
-            IEnumerable<eTModuleInt> internalModules = this.mDepartmentConfigs.
+            IEnumerable<eTModuleInt> internalModules = this.GetDepartmentConfigsSnapshot().
                                                             Where(x => x.Value.EnvironmentID == "6f1aaaa9-6b0e-4d6d-89a9-e926a18f2b06_DEFAULT").
                                                             SelectMany(x => x.Value.GetInternalModuleSettings()).ToList();
 
@@ -891,7 +891,7 @@ namespace syriRia.eTerminalService.Configlayer
         {
             // IDs are compared ignoring case. With duplicates, the first match is used and an
             // error is logged.
-            IEnumerable<IConfigDataLayer> selection = this.mDepartmentConfigs.Select(x => x.Value).Where(x => string.Equals(x.DepartmentID, departmentID, StringComparison.OrdinalIgnoreCase));
+            IEnumerable<IConfigDataLayer> selection = this.GetDepartmentConfigsSnapshot().Select(x => x.Value).Where(x => string.Equals(x.DepartmentID, departmentID, StringComparison.OrdinalIgnoreCase));
             IConfigDataLayer layer = selection.FirstOrDefault();
             if (selection.Count() > 1)
             {
@@ -911,20 +911,19 @@ namespace syriRia.eTerminalService.Configlayer
             }
             else
             {
-                // A layer that was found but is not running yields null rather than an exception.
                 if (this.CheckLayerIsRunning(layer))
                 {
                     return layer;
                 }
                 else
                 {
-                    return null;
+                    throw new eTEnvironmentSessionException("DepartmentLayer: DEPARTMENTID: " + departmentID + " not running");
                 }
             }
         }
         private IConfigDataLayer GetLayerByEnvironmentID(string environmentID)
         {
-            IEnumerable<IConfigDataLayer> selection = this.mDepartmentConfigs.Select(x => x.Value).Where(x => string.Equals(x.EnvironmentID, environmentID, StringComparison.OrdinalIgnoreCase));
+            IEnumerable<IConfigDataLayer> selection = this.GetDepartmentConfigsSnapshot().Select(x => x.Value).Where(x => string.Equals(x.EnvironmentID, environmentID, StringComparison.OrdinalIgnoreCase));
             IConfigDataLayer layer = selection.FirstOrDefault();
             if (selection.Count() > 1)
             {
@@ -950,8 +949,16 @@ namespace syriRia.eTerminalService.Configlayer
                 }
                 else
                 {
-                    return null;
+                    throw new eTEnvironmentSessionException("DepartmentLayer: ENVID: " + environmentID + " not running");
                 }
+            }
+        }
+
+        private List<KeyValuePair<string, IConfigDataLayer>> GetDepartmentConfigsSnapshot()
+        {
+            lock (mSYNC)
+            {
+                return this.mDepartmentConfigs.ToList();
             }
         }
 
@@ -965,7 +972,7 @@ namespace syriRia.eTerminalService.Configlayer
         {
             // The default layer is the one with DepartmentID "*" and the fixed default environment
             // ID. The "*" check works only if DefaultDepartmentID in the server file is "*".
-            IConfigDataLayer layer = this.mDepartmentConfigs.Select(x => x.Value).Where(x => x.DepartmentID == "*" && x.EnvironmentID == "6f1aaaa9-6b0e-4d6d-89a9-e926a18f2b06_DEFAULT").FirstOrDefault();
+            IConfigDataLayer layer = this.GetDepartmentConfigsSnapshot().Select(x => x.Value).Where(x => x.DepartmentID == "*" && x.EnvironmentID == "6f1aaaa9-6b0e-4d6d-89a9-e926a18f2b06_DEFAULT").FirstOrDefault();
 
             //Auto apply server-config-init changes to env-config
             this.EnsureLatestVersion(layer);

@@ -190,7 +190,12 @@ namespace syriRia.eTerminalService.Configlayer.FileSystemConfigs.Files
                 }
 
                 // This module ID is always ensured present; an InternalModules list missing from
-                // the file is null here and makes Contains throw.
+                // the file is null here and is started as an empty list.
+                if (resultPluginConifg.InternalModules == null)
+                {
+                    resultPluginConifg.InternalModules = new List<string>();
+                }
+
                 if (!resultPluginConifg.InternalModules.Contains("CF5AA0ED-FF99-495D-BE68-A469336D256A"))
                 {
                     resultPluginConifg.InternalModules.Add("CF5AA0ED-FF99-495D-BE68-A469336D256A");

@@ -96,10 +96,17 @@ namespace syriRia.eTerminalService.Configlayer.FileSystemConfigs.SettingsVersion
             var allFiles = Directory.GetFiles(baseDir, "settings.json", SearchOption.AllDirectories);
             foreach (var file in allFiles)
             {
-                // Unlike the caller, this step has no try block, so a file that cannot be read or
-                // parsed throws out of the enumeration.
-                var fileContent = File.ReadAllText(file);
-                var deserializedSettingsContent = JsonConvert.DeserializeObject(fileContent) as JObject;
+                // Like the caller, a file that cannot be read or parsed is skipped.
+                JObject? deserializedSettingsContent = null;
+                try
+                {
+                    var fileContent = File.ReadAllText(file);
+                    deserializedSettingsContent = JsonConvert.DeserializeObject(fileContent) as JObject;
+                }
+                catch
+                {
+                    //File is blocked or malformed
+                }
                 if (deserializedSettingsContent != null && deserializedSettingsContent.ContainsKey("MedicalPracticeId" ))
                 {
                     yield return file;

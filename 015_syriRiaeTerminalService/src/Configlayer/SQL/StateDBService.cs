@@ -577,11 +577,13 @@ namespace syriRia.eTerminalService.Configlayer.SQL
             using (var context = new StateDBContext())
             {
                 var defaultResults = context.TranslationState.Where(x =>
+                    x.EnvironmentID == environmentID &&
                     x.LanguageCode == defaultLangCode &&
                     x.TranslationKey.StartsWith(RoomTranslationPrefix)
                 );
 
                 var results = context.TranslationState.Where(x =>
+                    x.EnvironmentID == environmentID &&
                     x.LanguageCode == langCode &&
                     x.TranslationKey.StartsWith(RoomTranslationPrefix)
                 );
@@ -1124,7 +1126,8 @@ namespace syriRia.eTerminalService.Configlayer.SQL
 
             using (var dbContext = new StateDBContext())
             {
-                result = dbContext.TranslationState.Where(x => x.LanguageCode == langCode
+                result = dbContext.TranslationState.Where(x => x.EnvironmentID == environmentID
+                   && x.LanguageCode == langCode
                    && x.TranslationKey == key).FirstOrDefault();
             }
 

@@ -110,9 +110,8 @@ namespace syriRia.eTerminalService.Datalayer
         )
         {
             var uiConf = config.GetEnvUIConfig(environmentID);
-            // ToIntModel dereferences the appointment, so a null appointment throws here before
-            // the null checks below are reached.
-            var appoinment = appointment.ToIntModel(environmentID, uiConf, configPhysicans, resolveTranslations);
+            // A null appointment skips the conversion and is handled by the null checks below.
+            var appoinment = appointment?.ToIntModel(environmentID, uiConf, configPhysicans, resolveTranslations);
 
             var result = new eTCheckinResult()
             {
@@ -208,7 +207,7 @@ namespace syriRia.eTerminalService.Datalayer
 
             var result = new eTAppointmentResult()
             {
-                Appointments = appointments.Select(x => x.ToIntModel(environmentID, uiConfig, configPhysicans, resolveTranslations)),
+                Appointments = (appointments ?? Enumerable.Empty<IAppointment>()).Select(x => x.ToIntModel(environmentID, uiConfig, configPhysicans, resolveTranslations)),
                 SuggestedAction = suggest,
                 HeaderTranslationKey = headerTranslationKey,
                 InfoTranslationKey = infoTranslationKey,
@@ -227,6 +226,11 @@ namespace syriRia.eTerminalService.Datalayer
             // keeps the given one.
             if (action == extPatientAction.AlternativeSendDirection_Reception) return eTSuggestedAction.FullFlowWithSendToReception;
             return suggestedAction;
+        }
+
+        private static string FirstLetter(string value)
+        {
+            return String.IsNullOrEmpty(value) ? "" : value.Substring(0, 1);
         }
 
         private class PatientAllowedStatusResultHelper
@@ -325,7 +329,7 @@ namespace syriRia.eTerminalService.Datalayer
                     CurrentActiveGreetingsTranslationKey = uiConfig.CurrentGreetingOptionsTranslationKey,
                     CardDisplayInformationTranslationKey = translateResult.PatientCardInformationTranslationKey,
                     CardDisplayTranslationInformations = translateResult.PatientCardInformationTranslations,
-                    Initials = $"{appointment.PatientFirstName[0]}{appointment.PatientName[0]}"
+                    Initials = $"{FirstLetter(appointment.PatientFirstName)}{FirstLetter(appointment.PatientName)}"
                 },
                 AppointmentID = appointment.AppointmentID.ToString(),
                 AppointmentNote = appointment.AppointmentNote,
@@ -446,7 +450,7 @@ namespace syriRia.eTerminalService.Datalayer
                     Birth = appointment.PatientBirth,
                     Sex = Convert(appointment.PatientSex),
                     LastCardReadDate = null,
-                    Initials = $"{appointment.PatientFirstName[0]}{appointment.PatientName[0]}",
+                    Initials = $"{FirstLetter(appointment.PatientFirstName)}{FirstLetter(appointment.PatientName)}",
                     ShouldDisplayCardInformation = uiConfig.ShowPatientCardInformation,
                     ShowPatientCardExpiredAnimation = uiConfig.ShowPatientCardExpiredAnimation,
                     CurrentActiveGreetingsTranslationKey = uiConfig.CurrentGreetingOptionsTranslationKey,

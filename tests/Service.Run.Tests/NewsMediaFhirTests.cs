@@ -149,24 +149,31 @@ namespace Service.Run.Tests
         public async Task UploadedPdfFormKeepsItsRecognisedTextBesideIt()
         {
             var pdf = Encoding.ASCII.GetBytes("%PDF-1.1\n%%EOF\n");
+            var device = await mService.OpenDeviceSessionAsync("fhir-terminal");
 
-            var pdfName = await UploadFormAsync(pdf, "application/pdf", "Pdf", "recognised text");
-            var xmlName = await UploadFormAsync(Encoding.UTF8.GetBytes("<Questionnaire/>"), "application/xml", "Xml", null);
+            var pdfName = await UploadFormAsync(device, pdf, "application/pdf", "Pdf", "recognised text");
+            var xmlName = await UploadFormAsync(device, Encoding.UTF8.GetBytes("<Questionnaire/>"), "application/xml", "Xml", null);
 
             var store = Path.Combine(mService.Root, "Settings", "FhirDocumentStore");
             Assert.Equal(pdf, File.ReadAllBytes(Path.Combine(store, pdfName)));
             Assert.Equal("recognised text", File.ReadAllText(Path.Combine(store, Path.ChangeExtension(pdfName, ".txt"))));
             Assert.Equal(new[] { xmlName }, Directory.GetFiles(store, Path.GetFileNameWithoutExtension(xmlName) + "*").Select(Path.GetFileName));
+
+            // Without a device session the document is refused and nothing is stored.
+            var stored = Directory.GetFiles(store).Length;
+            var refused = await mService.Client.PostAsync("api/Fhir/document?" + Env, new MultipartFormDataContent { { FilePart(pdf, "application/pdf"), "Document", "form" }, { new StringContent("Pdf"), "DocumentType" } });
+            Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+            Assert.Equal(stored, Directory.GetFiles(store).Length);
         }
 
-        private async Task<string> UploadFormAsync(byte[] document, string contentType, string documentType, string documentData)
+        private async Task<string> UploadFormAsync(Session device, byte[] document, string contentType, string documentType, string documentData)
         {
             var form = new MultipartFormDataContent { { FilePart(document, contentType), "Document", "form" }, { new StringContent(documentType), "DocumentType" } };
             if (documentData != null)
             {
                 form.Add(new StringContent(documentData), "DocumentData");
             }
-            var response = await mService.Client.PostAsync("api/Fhir/document?" + Env, form);
+            var response = await mService.SendAsync(HttpMethod.Post, "api/Fhir/document?" + Env, device, form);
             var name = await response.Content.ReadAsStringAsync();
             Assert.True(response.IsSuccessStatusCode, name);
             return name;

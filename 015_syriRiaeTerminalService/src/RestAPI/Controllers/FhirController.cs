@@ -47,8 +47,10 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         }
 
         [HttpPost("document")]
-        public async Task<IActionResult> UploadDocument(String envID,[FromForm] FhirFormFile fileContent)
+        public async Task<IActionResult> UploadDocument(String envID, [FromQuery] RestAuthToken deviceAuthToken, [FromForm] FhirFormFile fileContent)
         {
+            _DLService.ValidateSessionThrowExIfNot(Converter.ToDTO(deviceAuthToken), eTSessionType.Device, logAccess: true);
+
             CheckUploadAllowed(fileContent);
 
             var storageDirectory = _Config.GetStorageDirectory(envID, eTTargetDirectory.FhirDocumentStore);

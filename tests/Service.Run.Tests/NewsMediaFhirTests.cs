@@ -80,6 +80,7 @@ namespace Service.Run.Tests
             {
                 await GetImageAsync($"api/ImageCenter/flag?langCode={lang}&{Env}");
             }
+            Assert.Equal(HttpStatusCode.NotFound, (await mService.Client.GetAsync($"api/ImageCenter/flag?langCode=fr-FR&{Env}")).StatusCode);
 
             var qr = await GetImageAsync("api/ImageCenter/genCode?id=" + Convert.ToBase64String(Encoding.UTF8.GetBytes("logo")) + "&" + Env);
             Assert.Equal(HttpStatusCode.OK, (await UploadAsync("api/ImageCenter/logo?" + Env, qr, "image/png")).StatusCode);

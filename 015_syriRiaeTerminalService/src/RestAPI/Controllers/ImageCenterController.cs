@@ -66,7 +66,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             var baseURL = GetControllerBaseURL();
             var plainBytes = System.Text.Encoding.UTF8.GetBytes(codeContent);
             var base64CodeContent = Convert.ToBase64String(plainBytes);
-            return $"{baseURL}/genCode?id={base64CodeContent}&{GetEnvIDUrlPart(envID)}";
+            return $"{baseURL}/genCode?id={WebUtility.UrlEncode(base64CodeContent)}&{GetEnvIDUrlPart(envID)}";
         }
         private static string GetCodeUrlValue(string codeContentID)
         {
@@ -173,8 +173,8 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         public IActionResult GetFLogo(string langCode, string envID)
         {
             var dlResult = _DLService.GetCustomerInfo(envID).SupportedLanguages.Where(x => x.LanguageCode == langCode);
-            var fp = dlResult.FirstOrDefault().LogoFilePath;
-            var returnValue = GetActionResult(fp);
+            var fp = dlResult.FirstOrDefault()?.LogoFilePath;
+            var returnValue = fp is null ? NotFound() : GetActionResult(fp);
 
             var funcParams = Utility.CreateFuncParams("envID", envID)
                 .CreateFuncParams("fp", fp)
@@ -283,6 +283,11 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
                 _Logger.LogError(ex, $"Could not handle code-Request for EnvID: {envID}, Id: {id}. See Details");
             }
 
+            if (returnValue == null)
+            {
+                returnValue = BadRequest();
+            }
+
             funcParams = Utility.CreateFuncParams("id", id)
                 .CreateFuncParams("RESPONSE_KEY", returnValue);
 
@@ -380,6 +385,11 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             var currentState = _DLService.GetFullConfig(token);
             var currPhysicanConf = currentState.EnvConfig.PluginConfig.PhysiciansConfig;
             var envPhysicansDirecotry = _Config.GetStorageDirectory(envID, eTTargetDirectory.PhyiciansImageStore);
+
+            if (!string.IsNullOrEmpty(id) && (id != System.IO.Path.GetFileName(id) || id == ".."))
+            {
+                return BadRequest();
+            }
 
             //save file to disk
             var newImageFilePath = await RestUtility.StoreFileToDiskWithBackupAsync(System.IO.Path.Combine(envPhysicansDirecotry, id ?? ""), fileContent);

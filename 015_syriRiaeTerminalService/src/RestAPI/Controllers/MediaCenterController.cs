@@ -199,6 +199,11 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
 
             var targetDirectoryPath = _Config.GetStorageDirectory(envID, eTTargetDirectory.MediaStore);
             var fileTargetPath = Path.Combine(targetDirectoryPath, mediaFileIdent??"");
+            var targetDirectoryFullPath = Path.GetFullPath(targetDirectoryPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            if (!Path.GetFullPath(fileTargetPath).StartsWith(targetDirectoryFullPath, StringComparison.Ordinal))
+            {
+                return BadRequest();
+            }
             var writeToPath = await RestUtility.StoreFileToDiskWithBackupAsync(fileTargetPath, fileContent);
 
             if (System.IO.File.Exists(writeToPath))

@@ -49,7 +49,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             var newToken = _DLService.CreateOrUpdateSession(tok, eTSessionType.Device);
             var restToken = newToken.ToRestDeviceModel();
 
-            ParamsData data = CreateFuncParams("jwtToken", jwtToken).CreateFuncParams(RESPONSE_KEY, restToken);
+            ParamsData data = CreateFuncParams("jwtToken", jwtToken).CreateFuncParams(RESPONSE_KEY + "Token", restToken);
             LogFunctionCall(_Logger, _TelemetryLogger, route: Request.Path.Value, funcParams: data);
 
             return restToken;
@@ -74,7 +74,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             var newToken = _DLService.CreateOrUpdateSession(tok, eTSessionType.Patient);
             var restToken = newToken.ToRestPatientModel();
 
-            ParamsData data = CreateFuncParams("jwtToken", jwtToken).CreateFuncParams(RESPONSE_KEY, restToken);
+            ParamsData data = CreateFuncParams("jwtToken", jwtToken).CreateFuncParams(RESPONSE_KEY + "Token", restToken);
             LogFunctionCall(_Logger, _TelemetryLogger, route: Request.Path.Value, funcParams: data);
 
             return restToken;

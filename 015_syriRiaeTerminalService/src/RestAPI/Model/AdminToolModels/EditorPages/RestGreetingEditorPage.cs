@@ -38,22 +38,22 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
             // second or alternate, whatever order they are stored in.
             var greetingOptions = config.EnvConfig.PluginConfig.UIWaitingRoomOptions.GreetingOptions.OrderBy(x => x.UntilTime);
 
-            // TranslationKey is read without a null check, so fewer than three stored greetings
-            // throws here even though the times below have fallbacks.
-            FirstGreetingText = getTranslations(greetingOptions.ElementAtOrDefault(0).TranslationKey).ToDictionary(x => x.Key, x => x.Value);
-            FirstGreetingText.ServerMappingHelperValue = greetingOptions.ElementAtOrDefault(0).TranslationKey;
+            // A greeting that is not stored gets empty texts and no key, like the times below
+            // get fallbacks.
+            FirstGreetingText = greetingOptions.ElementAtOrDefault(0) == null ? new Dictionary<string, string>() : getTranslations(greetingOptions.ElementAtOrDefault(0).TranslationKey).ToDictionary(x => x.Key, x => x.Value);
+            FirstGreetingText.ServerMappingHelperValue = greetingOptions.ElementAtOrDefault(0)?.TranslationKey;
             // Each "from" time is that greeting's own UntilTime and each "to" time is the next
             // greeting's, e.g. 12:00, 18:00 and 23:59:59 when all three are missing.
             FirstGreetingTimeFrom = greetingOptions.ElementAtOrDefault(0)?.UntilTime ?? new TimeSpan(12, 0, 0);
             FirstGreetingTimeTo = greetingOptions.ElementAtOrDefault(1)?.UntilTime ?? new TimeSpan(18, 0, 0);
 
-            SecondGreetingText = getTranslations(greetingOptions.ElementAtOrDefault(1).TranslationKey).ToDictionary(x => x.Key, x => x.Value);
-            SecondGreetingText.ServerMappingHelperValue = greetingOptions.ElementAtOrDefault(1).TranslationKey;
+            SecondGreetingText = greetingOptions.ElementAtOrDefault(1) == null ? new Dictionary<string, string>() : getTranslations(greetingOptions.ElementAtOrDefault(1).TranslationKey).ToDictionary(x => x.Key, x => x.Value);
+            SecondGreetingText.ServerMappingHelperValue = greetingOptions.ElementAtOrDefault(1)?.TranslationKey;
             SecondGreetingTimeFrom = greetingOptions.ElementAtOrDefault(1)?.UntilTime ?? new TimeSpan(18, 0, 0);
             SecondGreetingTimeTo = greetingOptions.ElementAtOrDefault(2)?.UntilTime ?? new TimeSpan(23, 59, 59);
 
-            AlternateGreetingText = getTranslations(greetingOptions.ElementAtOrDefault(2).TranslationKey).ToDictionary(x => x.Key, x => x.Value);
-            AlternateGreetingText.ServerMappingHelperValue = greetingOptions.ElementAtOrDefault(2).TranslationKey;
+            AlternateGreetingText = greetingOptions.ElementAtOrDefault(2) == null ? new Dictionary<string, string>() : getTranslations(greetingOptions.ElementAtOrDefault(2).TranslationKey).ToDictionary(x => x.Key, x => x.Value);
+            AlternateGreetingText.ServerMappingHelperValue = greetingOptions.ElementAtOrDefault(2)?.TranslationKey;
         }
 
         public override void OnApplyNewSettings(Core.Model.eTUIConfigState state, Core.Model.Settings.eTFullServerConfig targetConfigInstance)

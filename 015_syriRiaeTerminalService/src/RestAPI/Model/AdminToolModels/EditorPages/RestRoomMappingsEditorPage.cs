@@ -186,7 +186,7 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
 
             // Stays null when no saved mapping is marked IsDefault. If several are marked, the
             // first one wins.
-            DefaultPhysician = phyMapsFromPlugConfig.Where(x => x.IsDefault).Select(x => new RestAdminPhyicanMapEntry(envID, x)).FirstOrDefault();
+            DefaultPhysician = phyMapsFromPlugConfig.Where(x => x != null && x.IsDefault).Select(x => new RestAdminPhyicanMapEntry(envID, x)).FirstOrDefault();
 
         }
 

@@ -209,14 +209,14 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels
         }
 
         /// <summary>
-        /// Returns only the largest non-zero component and drops the rest, and it ignores days. For
-        /// example, 1h30m gives (1, Hour), and 90s gives (1, Minute). Zero gives (0, Second).
+        /// Returns the largest unit that expresses the whole value exactly, counting days as hours. For
+        /// example, 1h30m gives (90, Minute), and 90s gives (90, Second). Zero gives (0, Second).
         /// </summary>
         public static (int timeValue, mdTimeSpanKind timeKind) GetTimespanKindValue(TimeSpan timeSpan)
         {
-            var hours = timeSpan.Hours;
-            var minutes = timeSpan.Minutes;
-            var seconds = timeSpan.Seconds;
+            var seconds = (int)timeSpan.TotalSeconds;
+            var hours = seconds % 3600 == 0 ? seconds / 3600 : 0;
+            var minutes = seconds % 60 == 0 ? seconds / 60 : 0;
 
             if (hours > 0)
                 return (hours, mdTimeSpanKind.Hour);

@@ -121,6 +121,9 @@ namespace Service.Run.Tests
         public async Task UploadedVideoIsServedByItsIdentAndTheCallSoundByItsFixedKey()
         {
             var video = Encoding.ASCII.GetBytes("\0\0\0\u0018ftypmp42 video");
+            var longer = Encoding.ASCII.GetBytes("\0\0\0\u0018ftypmp42 longer video");
+            // A media file whose name begins with another's ident keeps its own content.
+            Assert.Equal(HttpStatusCode.OK, (await UploadAsync($"api/MediaCenter/media?{Env}&mediaFileIdent=intro-long", longer, "video/mp4")).StatusCode);
             Assert.Equal(HttpStatusCode.OK, (await UploadAsync($"api/MediaCenter/media?{Env}&mediaFileIdent=intro", video, "video/mp4")).StatusCode);
 
             var served = await mService.Client.GetAsync($"api/MediaCenter/media?{Env}&mediaKey=intro");
@@ -128,6 +131,7 @@ namespace Service.Run.Tests
 
             Assert.Equal("video/mp4", served.Content.Headers.ContentType.MediaType);
             Assert.Equal(video, await served.Content.ReadAsByteArrayAsync());
+            Assert.Equal(longer, await (await mService.Client.GetAsync($"api/MediaCenter/media?{Env}&mediaKey=intro-long")).Content.ReadAsByteArrayAsync());
             Assert.Equal(File.ReadAllBytes(Path.Combine(mService.Root, "ExternalResources", "sounds", "Alarm03.wav")), await sound.Content.ReadAsByteArrayAsync());
             Assert.Equal(HttpStatusCode.NotFound, (await mService.Client.GetAsync($"api/MediaCenter/media?{Env}&mediaKey=unknown")).StatusCode);
             Assert.Equal(HttpStatusCode.UnsupportedMediaType, (await UploadAsync($"api/MediaCenter/media?{Env}&mediaFileIdent=still", video, "image/png")).StatusCode);

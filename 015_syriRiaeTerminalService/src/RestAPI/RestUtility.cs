@@ -57,8 +57,8 @@ namespace syriRia.eTerminalService.RestAPI
 
         public static async Task<string> StoreFileToDiskWithBackupAsync(string targetFilePath, IFormFile file)
         {
-            // The given path may lack an extension. The first file on disk whose name starts with
-            // it is used as the old version to back up.
+            // The given path may lack an extension. The first file on disk with that name, with or
+            // without an extension, is used as the old version to back up.
             var targetFilePathWithExt = TryResolveFirstMatchFilePathWithExtension(targetFilePath);
             string directory = Path.GetDirectoryName(targetFilePathWithExt);
             string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(targetFilePathWithExt);
@@ -177,9 +177,12 @@ namespace syriRia.eTerminalService.RestAPI
             {
                 var searchPattern = Path.GetFileName(targetFilePath);
 
-                // A prefix wildcard also matches longer names, e.g. "scan" matches "scan.png" and
-                // "scan2.jpg". The order depends on the file system.
-                results = Directory.GetFiles(directory, $"{searchPattern}*").ToList();
+                // Only names equal to the given one, with or without an extension, are kept, e.g.
+                // "scan" matches "scan.png" but not "scan2.jpg". The order depends on the file system.
+                results = Directory.GetFiles(directory, $"{searchPattern}*")
+                    .Where(f => string.Equals(Path.GetFileName(f), searchPattern, StringComparison.OrdinalIgnoreCase)
+                             || string.Equals(Path.GetFileNameWithoutExtension(f), searchPattern, StringComparison.OrdinalIgnoreCase))
+                    .ToList();
                 if (results == null || results.Count == 0)
                 {
                     results.Add(targetFilePath);

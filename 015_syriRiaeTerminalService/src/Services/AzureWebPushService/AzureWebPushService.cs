@@ -369,11 +369,15 @@ namespace syriRia.eTerminalService.Services.AzureWebPushService
           }
 
           // Each new connection gets a new connection ID, so the forwarded flag is cleared and the
-          // practice must register again. Failed starts are retried immediately in this inner
-          // loop.
+          // practice must register again. A failed start leaves this inner loop and waits before
+          // the next attempt.
           while (HasConfig && !cancellationToken.IsCancellationRequested && (mConnection == null || mConnection.State == HubConnectionState.Disconnected))
           {
             mWasConnectionIdForwarded = false;
+            if (mConnection != null)
+            {
+              await mConnection.DisposeAsync();
+            }
             mConnection = new HubConnectionBuilder().WithUrl(mServerApiUrl).Build();
             mConnection.On<string>("PingClients", message =>
             {
@@ -396,6 +400,7 @@ namespace syriRia.eTerminalService.Services.AzureWebPushService
             catch (Exception e)
             {
               _Logger.LogError(e, "[AzureWebPushService] - StartAsync");
+              break;
             }
           }
 

@@ -15,15 +15,19 @@ namespace syriRia.eTerminalService.Services.AzureWebPushService
   public class DynamicServiceManager : BackgroundService, IDynamicService
   {
     private CancellationToken _Token;
+    private bool _Started;
     private Dictionary<string, IDynamicSubService> _services;
     /// <summary>
-    /// Stops, adds, then restarts, because ExecuteAsync only reads the service list once when it
+    /// Once started, stops, adds, then restarts, because ExecuteAsync only reads the service list once when it
     /// starts. Adding with an existing key replaces that service.
     /// </summary>
     public async Task AddAsync(IDynamicSubService service, string key)
     {
       // Before the host has called StartAsync, _Token is default and never cancels.
-      await StopAsync(_Token);
+      if (_Started)
+      {
+        await StopAsync(_Token);
+      }
 
       if (_services == null)
       {
@@ -32,12 +36,16 @@ namespace syriRia.eTerminalService.Services.AzureWebPushService
 
       _services[key] = service;
 
-      await StartAsync(_Token);
+      if (_Started)
+      {
+        await StartAsync(_Token);
+      }
     }
 
     public override Task StartAsync(CancellationToken cancellationToken)
     {
       _Token = cancellationToken;
+      _Started = true;
 
       if (_services == null)
       {

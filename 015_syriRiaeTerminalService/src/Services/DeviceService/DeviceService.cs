@@ -49,6 +49,7 @@ namespace syriRia.eTerminalService.Services.DeviceService
         private IEnumerable<IExportDeviceManager>? mActiveExportDeviceManagers;
         private List<IDevice>? mActiveDevices;
         private eTUIConfigState? mCurrentState;
+        private readonly Dictionary<IInputDeviceManager, EventHandler<DeviceNotificationEventArgs>> mInputHandlers = new Dictionary<IInputDeviceManager, EventHandler<DeviceNotificationEventArgs>>();
 
         public DeviceService(ILogger<DeviceService> logger
             , SessionManager manager
@@ -255,12 +256,16 @@ namespace syriRia.eTerminalService.Services.DeviceService
                     _logger.LogInformation("[DeviceService] Manager init done: " + manager.ManagerName);
 
                     // The environment ID is captured in the handler, so events are resolved
-                    // against the environment that set up the manager.
+                    // against the environment that last set up the manager.
                     if (manager is IInputDeviceManager imanager)
                     {
 
-                        imanager.OnDeviceDataChanged -= (s, ev) => OnDeviceDataChanged(s, envID, ev);
-                        imanager.OnDeviceDataChanged += (s, ev) => OnDeviceDataChanged(s, envID, ev);
+                        if (mInputHandlers.TryGetValue(imanager, out var oldHandler))
+                        {
+                            imanager.OnDeviceDataChanged -= oldHandler;
+                        }
+                        mInputHandlers[imanager] = (s, ev) => OnDeviceDataChanged(s, envID, ev);
+                        imanager.OnDeviceDataChanged += mInputHandlers[imanager];
 
                     }
 

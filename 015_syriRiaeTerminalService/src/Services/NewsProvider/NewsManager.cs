@@ -59,8 +59,7 @@ namespace syriRia.eTerminalService.Services.NewsProvider
 
         /// <summary>
         /// Runs only while mInitDone is false, and nothing here sets it, so every settings change
-        /// re-enters and appends providers again; an environment's list can then hold the same
-        /// provider more than once, which lengthens its rotation.
+        /// re-enters and rebuilds each environment's provider list from the current settings.
         /// </summary>
         public Task InitAsync()
         {
@@ -86,10 +85,7 @@ namespace syriRia.eTerminalService.Services.NewsProvider
                                 // list and never shows news.
                                 IEnumerable<string> newsProviderNames = env.Value.AllowedNewsProviders ?? new List<string>();
 
-                                if (!_NewsProviders.ContainsKey(env.Key))
-                                {
-                                    _NewsProviders.Add(env.Key, new List<INewsProviderService>());
-                                }
+                                _NewsProviders[env.Key] = new List<INewsProviderService>();
 
                                 foreach (var provider in newsProviderNames)
                                 {

@@ -185,17 +185,21 @@ namespace syriRia.eTerminalService.Services.NewsProvider
         }
 
         /// <summary>
-        /// Returns null when the environment has never been fetched; an index lookup on a
-        /// never-requested environment throws.
+        /// Returns null when the environment has never been fetched; an environment without
+        /// news yields a response with a null entry.
         /// </summary>
         public eTPraxisNewsResponse GetCurrentNewsEntry(string environmentID)
         {
             lock (mSync)
             {
-                if (mNewsContainer != null && mNewsContainer.ContainsKey(environmentID))
+                if (mNewsContainer != null && mNewsContainer.ContainsKey(environmentID) && mNewsContainer[environmentID] != null)
                 {
-                    T entry = mNewsContainer[environmentID].News.ElementAtOrDefault(_LastNewsEntryIndex[environmentID]);
-                    eTNewsEntry newsEntry = Convert(environmentID, entry);
+                    T entry = default(T);
+                    if (mNewsContainer[environmentID].News != null && _LastNewsEntryIndex.ContainsKey(environmentID))
+                    {
+                        entry = mNewsContainer[environmentID].News.ElementAtOrDefault(_LastNewsEntryIndex[environmentID]);
+                    }
+                    eTNewsEntry newsEntry = (entry != null ? Convert(environmentID, entry) : null);
                     eTPraxisNewsResponse result = new eTPraxisNewsResponse()
                     {
                         NewsEntry = newsEntry,

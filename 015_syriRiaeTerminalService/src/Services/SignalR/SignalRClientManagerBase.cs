@@ -21,8 +21,8 @@ namespace syriRia.eTerminalService.Services.SignalR
             {
                 LastSync = DateTime.Now;
                 GroupKey = groupKey;
-                // HashSet is not thread-safe even though the dictionary is concurrent; concurrent
-                // calls on the same group share it.
+                // HashSet is not thread-safe even though the dictionary is concurrent, so adding
+                // and removing a client lock it.
                 Clients = new HashSet<string>();
             }
 
@@ -55,11 +55,13 @@ namespace syriRia.eTerminalService.Services.SignalR
             string oldGroupName = mGroups.Where(x => x.Value.Clients.Contains(clientID)).Select(x => x.Key).FirstOrDefault();            
             if (!string.IsNullOrEmpty(oldGroupName))
             {
-                mGroups[oldGroupName].Clients.Remove(clientID);
+                HashSet<string> oldClients = mGroups[oldGroupName].Clients;
+                lock (oldClients) { oldClients.Remove(clientID); }
                 await manager.RemoveFromGroupAsync(clientID, oldGroupName);
             }
             if (!mGroups.ContainsKey(groupKey)) mGroups.TryAdd(groupKey, new SignalRGroupData( groupKey ));
-            mGroups[groupKey].Clients.Add(clientID);
+            HashSet<string> clients = mGroups[groupKey].Clients;
+            lock (clients) { clients.Add(clientID); }
             await manager.AddToGroupAsync(clientID, groupKey, CancellationToken.None);
             // The hook runs after the client has been added to the SignalR group.
             On_AddClient(groupKey, clientID, mGroups[groupKey]);
@@ -82,7 +84,7 @@ namespace syriRia.eTerminalService.Services.SignalR
             SignalRGroupData grpData = !string.IsNullOrEmpty(groupKey) ?  mGroups.GetValueOrDefault(groupKey) : null;
             if (!string.IsNullOrEmpty(groupKey) && grpData != null)
             {                
-                grpData.Clients.Remove(clientID);
+                lock (grpData.Clients) { grpData.Clients.Remove(clientID); }
                 await manager.RemoveFromGroupAsync(clientID, groupKey);
                 // An empty group is dropped, so HasActiveGroup becomes false once the last client
                 // leaves.

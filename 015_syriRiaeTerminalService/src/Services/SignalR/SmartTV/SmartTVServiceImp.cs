@@ -242,7 +242,7 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
                     }
                 }
 
-                IEnumerable<eTWaitingRoomPatientEntry> appointments = _WaitingBacklogRoomQueue.Select(x => x.Entry);
+                IEnumerable<eTWaitingRoomPatientEntry> appointments = _WaitingBacklogRoomQueue.Select(x => x.Entry).ToList();
                 IEnumerable<eTNewsEntry> news = GetNextNewsEntrys();
                 bool changesFound = false;
 
@@ -297,7 +297,7 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
             {
                 lock (mSYNC)
                 {
-                    return mGroups.Keys;
+                    return mGroups.Keys.ToList();
                 }
             }
         }
@@ -551,11 +551,14 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
 
                     // Only entries that pass all filters join the shared backlog, which every room
                     // queue draws from.
-                    _WaitingBacklogRoomQueue.Add(new WaitingRoomDataEntryContainer()
+                    lock (mSYNC)
                     {
-                        AddStamp = DateTime.Now,
-                        Entry = entryTranslated
-                    });
+                        _WaitingBacklogRoomQueue.Add(new WaitingRoomDataEntryContainer()
+                        {
+                            AddStamp = DateTime.Now,
+                            Entry = entryTranslated
+                        });
+                    }
                 }
 
                 // SignalR
@@ -699,10 +702,11 @@ namespace syriRia.eTerminalService.Services.SignalR.SmartTV
                             if (GetTimeFromEnvIDWithRoomToken(envIDWithRoomToken, nameof(eTSmartTVConfig.DisplayWaitingRoomEntryBeforeRemove)).Value.TotalMilliseconds < (DateTime.Now - elem.FirstRequest.Value).TotalMilliseconds)
                             {
                                 // Rebuilding a Stack from an enumeration pushes the items in
-                                // enumeration order, so the rebuilt stack holds the same remaining
-                                // entries but in reversed order. The expired entry also leaves the
-                                // shared backlog, so no other room can pick it up again.
-                                currentState = new Stack<WaitingRoomDataEntryContainer>(currentState.Where(x => x != elem));
+                                // enumeration order, so the enumeration is reversed first and the
+                                // rebuilt stack keeps the remaining entries in their order. The
+                                // expired entry also leaves the shared backlog, so no other room
+                                // can pick it up again.
+                                currentState = new Stack<WaitingRoomDataEntryContainer>(currentState.Where(x => x != elem).Reverse());
                                 _WaitingBacklogRoomQueue.Remove(elem);
                                 continue;
                             }

@@ -140,11 +140,12 @@ namespace syriRia.eTerminalService.Services.UpdateSrv
         }
 
         /// <summary>
-        /// The updater's own process launch is replaced: the process only exits here.
+        /// The updater's own process launch is replaced: the installer is started and the process exits here.
         /// On_CloseApplication logs _UpdateInfo, so it must be set beforehand.
         /// </summary>
         protected override void StartUpdateProcess(ProcessStartInfo processStartInfo)
         {
+            Process.Start(processStartInfo);
             On_CloseApplication(this, null);
         }
 

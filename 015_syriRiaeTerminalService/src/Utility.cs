@@ -50,7 +50,7 @@ namespace syriRia.eTerminalService
         /// </summary>
         public static T GetQueryParameterValue<T>(this IQueryCollection httpQuery, string queryParameterName)
         {
-            return httpQuery.TryGetValue(queryParameterName, out StringValues token) && token.Any() ? 
+            return httpQuery.TryGetValue(queryParameterName, out StringValues token) && token.Any() && !string.IsNullOrEmpty(token.FirstOrDefault()) ? 
                 (T)Convert.ChangeType(token.FirstOrDefault(), typeof(T)) : default(T);            
         }
 
@@ -409,7 +409,7 @@ namespace syriRia.eTerminalService
         /// </summary>
         public static IEnumerable<T> PeekChunk<T>(this Stack<T> queue, int chunkSize)
         {
-            for (int iChunk = 0; iChunk < chunkSize && queue.Count > 0; iChunk++)
+            for (int iChunk = 0; iChunk < chunkSize && iChunk < queue.Count; iChunk++)
             {
                 T elementAtChunk = queue.ElementAtOrDefault(iChunk);
                 if (elementAtChunk != null) { 

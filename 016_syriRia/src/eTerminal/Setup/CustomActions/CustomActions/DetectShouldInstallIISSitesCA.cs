@@ -63,7 +63,7 @@ namespace syriRia.eTerminal.Setup.CustomActions.CustomActions
         
 
         /// <summary>
-        /// Reads all of standard output before standard error. Any error text, even a warning, sets
+        /// Reads standard error alongside standard output. Any error text, even a warning, sets
         /// hasErrors. Output is split on line breaks, so each line is one physical path.
         /// </summary>
         private static IEnumerable<string> ReadAllIISWebDirectorys(out bool hasErrors)
@@ -80,8 +80,9 @@ namespace syriRia.eTerminal.Setup.CustomActions.CustomActions
             p.StartInfo = psi;
             p.Start();
 
+            var errorTask = p.StandardError.ReadToEndAsync();
             string output = p.StandardOutput.ReadToEnd();
-            string hasError = p.StandardError.ReadToEnd();
+            string hasError = errorTask.Result;
 
             hasErrors = !string.IsNullOrEmpty(hasError);
 

@@ -267,8 +267,7 @@ namespace syriRia.eTerminalService.Configlayer.FileSystemConfigs.SettingsVersion
             // cleanup old config files
             var cleanupFiles = GetPossibleConfigs(settingsFolderPath);
             // GetPossibleConfigs is lazy and reads each file again here, after
-            // TryDetectMedicalPracticeId has already read them. Only the delete is guarded; a read
-            // or parse failure still escapes this loop.
+            // TryDetectMedicalPracticeId has already read them.
             foreach (var cfgFile in cleanupFiles)
             {
                 try
@@ -329,12 +328,18 @@ namespace syriRia.eTerminalService.Configlayer.FileSystemConfigs.SettingsVersion
             var possibleStatsSettings = Directory.GetFiles(settingsFP, "settings.json", SearchOption.AllDirectories);
             foreach (var possibleConfig in possibleStatsSettings)
             {
-                var settingsString = File.ReadAllText(possibleConfig);
-                var jObj = JsonConvert.DeserializeObject<JObject>(settingsString);
+                JObject? jObj = null;
+                try
+                {
+                    var settingsString = File.ReadAllText(possibleConfig);
+                    jObj = JsonConvert.DeserializeObject<JObject>(settingsString);
+                }
+                catch
+                {
+                }
                 // Only files that parse to a JSON object containing a MedicalPracticeId key are
-                // yielded. A file that cannot be read or parsed throws out of the enumeration, and
-                // a file holding the literal null gives a null jObj.
-                if (jObj!.ContainsKey("MedicalPracticeId"))
+                // yielded. A file that cannot be read or does not parse to a JSON object is skipped.
+                if (jObj != null && jObj.ContainsKey("MedicalPracticeId"))
                     yield return possibleConfig;
             }
         }

@@ -158,9 +158,9 @@ static class ImageUtility
 
             Single TextHeight;
 
-            // Measured height is used only when Y_Offset is exactly 0; a null or non-zero offset
-            // uses the font size as the line height, which ignores wrapping into extra lines.
-            TextHeight = string.IsNullOrEmpty(contentString.Text) ? 0 : GetLinesYOffset(contentString.Text, option, contentString.Y_Offset == 0);
+            // Measured height is used when Y_Offset is exactly 0; a null or non-zero offset uses the
+            // font size as the line height, or the measured height where the text wraps into more.
+            TextHeight = string.IsNullOrEmpty(contentString.Text) ? 0 : Math.Max(GetLinesYOffset(contentString.Text, option, contentString.Y_Offset == 0), GetLinesYOffset(contentString.Text, option, true));
 
             height = YOffset + (TextHeight + (contentString.Y_Offset ?? 0));
         }

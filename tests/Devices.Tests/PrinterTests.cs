@@ -43,8 +43,8 @@ public class PrinterTests
             new byte[] { 0x1B, 0x61, 1, 0x1B, 0x45, 1, 0x1D, 0x21, 0x12 }, "A-12\n",
             // left, not bold, GS ! 0x01
             new byte[] { 0x1B, 0x61, 0, 0x1B, 0x45, 0, 0x1D, 0x21, 0x01 }, "Ihre Aufruf-Nummer\n",
-            // centred QR code: store 23 bytes of data, then print it
-            new byte[] { 0x1B, 0x61, 1, 0x1D, 0x28, 0x6B, 23, 0, 0x31, 0x50, 0x31 }, "dummyData:AB;05.03.1980",
+            // centred QR code: store 23 bytes of data (length 26 with the three function bytes), then print it
+            new byte[] { 0x1B, 0x61, 1, 0x1D, 0x28, 0x6B, 26, 0, 0x31, 0x50, 0x31 }, "dummyData:AB;05.03.1980",
             new byte[] { 0x1D, 0x28, 0x6B, 3, 0, 0x31, 0x51, 0x31 },
             // three line feeds, then the full cut
             "\n\n\n", new byte[] { 0x1C, 0xC0, 0x34 });

@@ -168,9 +168,9 @@ internal class TG2460HIIICommandEmitter : mdBaseCommandEmitter {
         var highDensityWidth = (byte)(imageWidth / 256);
 
         var lineSpacingCommand = new byte[] { 0x1B, 0x2A, (byte)colorVal, lowDensityWidth, highDensityWidth };
-        var newLineCommand = new byte[] { 0x1B, 0x33, 0x00 };
+        var newLineCommand = new byte[] { 0x1B, 0x33, 0x00, 0x0A };
         byte[] result = null;
-        // Each 24-dot band is sent as ESC * header, then 3 bytes per column, then ESC 3 0.
+        // Each 24-dot band is sent as ESC * header, then 3 bytes per column, then ESC 3 0 and LF.
         foreach (var x in imageCodes)
             result = ESCPOS_NET.Utilities.ByteSplicer.Combine(result, lineSpacingCommand, x, newLineCommand);
         return result;
@@ -187,9 +187,9 @@ internal class TG2460HIIICommandEmitter : mdBaseCommandEmitter {
         // in their place.
         byte[] array = Encoding.ASCII.GetBytes(text);
         int num = array.Length;
-        // The length bytes are taken from the ASCII byte count: 300 bytes gives pL 44, pH 1.
-        byte pH = (byte)(num >> 8);
-        byte pL = (byte)(num & 0xFF);
+        // The length bytes count the ASCII bytes plus the three function bytes: 300 bytes gives pL 47, pH 1.
+        byte pH = (byte)((num + 3) >> 8);
+        byte pL = (byte)((num + 3) & 0xFF);
 
         qrData = new byte[] {
         0x1D, 0x28, 0x6B, pL, pH, 0x31, 0x50, 0x31
@@ -208,7 +208,7 @@ internal class TG2460HIIICommandEmitter : mdBaseCommandEmitter {
     }
 
     public override byte[] FullCut() => [CMD_FS, FUNC_TOTAL_CUT_PAPER_BACK, 52];
-    public override byte[] PartialCut() => [0x1B, 0x69];
+    public override byte[] PartialCut() => [CMD_ESC, FUNC_PARTIAL_CUT];
 
     /// <summary>
     /// Feeds lineCount blank lines before the cut; zero or a negative count gives a cut with no

@@ -65,5 +65,11 @@ public class PrinterTests
         var (_, gone) = Setup(Path.Combine(path + ".missing", "lp0"));
         Assert.False(gone.IsAvailable);
         Assert.False(await manager.OnExecuteDeviceActionAsync(gone, Ticket));
+
+        // A device file that can no longer be written fails the print.
+        var (_, broken) = Setup(Path.GetTempFileName());
+        File.Delete(broken.FilePath);
+        Directory.CreateDirectory(broken.FilePath);
+        Assert.False(await manager.OnExecuteDeviceActionAsync(broken, Ticket));
     }
 }

@@ -42,8 +42,8 @@ class LinuxFilePrinter:mdBasePrinter, IFileBasedDevice
 
    
     /// <summary>
-    /// Writes the whole buffer, retrying up to 10 times. Failures never propagate: after the last
-    /// retry the error is only logged and the method returns normally.
+    /// Writes the whole buffer, retrying up to 10 times. After the last
+    /// retry the error is logged and rethrown to the caller.
     /// </summary>
     public override async Task OnSendBytesAsync(byte[] data)
     {
@@ -75,6 +75,7 @@ class LinuxFilePrinter:mdBasePrinter, IFileBasedDevice
                 if (retryCount >= MAX_RETRYS_PER_COMMAND)
                 {
                     _Logger.LogError(ex, $"[LinuxFilePrinter] - ERROR");
+                    throw;
                 }
 
                 #endregion

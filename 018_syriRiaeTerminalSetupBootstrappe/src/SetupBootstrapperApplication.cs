@@ -48,6 +48,10 @@ namespace syriRia.eTerminal.SetupBootstrapperApplication
 
         private MultiInstanceInfo MultiInstanceInfo { get; set; }
 
+        private readonly System.Threading.ManualResetEvent detectCompleted = new System.Threading.ManualResetEvent(false);
+
+        private int exitCode;
+
         #region Bootstrapper.Run
         /// <summary>
         /// Order matters. Command-line variables are set first, and Setup.config values then
@@ -69,15 +73,20 @@ namespace syriRia.eTerminal.SetupBootstrapperApplication
                 else
                 {
                     if (IsSilentMode)
+                    {
+                        DoDetect();
+                        detectCompleted.WaitOne();
                         Apply();
+                    }
                     else
                         ShowWizard();
                 }
             }
             catch (Exception exc)
             {
-                // Errors are only logged here before the engine quits.
+                // Errors are logged and kept as the exit code before the engine quits.
                 Log(LogLevel.Error, exc.ToString());
+                exitCode = System.Runtime.InteropServices.Marshal.GetHRForException(exc);
                 End();
             }
         }
@@ -181,6 +190,7 @@ namespace syriRia.eTerminal.SetupBootstrapperApplication
         protected override void OnDetectComplete(DetectCompleteEventArgs args)
         {
             Log(LogLevel.Verbose, "OnDetectComplete...");
+            detectCompleted.Set();
             base.OnDetectComplete(args);
         }
 
@@ -229,6 +239,7 @@ namespace syriRia.eTerminal.SetupBootstrapperApplication
             // Status 0 means success; any other code is shown as a raw number.
             WizardVm.Status = (args.Status == 0 ? verb + " erfolgreich abgeschlossen" : string.Format("{0} fehlerhaft: {1}", verb, args.Status));
             WizardVm.InstallationCompleted = true;
+            exitCode = args.Status;
             // Only silent and embedded runs quit here; in the wizard the user ends through
             // EndRequested.
             if (IsPreviousVersionUninstall || IsSilentMode)
@@ -272,7 +283,8 @@ namespace syriRia.eTerminal.SetupBootstrapperApplication
 
         private void Apply(LaunchAction action)
         {
-            DoDetect();
+            if (!detectCompleted.WaitOne(0))
+                DoDetect();
             Engine.Plan(action);
             // IntPtr.Zero passes no parent window handle.
             Engine.Apply(IntPtr.Zero);
@@ -298,8 +310,8 @@ namespace syriRia.eTerminal.SetupBootstrapperApplication
 
         private void End()
         {
-            // The exit code passed is 0 on every path.
-            Engine.Quit(0);
+            // The exit code is the last apply status, or the error of a failed Run.
+            Engine.Quit(exitCode);
         }
 
         #endregion Actions

@@ -17,7 +17,7 @@ public class BootstrapperFlowTests : IDisposable
     static string PathOf(string name) =>
         typeof(BootstrapperFlowTests).Assembly.GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == name).Value!;
 
-    List<string> Run(params string[] args)
+    List<string> Run(bool succeeds, params string[] args)
     {
         var psi = new ProcessStartInfo("mono") { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = dir };
         psi.ArgumentList.Add(PathOf("BurnHost"));
@@ -31,7 +31,7 @@ public class BootstrapperFlowTests : IDisposable
         var error = p.StandardError.ReadToEndAsync();
         if (!p.WaitForExit(60_000))
             p.Kill(true);
-        Assert.True(p.HasExited && p.ExitCode == 0, output.Result + error.Result);
+        Assert.True(p.HasExited && (p.ExitCode == 0) == succeeds, output.Result + error.Result);
         return output.Result.Split('\n').Select(l => l.TrimEnd('\r')).ToList();
     }
 
@@ -44,7 +44,7 @@ public class BootstrapperFlowTests : IDisposable
         File.WriteAllLines(Path.Combine(dir, "Setup.config"),
             ["# Beispiel", "PVSSYSTEM=TerminServiceWebApi", "INSTALLFOLDER=C:\\eTerminal Praxis", "MEDICALPRACTICEID=a b&c", "SERVERDNS="]);
 
-        var lines = Run("-version", "2.0.0.0", "/quiet");
+        var lines = Run(true, "-version", "2.0.0.0", "/quiet");
 
         Assert.Contains("Set PVSSYSTEM=TerminServiceWebApi", lines);
         Assert.Contains("Set INSTALLFOLDER=C:\\eTerminal Praxis", lines);
@@ -56,7 +56,7 @@ public class BootstrapperFlowTests : IDisposable
     [Fact]
     public void EmbeddedUninstallOfPreviousVersion_PlansUninstall_DespiteTheNewerBundle()
     {
-        var lines = Run("-version", "1.0.0.30", "-installed", "-related", "2.0.0.0", "/uninstall", "-embedded");
+        var lines = Run(true, "-version", "1.0.0.30", "-installed", "-related", "2.0.0.0", "/uninstall", "-embedded");
 
         Assert.Contains("Set PreviousVersion=2.0.0.0", lines);
         Assert.Equal(["Detect", "Plan Uninstall", "Apply", "Quit 0"], EngineCalls(lines));
@@ -69,9 +69,10 @@ public class BootstrapperFlowTests : IDisposable
         File.WriteAllLines(Path.Combine(dir, "MultiInstance.config"),
             ["[addinstance]", "id=praxis1", "displayname=Praxis 1", "[addinstance]", "id=praxis1", "displayname=Praxis 2"]);
 
-        var lines = Run("-version", "2.0.0.0", "-installed", "/quiet");
+        var lines = Run(false, "-version", "2.0.0.0", "-installed", "/quiet");
 
-        // Detect denies it; under Mono the denial's WPF requery fails for want of PresentationCore, ending the run before Plan.
-        Assert.Equal(["Detect", "Quit 0"], EngineCalls(lines));
+        // Detect denies it; under Mono the denial's WPF requery fails for want of PresentationCore, ending the run before Plan
+        // with that error (0x80070002) as the exit code.
+        Assert.Equal(["Detect", "Quit -2147024894"], EngineCalls(lines));
     }
 }

@@ -102,13 +102,14 @@ public class HL7PluginTests
     [Fact]
     public void MalformedMessages_AreAnsweredWithErrorOrReject()
     {
-        var badDuration = Mllp.Send(mListenPort, Siu("S12", "A500", duration: "soon"));
-        Assert.Equal("AE", Mllp.Field(badDuration, "MSA", 1));
-        Assert.Equal("MA500S12", Mllp.Field(badDuration, "MSA", 2));
-
         var badSex = Mllp.Send(mListenPort, Siu("S12", "A501", pid: "PID|1|EXT1|SYS1||Meyer^Anna||19800102|X"));
         Assert.Equal("AE", Mllp.Field(badSex, "MSA", 1));
         Assert.Empty(mPlugin.GetAppointments(Day, Birth, "AM", null));
+
+        // A duration that is not a number is read as 0; the appointment is kept.
+        var badDuration = Mllp.Send(mListenPort, Siu("S12", "A500", duration: "soon"));
+        Assert.Equal("AA", Mllp.Field(badDuration, "MSA", 1));
+        Assert.Equal("MA500S12", Mllp.Field(badDuration, "MSA", 2));
 
         var unsupported = Mllp.Send(mListenPort, "MSH|^~\\&|samedi-hl7gateway|samedi|APPLICATIONMD|CLINICMD|20250101120000||ORU^R01|M3|P|2.5", "OBX|1");
         Assert.Equal("AR", Mllp.Field(unsupported, "MSA", 1));

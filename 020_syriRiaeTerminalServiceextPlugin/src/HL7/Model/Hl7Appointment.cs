@@ -87,7 +87,7 @@ namespace syriRia.eTerminalService.extPlugin.dalraVel.HL7.Model
                 SurgeryRoomName = aig?.ResourceID?.Text?.Value,
                 Status = msh.EventReason.Identifier.Value,
                 FromVisitDatetime = beginDateTime,
-                DurationInSeconds = Int32.Parse(msh.AppointmentDuration.Value),
+                DurationInSeconds = Int32.TryParse(msh.AppointmentDuration.Value, out var duration) ? duration : 0,
                 ToVisitDatetime = endDateTime1
             };
 

@@ -68,14 +68,13 @@ namespace syriRia.eTerminalService.extPlugin.dalraVel.HL7.Model
         {
             // Phone, mobile and email are all read from PID home-phone repetitions and told apart
             // by equipment type CP, PH or X.400; the first match of each wins.
-            var phoneNumberHome = pid.GetPhoneNumberHome();
-            // pid is dereferenced here before the later null-conditional uses, so a null PID
-            // throws at this point.
-            var xpn = pid.GetPatientName(0);
-            var cx = pid.GetPatientIdentifierList(0);
-            var mobil = phoneNumberHome.Where(x => x.TelecommunicationEquipmentType.Value == "CP").FirstOrDefault();
-            var phone = phoneNumberHome.Where(x => x.TelecommunicationEquipmentType.Value == "PH").FirstOrDefault();
-            var email = phoneNumberHome.Where(x => x.TelecommunicationEquipmentType.Value == "X.400").FirstOrDefault();
+            var phoneNumberHome = pid?.GetPhoneNumberHome();
+            // A null PID yields null values here, handled by the later null-conditional uses.
+            var xpn = pid?.GetPatientName(0);
+            var cx = pid?.GetPatientIdentifierList(0);
+            var mobil = phoneNumberHome?.Where(x => x.TelecommunicationEquipmentType.Value == "CP").FirstOrDefault();
+            var phone = phoneNumberHome?.Where(x => x.TelecommunicationEquipmentType.Value == "PH").FirstOrDefault();
+            var email = phoneNumberHome?.Where(x => x.TelecommunicationEquipmentType.Value == "X.400").FirstOrDefault();
             var sex = Hl7Sex.U;
 
             if (!string.IsNullOrEmpty(pid?.AdministrativeSex?.Value))

@@ -50,7 +50,7 @@ namespace syriRia.eTerminalService
         /// </summary>
         public static T GetQueryParameterValue<T>(this IQueryCollection httpQuery, string queryParameterName)
         {
-            return httpQuery.TryGetValue(queryParameterName, out StringValues token) && token.Any() ? 
+            return httpQuery.TryGetValue(queryParameterName, out StringValues token) && token.Any() && !string.IsNullOrEmpty(token.FirstOrDefault()) ? 
                 (T)Convert.ChangeType(token.FirstOrDefault(), typeof(T)) : default(T);            
         }
 
@@ -187,11 +187,11 @@ namespace syriRia.eTerminalService
             {
                 return path;
             }
-            // Leading backslashes are removed, so the path resolves under the service root and not
-            // under the drive root.
-            if (path.StartsWith( '\\' ))
+            // A single leading backslash is removed, so the path resolves under the service root and
+            // not under the drive root; a network share path (two backslashes) is kept.
+            if (path.StartsWith( '\\' ) && !path.StartsWith("\\\\"))
             {
-                path = path.TrimStart('\\');
+                path = path.Substring(1);
             }
             string retVal = GetAbsolutePath(GetAndSetServiceRootDirIF(), path);
             if (IsLinux)
@@ -409,7 +409,7 @@ namespace syriRia.eTerminalService
         /// </summary>
         public static IEnumerable<T> PeekChunk<T>(this Stack<T> queue, int chunkSize)
         {
-            for (int iChunk = 0; iChunk < chunkSize && queue.Count > 0; iChunk++)
+            for (int iChunk = 0; iChunk < chunkSize && iChunk < queue.Count; iChunk++)
             {
                 T elementAtChunk = queue.ElementAtOrDefault(iChunk);
                 if (elementAtChunk != null) { 

@@ -80,6 +80,7 @@ namespace Service.Run.Tests
             {
                 await GetImageAsync($"api/ImageCenter/flag?langCode={lang}&{Env}");
             }
+            Assert.Equal(HttpStatusCode.NotFound, (await mService.Client.GetAsync($"api/ImageCenter/flag?langCode=fr-FR&{Env}")).StatusCode);
 
             var qr = await GetImageAsync("api/ImageCenter/genCode?id=" + Convert.ToBase64String(Encoding.UTF8.GetBytes("logo")) + "&" + Env);
             Assert.Equal(HttpStatusCode.OK, (await UploadAsync("api/ImageCenter/logo?" + Env, qr, "image/png")).StatusCode);
@@ -120,6 +121,9 @@ namespace Service.Run.Tests
         public async Task UploadedVideoIsServedByItsIdentAndTheCallSoundByItsFixedKey()
         {
             var video = Encoding.ASCII.GetBytes("\0\0\0\u0018ftypmp42 video");
+            var longer = Encoding.ASCII.GetBytes("\0\0\0\u0018ftypmp42 longer video");
+            // A media file whose name begins with another's ident keeps its own content.
+            Assert.Equal(HttpStatusCode.OK, (await UploadAsync($"api/MediaCenter/media?{Env}&mediaFileIdent=intro-long", longer, "video/mp4")).StatusCode);
             Assert.Equal(HttpStatusCode.OK, (await UploadAsync($"api/MediaCenter/media?{Env}&mediaFileIdent=intro", video, "video/mp4")).StatusCode);
 
             var served = await mService.Client.GetAsync($"api/MediaCenter/media?{Env}&mediaKey=intro");
@@ -127,6 +131,7 @@ namespace Service.Run.Tests
 
             Assert.Equal("video/mp4", served.Content.Headers.ContentType.MediaType);
             Assert.Equal(video, await served.Content.ReadAsByteArrayAsync());
+            Assert.Equal(longer, await (await mService.Client.GetAsync($"api/MediaCenter/media?{Env}&mediaKey=intro-long")).Content.ReadAsByteArrayAsync());
             Assert.Equal(File.ReadAllBytes(Path.Combine(mService.Root, "ExternalResources", "sounds", "Alarm03.wav")), await sound.Content.ReadAsByteArrayAsync());
             Assert.Equal(HttpStatusCode.NotFound, (await mService.Client.GetAsync($"api/MediaCenter/media?{Env}&mediaKey=unknown")).StatusCode);
             Assert.Equal(HttpStatusCode.UnsupportedMediaType, (await UploadAsync($"api/MediaCenter/media?{Env}&mediaFileIdent=still", video, "image/png")).StatusCode);
@@ -149,24 +154,31 @@ namespace Service.Run.Tests
         public async Task UploadedPdfFormKeepsItsRecognisedTextBesideIt()
         {
             var pdf = Encoding.ASCII.GetBytes("%PDF-1.1\n%%EOF\n");
+            var device = await mService.OpenDeviceSessionAsync("fhir-terminal");
 
-            var pdfName = await UploadFormAsync(pdf, "application/pdf", "Pdf", "recognised text");
-            var xmlName = await UploadFormAsync(Encoding.UTF8.GetBytes("<Questionnaire/>"), "application/xml", "Xml", null);
+            var pdfName = await UploadFormAsync(device, pdf, "application/pdf", "Pdf", "recognised text");
+            var xmlName = await UploadFormAsync(device, Encoding.UTF8.GetBytes("<Questionnaire/>"), "application/xml", "Xml", null);
 
             var store = Path.Combine(mService.Root, "Settings", "FhirDocumentStore");
             Assert.Equal(pdf, File.ReadAllBytes(Path.Combine(store, pdfName)));
             Assert.Equal("recognised text", File.ReadAllText(Path.Combine(store, Path.ChangeExtension(pdfName, ".txt"))));
             Assert.Equal(new[] { xmlName }, Directory.GetFiles(store, Path.GetFileNameWithoutExtension(xmlName) + "*").Select(Path.GetFileName));
+
+            // Without a device session the document is refused and nothing is stored.
+            var stored = Directory.GetFiles(store).Length;
+            var refused = await mService.Client.PostAsync("api/Fhir/document?" + Env, new MultipartFormDataContent { { FilePart(pdf, "application/pdf"), "Document", "form" }, { new StringContent("Pdf"), "DocumentType" } });
+            Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+            Assert.Equal(stored, Directory.GetFiles(store).Length);
         }
 
-        private async Task<string> UploadFormAsync(byte[] document, string contentType, string documentType, string documentData)
+        private async Task<string> UploadFormAsync(Session device, byte[] document, string contentType, string documentType, string documentData)
         {
             var form = new MultipartFormDataContent { { FilePart(document, contentType), "Document", "form" }, { new StringContent(documentType), "DocumentType" } };
             if (documentData != null)
             {
                 form.Add(new StringContent(documentData), "DocumentData");
             }
-            var response = await mService.Client.PostAsync("api/Fhir/document?" + Env, form);
+            var response = await mService.SendAsync(HttpMethod.Post, "api/Fhir/document?" + Env, device, form);
             var name = await response.Content.ReadAsStringAsync();
             Assert.True(response.IsSuccessStatusCode, name);
             return name;

@@ -228,11 +228,6 @@ namespace syriRia.eTerminalService.Datalayer
             return suggestedAction;
         }
 
-        private static string FirstLetter(string value)
-        {
-            return String.IsNullOrEmpty(value) ? "" : value.Substring(0, 1);
-        }
-
         private class PatientAllowedStatusResultHelper
         {
             public string InfoA { get; set; }
@@ -329,7 +324,6 @@ namespace syriRia.eTerminalService.Datalayer
                     CurrentActiveGreetingsTranslationKey = uiConfig.CurrentGreetingOptionsTranslationKey,
                     CardDisplayInformationTranslationKey = translateResult.PatientCardInformationTranslationKey,
                     CardDisplayTranslationInformations = translateResult.PatientCardInformationTranslations,
-                    Initials = $"{FirstLetter(appointment.PatientFirstName)}{FirstLetter(appointment.PatientName)}"
                 },
                 AppointmentID = appointment.AppointmentID.ToString(),
                 AppointmentNote = appointment.AppointmentNote,
@@ -450,7 +444,6 @@ namespace syriRia.eTerminalService.Datalayer
                     Birth = appointment.PatientBirth,
                     Sex = Convert(appointment.PatientSex),
                     LastCardReadDate = null,
-                    Initials = $"{FirstLetter(appointment.PatientFirstName)}{FirstLetter(appointment.PatientName)}",
                     ShouldDisplayCardInformation = uiConfig.ShowPatientCardInformation,
                     ShowPatientCardExpiredAnimation = uiConfig.ShowPatientCardExpiredAnimation,
                     CurrentActiveGreetingsTranslationKey = uiConfig.CurrentGreetingOptionsTranslationKey,

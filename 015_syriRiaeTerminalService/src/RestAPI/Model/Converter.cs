@@ -151,7 +151,6 @@ namespace syriRia.eTerminalService.RestAPI.Model
                     Name = message.PatientName,
                     Birth = message.PatientBirth,
                     Sex = message.PatientSex.ToDTO(),
-                    Initials = $"{message.PatientFirstName[0]}{message.PatientName[0]}"                    
                 }
             };
         }
@@ -202,7 +201,6 @@ namespace syriRia.eTerminalService.RestAPI.Model
                     Birth = appointment.PatientBirth,
                     Sex = appointment.PatientSex.ToDTO(),
                     LastCardReadDate = appointment.PatientLastCardReadDate,
-                    Initials = $"{appointment.PatientFirstName[0]}{appointment.PatientName[0]}"
                 },
                 AppointmentID = appointment.AppointmentID,
                 AppointmentNote = appointment.AppointmentNote,                            

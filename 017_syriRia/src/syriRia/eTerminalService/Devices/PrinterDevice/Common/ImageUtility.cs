@@ -160,7 +160,7 @@ static class ImageUtility
 
             // Measured height is used when Y_Offset is exactly 0; a null or non-zero offset uses the
             // font size as the line height, or the measured height where the text wraps into more.
-            TextHeight = string.IsNullOrEmpty(contentString.Text) ? 0 : Math.Max(GetLinesYOffset(contentString.Text, option, contentString.Y_Offset == 0), GetLinesYOffset(contentString.Text, option, true));
+            TextHeight = string.IsNullOrEmpty(contentString.Text) ? 0 : Math.Max(GetLinesYOffset(contentString.Text, option, true), contentString.Y_Offset == 0 ? 0 : GetLinesYOffset(contentString.Text, option, false));
 
             height = YOffset + (TextHeight + (contentString.Y_Offset ?? 0));
         }

@@ -40,19 +40,22 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
 
             // A greeting that is not stored gets empty texts and no key, like the times below
             // get fallbacks.
-            FirstGreetingText = greetingOptions.ElementAtOrDefault(0) == null ? new Dictionary<string, string>() : getTranslations(greetingOptions.ElementAtOrDefault(0).TranslationKey).ToDictionary(x => x.Key, x => x.Value);
+            Dictionary<string, string> TextsOf(Core.Model.Settings.eTPluginConfigFileUIGreetingsOption? greeting) =>
+                greeting == null ? new Dictionary<string, string>() : getTranslations(greeting.TranslationKey).ToDictionary(x => x.Key, x => x.Value);
+
+            FirstGreetingText = TextsOf(greetingOptions.ElementAtOrDefault(0));
             FirstGreetingText.ServerMappingHelperValue = greetingOptions.ElementAtOrDefault(0)?.TranslationKey;
             // Each "from" time is that greeting's own UntilTime and each "to" time is the next
             // greeting's, e.g. 12:00, 18:00 and 23:59:59 when all three are missing.
             FirstGreetingTimeFrom = greetingOptions.ElementAtOrDefault(0)?.UntilTime ?? new TimeSpan(12, 0, 0);
             FirstGreetingTimeTo = greetingOptions.ElementAtOrDefault(1)?.UntilTime ?? new TimeSpan(18, 0, 0);
 
-            SecondGreetingText = greetingOptions.ElementAtOrDefault(1) == null ? new Dictionary<string, string>() : getTranslations(greetingOptions.ElementAtOrDefault(1).TranslationKey).ToDictionary(x => x.Key, x => x.Value);
+            SecondGreetingText = TextsOf(greetingOptions.ElementAtOrDefault(1));
             SecondGreetingText.ServerMappingHelperValue = greetingOptions.ElementAtOrDefault(1)?.TranslationKey;
             SecondGreetingTimeFrom = greetingOptions.ElementAtOrDefault(1)?.UntilTime ?? new TimeSpan(18, 0, 0);
             SecondGreetingTimeTo = greetingOptions.ElementAtOrDefault(2)?.UntilTime ?? new TimeSpan(23, 59, 59);
 
-            AlternateGreetingText = greetingOptions.ElementAtOrDefault(2) == null ? new Dictionary<string, string>() : getTranslations(greetingOptions.ElementAtOrDefault(2).TranslationKey).ToDictionary(x => x.Key, x => x.Value);
+            AlternateGreetingText = TextsOf(greetingOptions.ElementAtOrDefault(2));
             AlternateGreetingText.ServerMappingHelperValue = greetingOptions.ElementAtOrDefault(2)?.TranslationKey;
         }
 

@@ -192,13 +192,9 @@ namespace syriRia.eTerminalService.Services.NewsProvider
         {
             lock (mSync)
             {
-                if (mNewsContainer != null && mNewsContainer.ContainsKey(environmentID) && mNewsContainer[environmentID] != null)
+                if (mNewsContainer != null && mNewsContainer.TryGetValue(environmentID, out var container) && container != null)
                 {
-                    T entry = default(T);
-                    if (mNewsContainer[environmentID].News != null && _LastNewsEntryIndex.ContainsKey(environmentID))
-                    {
-                        entry = mNewsContainer[environmentID].News.ElementAtOrDefault(_LastNewsEntryIndex[environmentID]);
-                    }
+                    T entry = container.News != null && _LastNewsEntryIndex.TryGetValue(environmentID, out var index) ? container.News.ElementAtOrDefault(index) : default(T);
                     eTNewsEntry newsEntry = (entry != null ? Convert(environmentID, entry) : null);
                     eTPraxisNewsResponse result = new eTPraxisNewsResponse()
                     {

@@ -50,7 +50,7 @@ namespace syriRia.eTerminalService
         /// </summary>
         public static T GetQueryParameterValue<T>(this IQueryCollection httpQuery, string queryParameterName)
         {
-            return httpQuery.TryGetValue(queryParameterName, out StringValues token) && token.Any() && !string.IsNullOrEmpty(token.FirstOrDefault()) ? 
+            return httpQuery.TryGetValue(queryParameterName, out StringValues token) && !string.IsNullOrEmpty(token.FirstOrDefault()) ? 
                 (T)Convert.ChangeType(token.FirstOrDefault(), typeof(T)) : default(T);            
         }
 

@@ -191,13 +191,12 @@ namespace syriRia.eTerminalService.Configlayer
         }
 
         /// <summary>
-        /// IsRunning is cleared first and set again only when every step succeeds, so a failed load
-        /// leaves IsRunning false and the previous mConfig and mTranslation in place, or null on
-        /// the first load.
+        /// IsRunning keeps its value while the files load, so lookups made during a reload still
+        /// find the layer. It is set true only when every step succeeds; a failed load sets it false
+        /// and leaves the previous mConfig and mTranslation in place, or null on the first load.
         /// </summary>
         private void InitInternal(string rootFolder)
         {
-            IsRunning = false;
             try
             {
                 if (!Directory.Exists(rootFolder))
@@ -224,6 +223,7 @@ namespace syriRia.eTerminalService.Configlayer
             }
             catch (Exception ex)
             {
+                IsRunning = false;
                 _Logger.LogError(ex, "[EnvironmentConfigLayer] ConfigFile cannot loaded");
             }
         }

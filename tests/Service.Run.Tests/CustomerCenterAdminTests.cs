@@ -11,8 +11,9 @@ namespace Service.Run.Tests
 {
     /// <summary>
     /// Customer center, info message and feedback, the admin tool and the environments for setup, run against the
-    /// started service with 019. What writes settings or previews news on the TV runs on
-    /// a host of its own (<see cref="AdminHost"/>), so the shared service keeps its defaults.
+    /// started service with 019. Each admin-tool write runs on a service of its own, so the shared service keeps
+    /// its defaults and no test reads settings that another test's reload is still changing; the TV preview runs
+    /// on <see cref="AdminHost"/>.
     /// </summary>
     [Collection("Service")]
     public class CustomerCenterAdminTests : IClassFixture<CustomerCenterAdminTests.AdminHost>
@@ -105,40 +106,42 @@ namespace Service.Run.Tests
         [Fact]
         public async Task AdminToolWritesAPageToTheSettingsFileAndAStalePageIsRefused()
         {
-            var admin = await mAdmin.OpenDeviceSessionAsync("cca-admin-write", "AdminTool");
-            var page = (await ReadPagesAsync(mAdmin, admin))["PraxisMainSettings"];
+            using var host = new ServiceHost();
+            var admin = await host.OpenDeviceSessionAsync("cca-admin-write", "AdminTool");
+            var page = (await ReadPagesAsync(host, admin))["PraxisMainSettings"];
             var staleState = (string)page["configStateID"];
             page["praxisName"]["value"] = "Praxis am Südpark";
 
-            var write = await WritePageAsync(mAdmin, admin, "PraxisMainSettings", page);
+            var write = await WritePageAsync(host, admin, "PraxisMainSettings", page);
             write.EnsureSuccessStatusCode();
-            Assert.Equal("Praxis am Südpark", (string)ReadSettings(mAdmin, "clientConf.json")["UIOptions"]["CustomerName"]);
-            var reread = await ReadPagesAsync(mAdmin, admin, x => (string)x["PraxisMainSettings"]["configStateID"] != staleState);
+            Assert.Equal("Praxis am Südpark", (string)ReadSettings(host, "clientConf.json")["UIOptions"]["CustomerName"]);
+            var reread = await ReadPagesAsync(host, admin, x => (string)x["PraxisMainSettings"]["configStateID"] != staleState);
             Assert.Equal("Praxis am Südpark", (string)reread["PraxisMainSettings"]["praxisName"]["value"]);
 
             // The page still names the state before the write.
             page["praxisName"]["value"] = "Praxis am Nordpark";
-            var stale = await WritePageAsync(mAdmin, admin, "PraxisMainSettings", page);
+            var stale = await WritePageAsync(host, admin, "PraxisMainSettings", page);
 
             Assert.Equal(HttpStatusCode.NotAcceptable, stale.StatusCode);
             Assert.Equal("eTObsoleteSettingsStateException", (string)JsonNode.Parse(await stale.Content.ReadAsStringAsync())["type"]);
-            Assert.Equal("Praxis am Südpark", (string)ReadSettings(mAdmin, "clientConf.json")["UIOptions"]["CustomerName"]);
+            Assert.Equal("Praxis am Südpark", (string)ReadSettings(host, "clientConf.json")["UIOptions"]["CustomerName"]);
         }
 
         [Fact]
         public async Task MessageLimitWrittenByTheAdminToolEndsMoreMessagesOfASession()
         {
-            var admin = await mAdmin.OpenDeviceSessionAsync("cca-admin-messages", "AdminTool");
-            var page = (await ReadPagesAsync(mAdmin, admin))["MessageEditor"];
+            using var host = new ServiceHost();
+            var admin = await host.OpenDeviceSessionAsync("cca-admin-messages", "AdminTool");
+            var page = (await ReadPagesAsync(host, admin))["MessageEditor"];
             page["maxMessageAmount"]["value"] = 2;
             page["messageCategoryList"]["value"] = new JsonArray(new JsonObject { ["key"] = "RX", ["displayValue"] = "Rezept" });
-            (await WritePageAsync(mAdmin, admin, "MessageEditor", page)).EnsureSuccessStatusCode();
-            var device = await mAdmin.OpenDeviceSessionAsync("cca-terminal-messages");
-            await WaitForUiAsync(mAdmin, device, ui => (int)ui["maxAllowedUserInfoMessagesPerPatientSession"] == 2);
-            var patient = await mAdmin.OpenPatientSessionAsync(device);
+            (await WritePageAsync(host, admin, "MessageEditor", page)).EnsureSuccessStatusCode();
+            var device = await host.OpenDeviceSessionAsync("cca-terminal-messages");
+            await WaitForUiAsync(host, device, ui => (int)ui["maxAllowedUserInfoMessagesPerPatientSession"] == 2);
+            var patient = await host.OpenPatientSessionAsync(device);
 
-            var first = await PostInfoMessageAsync(mAdmin, patient, "Rezept bitte", "RX");
-            var second = await PostInfoMessageAsync(mAdmin, patient, "Noch ein Rezept", "RX");
+            var first = await PostInfoMessageAsync(host, patient, "Rezept bitte", "RX");
+            var second = await PostInfoMessageAsync(host, patient, "Noch ein Rezept", "RX");
 
             Assert.Equal((true, true), ((bool)first["wasSuccessfull"], (bool)first["allowMoreMessages"]));
             Assert.Equal((true, false), ((bool)second["wasSuccessfull"], (bool)second["allowMoreMessages"]));
@@ -147,22 +150,23 @@ namespace Service.Run.Tests
         [Fact]
         public async Task FeedbackReachesTheStatsPluginThatTheAdminToolsRatingSwitchAdds()
         {
-            var admin = await mAdmin.OpenDeviceSessionAsync("cca-admin-rating", "AdminTool");
-            var page = (await ReadPagesAsync(mAdmin, admin))["GeneralViewEditor"];
+            using var host = new ServiceHost();
+            var admin = await host.OpenDeviceSessionAsync("cca-admin-rating", "AdminTool");
+            var page = (await ReadPagesAsync(host, admin))["GeneralViewEditor"];
             page["showRating"]["value"] = true;
             page["medicalPracticeId"]["value"] = Guid.Empty;
-            (await WritePageAsync(mAdmin, admin, "GeneralViewEditor", page)).EnsureSuccessStatusCode();
-            var device = await mAdmin.OpenDeviceSessionAsync("cca-terminal-rating");
+            (await WritePageAsync(host, admin, "GeneralViewEditor", page)).EnsureSuccessStatusCode();
+            var device = await host.OpenDeviceSessionAsync("cca-terminal-rating");
             // The offline stats plugin (007) is loaded once the terminal is told to show the feedback page.
-            await WaitForUiAsync(mAdmin, device, ui => (bool)ui["showCustomerFeedbackPage"]);
-            var patient = await mAdmin.OpenPatientSessionAsync(device, "SM");
-            await mAdmin.GetJsonAsync($"api/Appointment?date={DateTime.Now:yyyy-MM-dd}&birth=1980-02-03&initials=SM", patient);
+            await WaitForUiAsync(host, device, ui => (bool)ui["showCustomerFeedbackPage"]);
+            var patient = await host.OpenPatientSessionAsync(device, "SM");
+            await host.GetJsonAsync($"api/Appointment?date={DateTime.Now:yyyy-MM-dd}&birth=1980-02-03&initials=SM", patient);
 
-            var feedback = await mAdmin.SendAsync(HttpMethod.Put, "api/Feedback", patient, JsonContent.Create(new { choice = "VeryGood" }));
+            var feedback = await host.SendAsync(HttpMethod.Put, "api/Feedback", patient, JsonContent.Create(new { choice = "VeryGood" }));
 
             feedback.EnsureSuccessStatusCode();
-            Assert.Contains("8C320007-7FE1-4D32-8E10-7016C1FC0C54", ReadSettings(mAdmin, "pluginConf.json")["InternalModules"].AsArray().Select(x => (string)x));
-            var rows = Directory.GetFiles(Path.Combine(mAdmin.Root, "Settings", "galveZo", "StatLogs"), "*.csv").SelectMany(File.ReadAllLines);
+            Assert.Contains("8C320007-7FE1-4D32-8E10-7016C1FC0C54", ReadSettings(host, "pluginConf.json")["InternalModules"].AsArray().Select(x => (string)x));
+            var rows = Directory.GetFiles(Path.Combine(host.Root, "Settings", "galveZo", "StatLogs"), "*.csv").SelectMany(File.ReadAllLines);
             Assert.Contains(rows, x => x.Contains(";CheckIn;") && x.Contains(";High;"));
         }
 
@@ -235,7 +239,7 @@ namespace Service.Run.Tests
             Assert.Equal(DepartmentEnv("0"), (string)departments["environments"][1]["environmentID"]);
         }
 
-        /// <summary>A service of its own for the admin tool's writes and the TV preview, started with default settings.</summary>
+        /// <summary>A service of its own for the TV preview, started with default settings.</summary>
         public class AdminHost : ServiceHost
         {
             public AdminHost() : base(null) { }

@@ -87,10 +87,12 @@ namespace Service.Run.Tests
             conf["InternalModules"] = new JsonArray(Notification, CsvStats, PortalStats, AppInsights);
             conf["InternalModulesConfig"]["MedicalPracticeId"] = medicalPracticeId;
             Directory.CreateDirectory(Path.Combine(root, "Settings", "galveZo"));
+            Directory.CreateDirectory(Path.Combine(root, "Settings", "solnoVel"));
             File.WriteAllText(Path.Combine(root, "Settings", "pluginConf.json"), conf.ToJsonString());
-            // 007's settings as its first start would write them; the service's watcher takes that write for a plugin
-            // settings change and reloads every plugin a second after the start, dropping the sessions they track.
+            // 007's and 012's settings as their first start would write them; the service's watcher takes such a write
+            // for a plugin settings change and reloads every plugin a second after the start, dropping the sessions they track.
             File.WriteAllText(Path.Combine(root, "Settings", "galveZo", "settings.json"), "{\"SplitCSV\": true}");
+            File.WriteAllText(Path.Combine(root, "Settings", "solnoVel", "settings.json"), "{\"BaseURL\": null, \"ClientId\": null, \"ClientSecret\": null, \"TenantId\": null, \"Scopes\": null}");
         }
 
         private static async Task<(Session, JsonNode)> FindAppointmentAsync(ServiceHost host, string deviceID, int birthYear)

@@ -11,20 +11,17 @@ namespace Service.Run.Tests
 {
     /// <summary>
     /// Customer center, info message and feedback, the admin tool and the environments for setup, run against the
-    /// started service with 019. Each admin-tool write runs on a service of its own, so the shared service keeps
-    /// its defaults and no test reads settings that another test's reload is still changing; the TV preview runs
-    /// on <see cref="AdminHost"/>.
+    /// started service with 019. Each admin-tool write and the TV preview run on a service of their own, so the
+    /// shared service keeps its defaults and no test reads settings that another test's reload is still changing.
     /// </summary>
     [Collection("Service")]
-    public class CustomerCenterAdminTests : IClassFixture<CustomerCenterAdminTests.AdminHost>
+    public class CustomerCenterAdminTests
     {
         private readonly ServiceFixture mService;
-        private readonly AdminHost mAdmin;
 
-        public CustomerCenterAdminTests(ServiceFixture service, AdminHost admin)
+        public CustomerCenterAdminTests(ServiceFixture service)
         {
             mService = service;
-            mAdmin = admin;
         }
 
         [Fact]
@@ -173,7 +170,8 @@ namespace Service.Run.Tests
         [Fact]
         public async Task NewsPreviewOfTheAdminToolIsShownOnTheWaitingRoomTv()
         {
-            var admin = await mAdmin.OpenDeviceSessionAsync("cca-admin-preview", "AdminTool");
+            using var host = new ServiceHost();
+            var admin = await host.OpenDeviceSessionAsync("cca-admin-preview", "AdminTool");
             var entry = new JsonObject
             {
                 ["infoBoxBackgroundColor"] = "#2EA9D1",
@@ -190,7 +188,7 @@ namespace Service.Run.Tests
             };
 
             var received = Channel.CreateUnbounded<JsonElement>();
-            await using var tv = await mAdmin.ConnectAsync("wrservice", c => c.On<JsonElement>("OnDataResponse", x => received.Writer.TryWrite(x)));
+            await using var tv = await host.ConnectAsync("wrservice", c => c.On<JsonElement>("OnDataResponse", x => received.Writer.TryWrite(x)));
             await tv.InvokeAsync("Login", "DEFAULT:" + DefaultEnv);
             // The TV service sends to a TV at most every DisplayPatientBeforeMove (10 s) + 0.5 s and drops a change
             // that comes sooner, so the preview is posted once the TV has had nothing for longer.
@@ -199,7 +197,7 @@ namespace Service.Run.Tests
             }
 
             // Without langCode the entry's first language is shown, without roomID on the default room.
-            var preview = await mAdmin.SendAsync(HttpMethod.Post, "api/AdminToolConfig/smartTV/previewNews", admin, JsonContent.Create(entry));
+            var preview = await host.SendAsync(HttpMethod.Post, "api/AdminToolConfig/smartTV/previewNews", admin, JsonContent.Create(entry));
 
             preview.EnsureSuccessStatusCode();
             var shown = await TryReadAsync(received, TimeSpan.FromSeconds(5));
@@ -237,12 +235,6 @@ namespace Service.Run.Tests
             Assert.True((bool)departments["environmentModeEnabled"]);
             Assert.Equal(new[] { ("*", "Default"), ("0", "Innere") }, departments["environments"].AsArray().Select(x => ((string)x["departmentID"], (string)x["departmentDisplayName"])));
             Assert.Equal(DepartmentEnv("0"), (string)departments["environments"][1]["environmentID"]);
-        }
-
-        /// <summary>A service of its own for the TV preview, started with default settings.</summary>
-        public class AdminHost : ServiceHost
-        {
-            public AdminHost() : base(null) { }
         }
 
         private static JsonObject Department(string root, string departmentID, string name, bool enabled)

@@ -32,9 +32,9 @@ namespace syriRia.eTerminalService
 				o.DisableTelemetry = !Utility.AllowAppInsights();
 				o.TelemetryInitializers.Add(mdAppInsightTelemetryInitializer.CurrentInstance);
 			});
-			// A null limit removes the hub's cap on incoming message size, so large client
-			// payloads are accepted whole.
-			services.Configure<HubOptions>(o => o.MaximumReceiveMessageSize = null);
+			// Incoming hub messages are capped at 1 MB, far above what the hub methods take, so a
+			// client can't make the service buffer a payload of any size.
+			services.Configure<HubOptions>(o => o.MaximumReceiveMessageSize = 1024 * 1024);
 			services.AddControllers();
 			services.AddSwaggerGen(sgen => sgen.IncludeXmlCommonWebComments());
 			services.Configure<Microsoft.AspNetCore.Mvc.Razor.RazorViewEngineOptions>(o =>

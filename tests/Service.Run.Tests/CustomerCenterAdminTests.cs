@@ -98,6 +98,51 @@ namespace Service.Run.Tests
             Assert.Equal(7, nameFormats.Select(x => (string)x["serverMappingHelperValue"]).Distinct().Count());
             Assert.Equal(7, nameFormats.Count);
             Assert.Equal((string)pluginConf["UIWaitingRoomOptions"]["PatientRenderMode"], (string)Assert.Single(nameFormats, x => (bool)x["selected"])["serverMappingHelperValue"]);
+            // The room mapping page offers the plugin's waiting rooms under their waiting-room keys.
+            var waitingRoomKeys = pages["WaitingRoomEditor"]["rooms"]["value"].AsArray().Select(x => (string)x["roomDescriptionText"]["serverMappingHelperValue"]);
+            Assert.Equal(waitingRoomKeys, pages["RoomMappingRuleEditor"]["waitingRooms"]["value"].AsArray().Select(x => (string)x["roomDescriptionText"]["serverMappingHelperValue"]));
+        }
+
+        [Fact]
+        public async Task PhysicianPageSavesWithoutADefaultAndKeepsOneDefaultAndTheNamesAsEdited()
+        {
+            using var host = new ServiceHost(root =>
+            {
+                var conf = ReadSettings(mService, "pluginConf.json");
+                conf["PhysiciansConfig"]["PhysicianMappings"][0]["IsDefault"] = false;
+                Directory.CreateDirectory(Path.Combine(root, "Settings"));
+                File.WriteAllText(Path.Combine(root, "Settings", "pluginConf.json"), conf.ToJsonString());
+            });
+            var admin = await host.OpenDeviceSessionAsync("cca-admin-physicians", "AdminTool");
+            JsonNode page = null;
+            async Task SaveAsync(Action<JsonNode> edit)
+            {
+                HttpResponseMessage write;
+                do
+                {
+                    // A write reloads the settings more than once: a page read in between is stale (406) and read again.
+                    var state = (string)page?["configStateID"];
+                    page = (await ReadPagesAsync(host, admin, x => (string)x["PhysicianMappingEditor"]["configStateID"] != state))["PhysicianMappingEditor"];
+                    edit(page);
+                    write = await WritePageAsync(host, admin, "PhysicianMappingEditor", page);
+                }
+                while (write.StatusCode == HttpStatusCode.NotAcceptable);
+                write.EnsureSuccessStatusCode();
+            }
+            JsonNode Row(string id) => page["physicianList"]["value"].AsArray().Single(x => (string)x["physicianID"] == id);
+            string[] Mappings(Func<JsonNode, bool> where) => ReadSettings(host, "pluginConf.json")["PhysiciansConfig"]["PhysicianMappings"].AsArray().Where(where).Select(x => $"{x["PhysicianID"]}:{x["PhysicianName"]}").ToArray();
+
+            // A page without a default physician saves.
+            await SaveAsync(x => Assert.Null(x["defaultPhysician"]["value"]));
+            // A renamed physician, then one renamed back to the plugin's name, is stored as edited.
+            await SaveAsync(x => Row("2")["physicianName"] = "Dr. Zwei");
+            await SaveAsync(x => Row("2")["physicianName"] = "Dr.Erwin Müller_2");
+            // A newly chosen default replaces the one before; a default is stored without its ID.
+            await SaveAsync(x => x["defaultPhysician"]["value"] = Row("1").DeepClone());
+            await SaveAsync(x => x["defaultPhysician"]["value"] = Row("3").DeepClone());
+
+            Assert.Equal(new[] { "2:Dr.Erwin Müller_2" }, Mappings(x => (string)x["PhysicianID"] == "2"));
+            Assert.Equal(new[] { ":Dr.Erwin Müller_3" }, Mappings(x => (bool?)x["IsDefault"] == true));
         }
 
         [Fact]
@@ -212,8 +257,9 @@ namespace Service.Run.Tests
         [Fact]
         public async Task EnvironmentsForSetupAreListedOnlyInDepartmentMode()
         {
-            var setupToken = new Session("setup-tool", "Device");
-            var single = await mService.GetJsonAsync("api/EnvironmentClientSetup/environments", setupToken);
+            var single = await mService.GetJsonAsync("api/EnvironmentClientSetup/environments", await mService.OpenDeviceSessionAsync("setup-tool"));
+            // A token of no open session is refused.
+            Assert.Equal(HttpStatusCode.Unauthorized, (await mService.SendAsync(HttpMethod.Get, "api/EnvironmentClientSetup/environments", new Session("setup-tool", "Device"))).StatusCode);
             var srvConf = ReadSettings(mService, "srvConf.json");
             using var host = new ServiceHost(root =>
             {
@@ -225,8 +271,8 @@ namespace Service.Run.Tests
             });
 
             var request = new HttpRequestMessage(HttpMethod.Get, "api/EnvironmentClientSetup/environments");
-            request.Headers.Add("AuthToken", "setup-tool");
-            request.Headers.Add("Kind", "Device");
+            request.Headers.Add("AuthToken", PublicApiKey);
+            request.Headers.Add("Kind", "PublicAPI");
             request.Headers.Add("Flags", "user=setup;role=admin");
             var departments = JsonNode.Parse(await (await host.Client.SendAsync(request)).EnsureSuccessStatusCode().Content.ReadAsStringAsync());
 

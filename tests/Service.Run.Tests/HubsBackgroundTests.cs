@@ -118,10 +118,16 @@ namespace Service.Run.Tests
         }
 
         [Theory]
-        [InlineData("portal-process-token", "connected")]
+        [InlineData("<device session>", "connected")]
+        [InlineData("portal-process-token", "disconnected")]
         [InlineData("", "disconnected")]
         public async Task PartnerPortalConnectorIsAnsweredOnInitialize(string token, string answer)
         {
+            // Only the token of an open device session joins its group.
+            if (token == "<device session>")
+            {
+                token = (await mService.OpenDeviceSessionAsync("hubs-portal")).AuthToken;
+            }
             var received = Channel.CreateUnbounded<string>();
             await using var connector = await mService.ConnectAsync("chathub", c =>
             {

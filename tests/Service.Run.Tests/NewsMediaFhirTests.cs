@@ -135,6 +135,12 @@ namespace Service.Run.Tests
             Assert.Equal(File.ReadAllBytes(Path.Combine(mService.Root, "ExternalResources", "sounds", "Alarm03.wav")), await sound.Content.ReadAsByteArrayAsync());
             Assert.Equal(HttpStatusCode.NotFound, (await mService.Client.GetAsync($"api/MediaCenter/media?{Env}&mediaKey=unknown")).StatusCode);
             Assert.Equal(HttpStatusCode.UnsupportedMediaType, (await UploadAsync($"api/MediaCenter/media?{Env}&mediaFileIdent=still", video, "image/png")).StatusCode);
+
+            // A dynamic key (the file path in base64, as news and form links carry it) serves ExternalResources only.
+            string DynamicKey(params string[] path) => Uri.EscapeDataString("mdDynKey-" + Convert.ToBase64String(Encoding.UTF8.GetBytes(Path.Combine(path))));
+            var logo = await mService.Client.GetAsync($"api/MediaCenter/media?{Env}&mediaKey={DynamicKey(mService.Root, "ExternalResources", "logo.png")}");
+            Assert.Equal(File.ReadAllBytes(Path.Combine(mService.Root, "ExternalResources", "logo.png")), await logo.Content.ReadAsByteArrayAsync());
+            Assert.Equal(HttpStatusCode.NotFound, (await mService.Client.GetAsync($"api/MediaCenter/media?{Env}&mediaKey={DynamicKey(mService.Root, "Settings", "srvConf.json")}")).StatusCode);
         }
 
         [Fact]

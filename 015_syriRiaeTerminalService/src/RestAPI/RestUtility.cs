@@ -146,7 +146,7 @@ namespace syriRia.eTerminalService.RestAPI
         }
 
 
-        private static bool IsPathInsideDirectory(string baseDirectory, string candidatePath)
+        internal static bool IsPathInsideDirectory(string baseDirectory, string candidatePath)
         {
             string basePath = Path.GetFullPath(string.IsNullOrEmpty(baseDirectory) ? "." : baseDirectory);
             // A trailing separator stops a sibling like "C:\\data2" from matching the base

@@ -2,6 +2,7 @@ using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using syriRia.eTerminal.SetupBootstrapperApplication.MultiInstance;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 
 namespace syriRia.eTerminal.SetupBootstrapperApplication.MultiInstance
 {
@@ -22,8 +23,8 @@ namespace syriRia.eTerminal.SetupBootstrapperApplication.MultiInstance
             if (msiLauncherArgsList.Count > 0)
             {
                 InitServer(userInfo.Engine);
-                StartProcess(msiLauncherArgsList, userInfo.Engine);
-                Listen(userInfo);
+                var launcher = StartProcess(msiLauncherArgsList, userInfo.Engine);
+                Listen(userInfo, launcher);
             }
         }
 
@@ -35,7 +36,7 @@ namespace syriRia.eTerminal.SetupBootstrapperApplication.MultiInstance
             engine.Log(LogLevel.Verbose, "MultiMasterProcessLauncher - nach InitLocalHost");
         }
 
-        private static void StartProcess(List<string> msiLauncherArgsList, Engine engine)
+        private static Process StartProcess(List<string> msiLauncherArgsList, Engine engine)
         {
             var paramsFile = BootstrapperUtility.MsiLauncherParamsFile;
             // One launcher argument per line. The launcher receives only the quoted file path, so
@@ -43,15 +44,17 @@ namespace syriRia.eTerminal.SetupBootstrapperApplication.MultiInstance
             System.IO.File.WriteAllLines(paramsFile, msiLauncherArgsList);
             var args = "\"" + paramsFile + "\"";
 
-            BootstrapperUtility.StartProcess(BootstrapperUtility.MsiLauncherPath, args, BootstrapperUtility.LogFileStartProcess, true);
+            var launcher = BootstrapperUtility.StartProcess(BootstrapperUtility.MsiLauncherPath, args, BootstrapperUtility.LogFileStartProcess, true);
             engine.Log(LogLevel.Verbose, "MultiMasterProcessLauncher - nach StartProcess");
+            return launcher;
         }
 
         /// <summary>
         /// Raises progress at least once, even if Completed is already set. After that it polls
-        /// every 200 ms until the launcher sets Completed.
+        /// every 200 ms until the launcher sets Completed; a launcher that exits without doing so
+        /// fails the installation.
         /// </summary>
-        private void Listen(MultiInstanceUserInformation userInfo)
+        private void Listen(MultiInstanceUserInformation userInfo, Process launcher)
         {
             userInfo.Engine.Log(LogLevel.Verbose, "MultiMasterProcessLauncher - Listen Begin");
             do
@@ -64,7 +67,12 @@ namespace syriRia.eTerminal.SetupBootstrapperApplication.MultiInstance
 
                 System.Threading.Thread.Sleep(200);
             }
-            while (!Server.ProgressInfo.Completed);
+            while (!Server.ProgressInfo.Completed && !launcher.HasExited);
+
+            if (!Server.ProgressInfo.Completed)
+            {
+                throw new InvalidOperationException("The multi-instance launcher exited without reporting completion");
+            }
 
             HandleSuccess(userInfo);
         }

@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.Extensions.Logging;
 using syriRia.eTerminalService.Configlayer;
+using syriRia.eTerminalService.Core.Model;
+using syriRia.eTerminalService.Datalayer;
 
 namespace syriRia.eTerminalService.PartnerPortalConnector.SignalR
 {
@@ -10,21 +12,23 @@ namespace syriRia.eTerminalService.PartnerPortalConnector.SignalR
     {
         public const string Pattern = "/chathub";
         private readonly ILogger<PPConnectorHub> _logger;
+        private readonly SessionManager _SessionManager;
         
-        public PPConnectorHub(ILogger<PPConnectorHub> logger)
+        public PPConnectorHub(ILogger<PPConnectorHub> logger, SessionManager sessionManager)
         {
             _logger = logger;
+            _SessionManager = sessionManager;
         }
         
         /// <summary>
-        /// Checked Token.
+        /// Checked Token: only the token of an open device session joins its group.
         /// Wird aufgerufen beim connecten
         /// </summary>
         /// <param name="token"></param>
         /// <returns></returns>
         public async Task InitializeAsync(string token)
         {
-            if (string.IsNullOrWhiteSpace(token))
+            if (string.IsNullOrWhiteSpace(token) || !_SessionManager.IsValidSession(eTAuthToken.Create(token, eTSessionType.Device), eTSessionType.Device, false))
             {
                 await DisconnectAsync();
                 return;

@@ -1,5 +1,6 @@
 using syriRia.eTerminalService.Configlayer;
 using syriRia.eTerminalService.Core.Model;
+using syriRia.eTerminalService.Datalayer;
 using syriRia.eTerminalService.RestAPI.Model;
 using Microsoft.ApplicationInsights;
 using Microsoft.AspNetCore.Mvc;
@@ -17,12 +18,14 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         private readonly ILogger<EnvironmentClientSetupController> _Logger;
         private readonly TelemetryClient _TelemetryLogger;
         private readonly IDepartmentsConfigDataLayer _ConfigService;
+        private readonly IDataLayerService _DLService;
 
-        public EnvironmentClientSetupController(ILogger<EnvironmentClientSetupController> logger, TelemetryClient telemetryClient, IDepartmentsConfigDataLayer config)
+        public EnvironmentClientSetupController(ILogger<EnvironmentClientSetupController> logger, TelemetryClient telemetryClient, IDepartmentsConfigDataLayer config, IDataLayerService dlService)
         {
             this._Logger = logger;
             this._TelemetryLogger = telemetryClient;
             this._ConfigService = config;
+            this._DLService = dlService;
         }
 
         /// <summary>
@@ -33,6 +36,10 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
         [HttpGet("environments")]
         public RestEnvironmentResponse GetEnvironments([FromQuery] RestToolsAuthToken toolsAuthToken)
         {
+            // The token must belong to an open session of its kind (device, patient or public API).
+            var token = Converter.ToDTO(toolsAuthToken);
+            _DLService.ValidateSessionThrowExIfNot(token, token.Type, true);
+
             bool isDepMode = _ConfigService.IsDepartmentModeEnabled;
             var environments = _ConfigService.GetAllActiveEnvironments();
 

@@ -118,7 +118,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             //  relative media path is generated and used by backend
             if (string.IsNullOrEmpty(fp))
             {
-                fp = GetMediaFilePathByDynamicMediaKey(mediaKey);
+                fp = GetMediaFilePathByDynamicMediaKey(mediaKey, envID);
             }
 
             // falls sich der aufruf über UploadMedia bezogen hat, liegt die folge mit dem mediaKey im Mediastore
@@ -163,7 +163,7 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
             return result;
         }
 
-        private string GetMediaFilePathByDynamicMediaKey(string mediaKey)
+        private string GetMediaFilePathByDynamicMediaKey(string mediaKey, string envID)
         {
             var result = "";
 
@@ -172,7 +172,10 @@ namespace syriRia.eTerminalService.RestAPI.Controllers
                 var keyBase64Encoded = mediaKey.Replace(DynamicMediaKeyPrefix, "");
                 var absoluteFilePath = Utility.Base64Decode(keyBase64Encoded);
 
-                if(System.IO.File.Exists(absoluteFilePath))
+                // Only files inside ExternalResources (media, templates) or the environment's media
+                // store are served.
+                if(System.IO.File.Exists(absoluteFilePath) && (RestUtility.IsPathInsideDirectory(syriRia.eTerminalService.Utility.GetExternalResourcesRootDir(), absoluteFilePath)
+                    || RestUtility.IsPathInsideDirectory(_Config.GetStorageDirectory(envID, eTTargetDirectory.MediaStore), absoluteFilePath)))
                 {
                     result = absoluteFilePath;
                 }

@@ -137,13 +137,17 @@ public class RestPhysicianMappingEditorPage : RestBaseEditorPage
             serverConfigDataLayer.GetStorageDirectory(targetConfigInstance.EnvConfig.EnvironmentID,
                 eTTargetDirectory.PhyiciansImageStore);
 
-        // The default entry is merged first and marked IsDefault only if its ID is new. An
-        // existing entry with that ID keeps its own IsDefault flag.
-        localPList.PhysicianMappings = AddOrUpdatePEntry(rootFolder, localPList.PhysicianMappings, (RestAdminPhyicanMapEntry)DefaultPhysician, true);
+        // The default entry is merged first into the entry marked IsDefault. A page without a
+        // default physician leaves the mappings as they are.
+        if (DefaultPhysician?.Value != null)
+        {
+            localPList.PhysicianMappings = AddOrUpdatePEntry(rootFolder, localPList.PhysicianMappings, (RestAdminPhyicanMapEntry)DefaultPhysician, true);
+        }
 
-        // Only entries whose name differs from the remote name for the same ID are saved. Rows
-        // unknown remotely, or unchanged, are not written.
-        var changedPhysicans = this.GetChangedPhysicans(this.PhysicianList.Value, remotePList);
+        // Only entries whose name differs from the stored local name, or without one from the
+        // remote name for the same ID, are saved. Rows unknown on both sides, or unchanged, are
+        // not written.
+        var changedPhysicans = this.GetChangedPhysicans(this.PhysicianList.Value, remotePList, localPList.PhysicianMappings);
 
         foreach (var changedPhysican in changedPhysicans)
         {
@@ -155,14 +159,15 @@ public class RestPhysicianMappingEditorPage : RestBaseEditorPage
     /// <summary>
     /// Returns a new list with the entry merged by PhysicianID: a new mapping is appended, or an
     /// existing one gets the new name. src is copied first, but a matched mapping object is changed
-    /// in place.
+    /// in place. The default entry is merged into the mapping marked IsDefault, as a default is
+    /// stored without its ID.
     /// </summary>
     private IEnumerable<eTPluginConfigFilePhysicanMapping> AddOrUpdatePEntry(string rootFolder, IEnumerable<eTPluginConfigFilePhysicanMapping> src, RestAdminPhyicanMapEntry entry, bool isDefaultEntry = false)
     {
         var dstList = src.ToList();
 
         // The first match wins if several mappings share an ID.
-        var tmp = dstList.Where(x => x.PhysicianID == entry.PhysicianID).FirstOrDefault();
+        var tmp = dstList.Where(x => isDefaultEntry ? x.IsDefault : x.PhysicianID == entry.PhysicianID).FirstOrDefault();
 
         if (tmp is null)
         {
@@ -203,20 +208,24 @@ public class RestPhysicianMappingEditorPage : RestBaseEditorPage
     #region INTERNALS
 
     /// <summary>
-    /// Picks the incoming rows whose PhysicianID exists in knownEntrys but whose PhysicianName
-    /// differs from that known name.
+    /// Picks the incoming rows whose PhysicianName differs from the local mapping with the same
+    /// PhysicianID, or, without one, from the known remote name.
     /// </summary>
-    private List<RestAdminPhyicanMapEntry> GetChangedPhysicans(List<RestAdminPhyicanMapEntry> incomming, IEnumerable<eTPhysican> knownEntrys)
+    private List<RestAdminPhyicanMapEntry> GetChangedPhysicans(List<RestAdminPhyicanMapEntry> incomming, IEnumerable<eTPhysican> knownEntrys, IEnumerable<eTPluginConfigFilePhysicanMapping> localEntrys)
     {
         var physisansVal = new List<RestAdminPhyicanMapEntry>();
 
         foreach (var inElement in incomming)
         {
-            var known = knownEntrys
+            var known = localEntrys
                 .Where(x => x.PhysicianID == inElement.PhysicianID)
+                .Select(x => x.PhysicianName)
+                .FirstOrDefault() ?? knownEntrys
+                .Where(x => x.PhysicianID == inElement.PhysicianID)
+                .Select(x => x.PhysicianName)
                 .FirstOrDefault();
 
-            if ((known != null) && (known.PhysicianName != inElement.PhysicianName))
+            if ((known != null) && (known != inElement.PhysicianName))
             {
                 physisansVal.Add(inElement);
             }

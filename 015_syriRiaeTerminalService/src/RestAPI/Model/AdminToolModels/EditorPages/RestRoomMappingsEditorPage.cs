@@ -240,8 +240,7 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
         }
 
         /// <summary>
-        /// Mirrors SetTreatmentRooms for waiting rooms. Note that the translation key below is
-        /// still requested with eTRoomKind.SurgeryRoom.
+        /// Mirrors SetTreatmentRooms for waiting rooms.
         /// </summary>
         private void SetWaitingRooms(Func<string, IDictionary<string, string>> getTranslations, eTRoomsConfig roomMappingConfig, IDataLayerService dlService, IStateDBServiceTranslations translationService, eTAuthToken token)
         {
@@ -269,7 +268,7 @@ namespace syriRia.eTerminalService.RestAPI.Model.AdminToolModels.EditorPages
 
                 //for each remote room, if there is no room in the list then add
                 if (!tmpAddedRooms.Where(x => x.RoomID == remoteR.RoomID).Any())
-                    tmpAddedRooms.Add(new RestRoomConfigEntry(remoteR, translationService.GetRoomWalkTranslationKey(eTRoomKind.SurgeryRoom, remoteR.RoomID)));
+                    tmpAddedRooms.Add(new RestRoomConfigEntry(remoteR, translationService.GetRoomWalkTranslationKey(eTRoomKind.WaitingRoom, remoteR.RoomID)));
             }
 
 

@@ -160,14 +160,14 @@ public class RestPhysicianMappingEditorPage : RestBaseEditorPage
     /// Returns a new list with the entry merged by PhysicianID: a new mapping is appended, or an
     /// existing one gets the new name. src is copied first, but a matched mapping object is changed
     /// in place. The default entry is merged into the mapping marked IsDefault, as a default is
-    /// stored without its ID.
+    /// stored without its ID, and any other entry into a mapping that is not the default.
     /// </summary>
     private IEnumerable<eTPluginConfigFilePhysicanMapping> AddOrUpdatePEntry(string rootFolder, IEnumerable<eTPluginConfigFilePhysicanMapping> src, RestAdminPhyicanMapEntry entry, bool isDefaultEntry = false)
     {
         var dstList = src.ToList();
 
         // The first match wins if several mappings share an ID.
-        var tmp = dstList.Where(x => isDefaultEntry ? x.IsDefault : x.PhysicianID == entry.PhysicianID).FirstOrDefault();
+        var tmp = dstList.Where(x => isDefaultEntry ? x.IsDefault : !x.IsDefault && x.PhysicianID == entry.PhysicianID).FirstOrDefault();
 
         if (tmp is null)
         {
@@ -208,8 +208,8 @@ public class RestPhysicianMappingEditorPage : RestBaseEditorPage
     #region INTERNALS
 
     /// <summary>
-    /// Picks the incoming rows whose PhysicianName differs from the local mapping with the same
-    /// PhysicianID, or, without one, from the known remote name.
+    /// Picks the incoming rows whose PhysicianName differs from the local mapping (not the default)
+    /// with the same PhysicianID, or, without one, from the known remote name.
     /// </summary>
     private List<RestAdminPhyicanMapEntry> GetChangedPhysicans(List<RestAdminPhyicanMapEntry> incomming, IEnumerable<eTPhysican> knownEntrys, IEnumerable<eTPluginConfigFilePhysicanMapping> localEntrys)
     {
@@ -218,7 +218,7 @@ public class RestPhysicianMappingEditorPage : RestBaseEditorPage
         foreach (var inElement in incomming)
         {
             var known = localEntrys
-                .Where(x => x.PhysicianID == inElement.PhysicianID)
+                .Where(x => !x.IsDefault && x.PhysicianID == inElement.PhysicianID)
                 .Select(x => x.PhysicianName)
                 .FirstOrDefault() ?? knownEntrys
                 .Where(x => x.PhysicianID == inElement.PhysicianID)

@@ -220,7 +220,8 @@ public class RestPhysicianMappingEditorPage : RestBaseEditorPage
             var known = localEntrys
                 .Where(x => !x.IsDefault && x.PhysicianID == inElement.PhysicianID)
                 .Select(x => x.PhysicianName)
-                .FirstOrDefault() ?? knownEntrys
+                .FirstOrDefault()
+                ?? knownEntrys
                 .Where(x => x.PhysicianID == inElement.PhysicianID)
                 .Select(x => x.PhysicianName)
                 .FirstOrDefault();
